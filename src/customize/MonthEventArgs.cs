@@ -1,0 +1,23 @@
+using System.Windows;
+using ValriRa.employee.model;
+
+namespace ValriRa.customize
+{
+    /// <summary>
+    /// Carries the MonthControl model with a MonthClick event.
+    /// </summary>
+    public class MonthEventArgs : RoutedEventArgs
+    {
+        public MonthEventArgs(RoutedEvent routedEvent, object source) : base(routedEvent, source)
+        {
+        }
+
+        private MonthModel uc;
+
+        public MonthModel MonthModel
+        {
+            get { return uc; }
+            set { uc = value; }
+        }
+    }
+}

@@ -1,0 +1,1 @@
+namespace ValriRa.sz.model{public class SupplierSzPage:common.ByPage{private decimal _totalZcMoney;public decimal TotalZcMoney{get{return _totalZcMoney;}set{_totalZcMoney=value;OnPropertyChanged("TotalZcMoney");}}}}
