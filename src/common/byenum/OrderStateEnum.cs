@@ -1,4 +1,3 @@
-using ValriRa.order.model;
 
 namespace ValriRa.common.byenum
 {

@@ -1,6 +1,5 @@
 using System;
 using ValriRa.common.annotation;
-using ValriRa.common.util;
 
 namespace ValriRa.supply.model
 {
