@@ -1,7 +1,4 @@
 using System.Windows;
-using ValriRa.ui.window.key;
-using static ValriRa.ui.window.key.ByKeyBoard;
-using static ValriRa.ui.window.key.KeyPanel;
 
 namespace ValriRa.customize
 {

@@ -1,8 +1,4 @@
 using System.Windows;
-using ValriRa.manager;
-using ValriRa.ui.window.key;
-using static ValriRa.ui.window.key.ByKeyBoard;
-using static ValriRa.ui.window.key.KeyPanel;
 
 namespace ValriRa.customize
 {

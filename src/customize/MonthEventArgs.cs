@@ -1,5 +1,4 @@
 using System.Windows;
-using ValriRa.employee.model;
 
 namespace ValriRa.customize
 {

@@ -1,9 +1,7 @@
 using System;
 using System.ComponentModel;
 using System.Runtime.CompilerServices;
-using NPOI.SS.Formula.Functions;
 using ValriRa.common.annotation;
-using ValriRa.customize.page;
 using ValriRa.Properties;
 
 namespace ValriRa.common.model

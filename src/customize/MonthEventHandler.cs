@@ -1,0 +1,7 @@
+namespace ValriRa.customize
+{
+    /// <summary>
+    /// Handler of MonthControl's MonthClick routed event.
+    /// </summary>
+    public delegate void MonthEventHandler(object sender, MonthEventArgs e);
+}
