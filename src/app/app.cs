@@ -1,14 +1,11 @@
 using System;
 using System.Collections.Generic;
-using System.Diagnostics;
 using System.Reflection;
 using System.Threading;
 using System.Windows;
-using System.Windows.Controls;
 using Microsoft.Win32;
 using ValriRa.common;
 using ValriRa.common.cache;
-using ValriRa.customize;
 using Application = System.Windows.Application;
 using MessageBox = System.Windows.MessageBox;
 

@@ -1,4 +1,3 @@
-using log4net;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Serialization;
 using System;
@@ -6,11 +5,9 @@ using System.Collections.Generic;
 using System.Data.SQLite;
 using System.Net.Http;
 using System.Net.Http.Headers;
-using System.Threading;
 using System.Threading.Tasks;
 using System.Windows;
 using ValriRa.app;
-using ValriRa.commodity.model;
 using ValriRa.confirm.window;
 using ValriRa.employee.model;
 using ValriRa.login.model;
@@ -18,20 +15,9 @@ using ValriRa.login.window;
 using ValriRa.result;
 using ValriRa.sale.window;
 using ValriRa.shift.service;
-using ValriRa.sync.request;
-using ValriRa.sync.request.commodity;
-using ValriRa.sync.request.order;
-using ValriRa.sync.request.vip;
 using ValriRa.sync.service;
-using ValriRa.sync.sql;
-using ValriRa.tenant.model;
-using ValriRa.unit.model;
-using ValriRa.unit.service;
 using ValriRa.common.interval;
-using System.Collections;
-using System.Security.Policy;
 using ValriRa.common.cache;
-using System.Windows.Controls;
 using ValriRa.system.model;
 
 namespace ValriRa.common
@@ -104,14 +90,14 @@ namespace ValriRa.common
                 new MessageWindow("操作失败  请重新操作！", false, false, owner, MessageType.Error).ShowDialog(shadowInOwner);
             } else if ("session.000000" == result.Code)
             {
-                // On an expired session, the login window opens before the sale window closes, so
-                // the app keeps a window open.
+                // On an expired session, the login window (unless one is open already) opens before
+                // the sale window closes, so the app keeps a window open.
                 try
                 {
                     // Passes false for the shadow here whatever shadowInOwner asks, because the
                     // owner may close right after.
                     new MessageWindow("会话失效  请重新登录！", false, false, owner, MessageType.Info).ShowDialog(false);
-                    new LoginWindow().Show();
+                    if (!ClearUtils.IsLoginWindowOn) new LoginWindow().Show();
                     if (ClearUtils.IsSaleWindowOn)
                     {
                         SaleWindow.Current.DoLogoutAndClose();

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Net;
 using System.Net.NetworkInformation;
 using System.Text.RegularExpressions;
-using ValriRa.app;
 using ValriRa.system.model;
 
 namespace ValriRa.common
@@ -67,9 +66,9 @@ namespace ValriRa.common
         {
             var getClientIPv4AddressUrl = SystemParam.Get("client_ip_url");
 
-            // The configured value must start with http (case ignored). Otherwise no request is
-            // made.
-            if (!getClientIPv4AddressUrl.ToLower().StartsWith("http")) return SystemInfo.Unknown;
+            // The configured value must be set and start with http (case ignored). Otherwise no
+            // request is made.
+            if (getClientIPv4AddressUrl == null || !getClientIPv4AddressUrl.ToLower().StartsWith("http")) return SystemInfo.Unknown;
 
             var getClientIPv4AddressResult = ByHttpClient.GetWithoutToken<string>(SystemParam.Get("client_ip_url"));
 

@@ -1,12 +1,9 @@
 using System;
 using System.Threading.Tasks;
-using System.Windows.Controls;
 using ValriRa.app;
-using ValriRa.common.annotation;
 using ValriRa.common.interval;
 using ValriRa.common.utils;
 using ValriRa.login.window;
-using ValriRa.result;
 using ValriRa.sale.service;
 using ValriRa.sale.window;
 using ValriRa.system.model;

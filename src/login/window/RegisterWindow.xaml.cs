@@ -13,7 +13,6 @@ using ValriRa.app;
 using ValriRa.common;
 using ValriRa.common.utils;
 using ValriRa.confirm.window;
-using ValriRa.customize;
 using ValriRa.result;
 using ValriRa.Properties;
 using ValriRa.system.model;

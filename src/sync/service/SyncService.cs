@@ -4,7 +4,6 @@ using System.IO;
 using System.Net;
 using System.Collections.Generic;
 using System.Timers;
-using System.Windows;
 using ValriRa.app;
 using ValriRa.common;
 using ValriRa.common.cache;
@@ -13,16 +12,12 @@ using ValriRa.common.utils;
 using ValriRa.employee.model;
 using ValriRa.login.window;
 using ValriRa.noticeorder.model;
-using ValriRa.noticeorder.service;
 using ValriRa.product.model;
 using ValriRa.product.service;
 using ValriRa.sale.window;
-using ValriRa.result;
 using ValriRa.supply.model;
 using ValriRa.supply.service;
-using ValriRa.sync.service;
 using ValriRa.system.model;
-using ValriRa.system.service;
 using ValriRa.sz.model;
 using ValriRa.tenant.model;
 using ValriRa.vip.model;
@@ -109,9 +104,8 @@ namespace ValriRa.sync.service
                     return SyncFailed;
                 }
                 Dictionary<string, object> data = result.Data;
-                _onSync = false;
 
-                if (data.Count == 0) return SyncSuccess;
+                if (data == null || data.Count == 0) return SyncSuccess;
 
                 foreach (var item in data)
                 {

@@ -1,4 +1,3 @@
-using System.Data.SQLite;
 using ValriRa.common;
 using ValriRa.common.annotation;
 using ValriRa.common.cache;
