@@ -1,5 +1,3 @@
-using System.Windows;
-
 namespace ValriRa.common.utils
 {
     public class ControlStateChangeUtils

@@ -1,10 +1,5 @@
 using System;
-using ValriRa.result;
-using ValriRa.supply;
-using ValriRa.supply.model;
 using ValriRa.supply.service;
-using ValriRa.vip;
-using ValriRa.vip.model;
 using ValriRa.vip.service;
 
 namespace ValriRa.common.utils

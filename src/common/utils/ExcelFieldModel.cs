@@ -1,5 +1,4 @@
 using NPOI.SS.UserModel;
-using System;
 
 namespace ValriRa.common.utils
 {
