@@ -1,3 +1,4 @@
+using System.ComponentModel;
 using System.Windows;
 
 namespace ValriRa.confirm.window;
@@ -29,11 +30,28 @@ public partial class LoadingWindow
         Owner = null;
     }
 
+    /// <summary>
+    /// The program makes the one loading window here, once at start; later calls keep it.
+    /// </summary>
+    public static void Create()
+    {
+        if (Current == null)
+            new LoadingWindow();
+    }
+
+    /// <summary>
+    /// Kept for the whole run: closing only hides it, so Current stays usable.
+    /// </summary>
     public new void Close()
     {
-        // Clear Current first, so a later constructor does not close this window again.
-        Current = null;
-        base.Close();
+        Hide();
+    }
+
+    private void Window_OnClosing(object sender, CancelEventArgs e)
+    {
+        // Alt+F4 hides it too; an application shutdown closes it regardless of Cancel.
+        e.Cancel = true;
+        Hide();
     }
 
     public void Show(Window owner)

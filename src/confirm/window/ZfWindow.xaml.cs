@@ -88,6 +88,15 @@ namespace ValriRa.confirm.window
 
         private void Window_OnKeyDown(object sender, KeyEventArgs e)
         {
+            // Enter voids without reuse, Esc closes.
+            if (e.Key == Key.Enter)
+            {
+                RightButton_Click(null, null);
+            }
+            else if (e.Key == Key.Escape)
+            {
+                DoClose();
+            }
         }
 
         private void CenterButton_Click(object sender, RoutedEventArgs e)
