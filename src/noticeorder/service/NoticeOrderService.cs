@@ -4,8 +4,6 @@ using System.Data.SQLite;
 using ValriRa.common;
 using ValriRa.common.utils;
 using ValriRa.noticeorder.model;
-using ValriRa.order;
-using ValriRa.order.model;
 using ValriRa.result;
 
 namespace ValriRa.noticeorder.service

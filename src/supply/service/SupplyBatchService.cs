@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.Data.SQLite;
 using ValriRa.common;
 using ValriRa.common.byenum;
-using ValriRa.common.util;
 using ValriRa.supply.model;
 
 namespace ValriRa.supply.service 
