@@ -25,14 +25,8 @@ namespace ValriRa.common.byenum
         public string Name { get; }
         public string PrintName { get; }
 
-        /// <summary>
-        /// 销售
-        /// </summary>
         public static readonly DocumentTypeEnum XS = new DocumentTypeEnum("XS", "销售");
         public static readonly DocumentTypeEnum XSFJ = new DocumentTypeEnum("XSFJ", "销售作废");
-        /// <summary>
-        /// 销售退货
-        /// </summary>
         public static readonly DocumentTypeEnum XT = new DocumentTypeEnum("XT", "销售退货", "退货");
         public static readonly DocumentTypeEnum XTFJ = new DocumentTypeEnum("XTFJ", "销售退货作废");
         /// <summary>
@@ -76,9 +70,6 @@ namespace ValriRa.common.byenum
         /// </summary>
         public static readonly DocumentTypeEnum SR = new DocumentTypeEnum("SR", "收入");
         public static readonly DocumentTypeEnum SRFJ = new DocumentTypeEnum("SRFJ", "收入作废");
-        /// <summary>
-        /// 客户结算
-        /// </summary>
         public static readonly DocumentTypeEnum HYJS = new DocumentTypeEnum("HYJS", "客户结算");
         public static readonly DocumentTypeEnum HYJSFJ = new DocumentTypeEnum("HYJSFJ", "客户结算作废");
         /// <summary>
@@ -91,14 +82,8 @@ namespace ValriRa.common.byenum
         /// </summary>
         public static readonly DocumentTypeEnum HYTK = new DocumentTypeEnum("HYTK", "客户退款");
         public static readonly DocumentTypeEnum HYTKFJ = new DocumentTypeEnum("HYTKFJ", "客户退款作废");
-        /// <summary>
-        /// 客户充值
-        /// </summary>
         public static readonly DocumentTypeEnum HYCZ = new DocumentTypeEnum("HYCZ", "客户充值");
         public static readonly DocumentTypeEnum HYCZFJ = new DocumentTypeEnum("HYCZFJ", "客户充值作废");
-        /// <summary>
-        /// 客户欠款
-        /// </summary>
         public static readonly DocumentTypeEnum HYQK = new DocumentTypeEnum("HYQK", "客户欠款");
         public static readonly DocumentTypeEnum HYQKFJ = new DocumentTypeEnum("HYQKFJ", "客户欠款作废");
         /// <summary>

@@ -1,0 +1,55 @@
+using ValriRa.common.byenum;
+using Xunit;
+
+namespace ValriRa.Tests
+{
+    public class EnumTests
+    {
+        [Theory]
+        [InlineData("XS")]
+        [InlineData("XTFJ")]
+        [InlineData("GD")]
+        [InlineData("DD")]
+        [InlineData("PD")]
+        [InlineData("XTTY")]
+        [InlineData("HYXDJS")]
+        [InlineData("DXHSFJ")]
+        [InlineData("GSYF")]
+        public void DocumentTypeFromCode_FindsEveryCodeTheProgramUses(string code)
+        {
+            var documentType = DocumentTypeEnum.FromCode(code);
+            Assert.NotNull(documentType);
+            Assert.Equal(code, documentType.Code);
+            Assert.False(string.IsNullOrEmpty(documentType.Name));
+        }
+
+        [Fact]
+        public void DocumentTypeFromCode_UnknownOrNullIsNull()
+        {
+            Assert.Null(DocumentTypeEnum.FromCode("JSHX"));
+            Assert.Null(DocumentTypeEnum.FromCode(null));
+        }
+
+        [Fact]
+        public void DocumentType_ComparesByInstanceAndPrintsAsCode()
+        {
+            Assert.Same(DocumentTypeEnum.ZC, DocumentTypeEnum.FromCode("ZC"));
+            Assert.Equal("ZCFJ", DocumentTypeEnum.ZCFJ.ToString());
+        }
+
+        [Theory]
+        [InlineData("XJ", "现金")]
+        [InlineData("YE", "充值卡")]
+        [InlineData("YH", "优惠")]
+        public void PayModeFromCode_GivesTheName(string code, string name)
+        {
+            Assert.Equal(name, PayModeEnum.FromCode(code).Name);
+        }
+
+        [Fact]
+        public void PayModeFromCode_CombinedOrUnknownIsNull()
+        {
+            Assert.Null(PayModeEnum.FromCode("XJ,WZF"));
+        }
+    }
+}
