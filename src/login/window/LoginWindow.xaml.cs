@@ -35,8 +35,7 @@ namespace ValriRa.login.window
             InitializeComponent();
             Current = this;
             ClearUtils.IsLoginWindowOn = true;
-            // 加载框只建一次并一直保留（它的 Close 会清空 Current）
-            if (LoadingWindow.Current == null) new LoadingWindow();
+            LoadingWindow.Create();
             TimeInterval.GetInstance().Start();
             if (string.IsNullOrWhiteSpace(SystemParam.Get(SystemParam.Username)))
                 ShowTenantLogin();
@@ -268,11 +267,16 @@ namespace ValriRa.login.window
             Application.Current.Shutdown();
         }
 
+        /// <summary>
+        /// The kept LoadingWindow would hold the program open: closing the login with no sale
+        /// window up ends it.
+        /// </summary>
         private void LoginWindow_OnClosed(object sender, EventArgs e)
         {
             if (Current != this) return;
             ClearUtils.IsLoginWindowOn = false;
             Current = null;
+            if (!ClearUtils.IsSaleWindowOn) Application.Current.Shutdown();
         }
     }
 }

@@ -188,6 +188,8 @@ namespace ValriRa.sale.window
             if (Current != this) return;
             ClearUtils.IsSaleWindowOn = false;
             Current = null;
+            // Logout and restart open the LoginWindow first; otherwise the program ends here.
+            if (!ClearUtils.IsLoginWindowOn) Application.Current.Shutdown();
         }
     }
 }
