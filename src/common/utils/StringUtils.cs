@@ -1,11 +1,11 @@
 namespace ValriRa.common.utils
 {
-    public class StringUtils
+    public static class StringUtils
     {
         /// <summary>
         /// Null for null, empty or blank text; otherwise the text without surrounding spaces.
         /// </summary>
-        public static string GetNullIfNullOrWhiteSpaceAndTrim(string value)
+        public static string GetNullIfNullOrWhiteSpaceAndTrim(this string value)
         {
             return string.IsNullOrWhiteSpace(value) ? null : value.Trim();
         }
