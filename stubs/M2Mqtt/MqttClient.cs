@@ -171,14 +171,9 @@ namespace uPLibrary.Networking.M2Mqtt
                     Handle(packet);
                 }
             }
-            catch (IOException)
+            catch (Exception)
             {
-            }
-            catch (ObjectDisposedException)
-            {
-            }
-            catch (InvalidOperationException)
-            {
+                // A broken or closed socket, or a malformed packet: the connection ends.
             }
             Close();
         }
