@@ -1,0 +1,366 @@
+// In-memory store of the stand-in server (see Program.cs): seeded from seed.json, every row a JSON object with
+// camelCase names as the client's Newtonsoft models read them. Rows carry tenantId; each change stamps the row so
+// that sync-data hands out what changed since the client's lstmp. One lock guards everything.
+using System.Security.Cryptography;
+using System.Text;
+using System.Text.Json.Nodes;
+
+public class Session
+{
+    public string Token;
+    public long TenantId;
+    public string EmployeeId;
+    public string EmployeeName;
+}
+
+/// <summary>A document kind served under /api/tenant/{path}: its rows, whose balance it moves, its default type.</summary>
+public record Kind(string Coll, string Party, string DefaultType);
+
+public class Store
+{
+    public static readonly Dictionary<string, Kind> Kinds = new()
+    {
+        ["sales"] = new("sale", "vip", "XS"),
+        ["pending-sales"] = new("pendingsale", "vip", "GD"),
+        ["baskets"] = new("basket", "vip", null),
+        ["vip/pays"] = new("vippay", "vip", "HYJS"),
+        ["vip/szs"] = new("vipsz", "vip", "HYZC"),
+        ["sz-orders"] = new("szorder", "vip", "ZC"),
+        ["supplies"] = new("supply", "supplier", "JH"),
+        ["supplier/pays"] = new("supplierpay", "supplier", "GSJS"),
+        ["supply-balances"] = new("supplybalance", "supplier", "DXHS"),
+        ["shifts"] = new("shift", null, null),
+    };
+
+    /// <summary>Row sets handed out by sync-data (lists), besides systemparam, tenantconfig and tenantinfo.</summary>
+    public static readonly string[] SyncColls = { "employee", "supplybatch", "producttype", "productpackage",
+        "producttemplate", "product", "vip", "supplier", "sztype", "noticeorder" };
+
+    public readonly object Lock = new();
+    public JsonObject SystemParam, Upgrade;
+    public JsonArray Referrers, Announcements;
+    public long SystemParamStamp;
+    public readonly List<JsonObject> Tenants = new();
+    public readonly Dictionary<string, List<JsonObject>> Rows = new();
+    public readonly Dictionary<string, Session> Sessions = new();
+    public readonly Dictionary<string, (string Phone, string Code)> Captchas = new();
+    readonly Dictionary<JsonObject, long> _stamps = new(ReferenceEqualityComparer.Instance);
+    readonly Dictionary<string, decimal> _effects = new();
+    long _seq = 1000;
+
+    public Store(string seedFile)
+    {
+        var seed = JsonNode.Parse(File.ReadAllText(seedFile)).AsObject();
+        var now = NowMs();
+        SystemParam = seed["systemparam"].AsObject();
+        SystemParamStamp = now;
+        Upgrade = seed["upgrade"]?.AsObject() ?? new JsonObject();
+        Referrers = seed["referrers"]?.AsArray() ?? new JsonArray();
+        Announcements = seed["announcements"]?.AsArray() ?? new JsonArray();
+        foreach (var t in seed["tenants"].AsArray()) { Tenants.Add(t.AsObject()); _stamps[t.AsObject()] = now; }
+        var firstTenant = (long)Tenants[0]["tenantinfo"]["tenantId"];
+        foreach (var coll in SyncColls.Concat(Kinds.Values.Select(k => k.Coll)).Distinct())
+        {
+            var list = new List<JsonObject>();
+            foreach (var n in seed[coll]?.AsArray() ?? new JsonArray())
+            {
+                var row = n.AsObject();
+                row["tenantId"] ??= firstTenant;
+                if (row["createdTime"] != null)
+                    row["createdTimestamp"] ??= new DateTimeOffset(DateTime.Parse(Str(row, "createdTime"))).ToUnixTimeMilliseconds();
+                list.Add(row);
+                _stamps[row] = now;
+            }
+            Rows[coll] = list;
+        }
+    }
+
+    // ---- small helpers ----
+    public static long NowMs() => DateTimeOffset.Now.ToUnixTimeMilliseconds();
+    public static string Fmt(DateTime t) => t.ToString("yyyy-MM-dd HH:mm:ss");
+    public static string Str(JsonNode n, string key) => n?[key] is JsonValue v ? v.ToString() : null;
+    public static decimal Dec(JsonNode n, string key) => decimal.TryParse(Str(n, key), out var d) ? d : 0m;
+    public static string Md5(string s) => Convert.ToHexStringLower(MD5.HashData(Encoding.UTF8.GetBytes(s)));
+    public string NextId() => (++_seq).ToString();
+    public void Touch(JsonObject row) => _stamps[row] = NowMs();
+    public long Stamp(JsonObject row) => _stamps.TryGetValue(row, out var s) ? s : 0;
+
+    public JsonObject Tenant(long tenantId) => Tenants.First(t => (long)t["tenantinfo"]["tenantId"] == tenantId);
+    public JsonObject TenantByName(string username) =>
+        Tenants.FirstOrDefault(t => Str(t["tenantinfo"], "username") == username);
+
+    public IEnumerable<JsonObject> Of(string coll, long tenantId) =>
+        Rows[coll].Where(r => (long)r["tenantId"] == tenantId);
+
+    public JsonObject Find(string coll, long tenantId, string id) =>
+        id == null ? null : Of(coll, tenantId).FirstOrDefault(r => Str(r, "id") == id);
+
+    public static int State(JsonObject doc) => int.TryParse(Str(doc, "state"), out var s) ? s : 1;
+
+    // ---- balances ----
+
+    /// <summary>Money of the pay lines paid on credit (SZ) or from the prepaid balance (YE).</summary>
+    static decimal CreditMoney(JsonObject d)
+    {
+        decimal m = 0;
+        foreach (var p in d["payList"]?.AsArray() ?? new JsonArray())
+            if (Str(p, "payMode") is "SZ" or "YE") m += Math.Abs(Dec(p, "money") != 0 ? Dec(p, "money") : Dec(p, "payMoney"));
+        if (Str(d, "payModes") is "SZ" or "YE") m += Math.Abs(Dec(d, "payMoney"));
+        return m;
+    }
+
+    static decimal PaidMoney(JsonObject d)
+    {
+        if (d["payMoney"] != null) return Math.Abs(Dec(d, "payMoney"));
+        return (d["payList"]?.AsArray() ?? new JsonArray()).Sum(p => Math.Abs(Dec(p, "money")));
+    }
+
+    /// <summary>
+    /// How far a document moves its party's account balance. A customer's balance below 0 is what the customer
+    /// owes (the receipts print 应收欠款 as -balance); a supplier's balance is what the shop owes the supplier.
+    /// </summary>
+    static decimal Effect(Kind k, JsonObject d)
+    {
+        var type = Str(d, "documentType") ?? "";
+        var back = type is "XT" or "XTTY" or "TY" or "JT";
+        switch (k.Coll)
+        {
+            case "sale":
+            case "basket":
+                return back ? CreditMoney(d) : -CreditMoney(d);
+            case "vippay":
+                return type is "HYTK" or "HYQK" ? -PaidMoney(d) : PaidMoney(d);
+            case "vipsz":
+                return -CreditMoney(d);
+            case "szorder":
+                return type == "SR" && Str(d, "vipId") != null ? -CreditMoney(d) : 0;
+            case "supply":
+                return type == "JH" ? CreditMoney(d) : type == "JT" ? -CreditMoney(d) : 0;
+            case "supplierpay":
+                return type == "GSTK" ? PaidMoney(d) : -PaidMoney(d);
+            case "supplybalance":
+                return type == "DXHS" ? Dec(d, "hsMoney") : 0;
+        }
+        return 0;
+    }
+
+    JsonObject Party(Kind k, JsonObject d, long tenantId) =>
+        k.Party == "vip" ? Find("vip", tenantId, Str(d, "vipId"))
+        : k.Party == "supplier" ? Find("supplier", tenantId, Str(d, "supplierId")) : null;
+
+    void Move(Kind k, JsonObject d, long tenantId, decimal delta)
+    {
+        var party = Party(k, d, tenantId);
+        if (party == null || delta == 0) return;
+        party["accountBalance"] = Math.Round(Dec(party, "accountBalance") + delta, 2);
+        Touch(party);
+    }
+
+    void Apply(Kind k, JsonObject d, long tenantId)
+    {
+        var e = Effect(k, d);
+        _effects[Str(d, "id")] = e;
+        Move(k, d, tenantId, e);
+    }
+
+    void Reverse(Kind k, JsonObject d, long tenantId)
+    {
+        if (_effects.Remove(Str(d, "id"), out var e)) Move(k, d, tenantId, -e);
+    }
+
+    public JsonObject Others(Kind k, JsonObject d, long tenantId)
+    {
+        var o = new JsonObject { ["state"] = State(d) };
+        var party = Party(k, d, tenantId);
+        if (party != null) o["accountBalance"] = Dec(party, "accountBalance");
+        return o;
+    }
+
+    // ---- supply batches and their products ----
+
+    void SetBatchState(long tenantId, string batchId, int state)
+    {
+        var batch = Find("supplybatch", tenantId, batchId);
+        if (batch != null) { batch["state"] = state; Touch(batch); }
+        foreach (var p in Of("product", tenantId).Where(p => Str(p, "supplyBatchId") == batchId))
+        {
+            p["supplyBatchState"] = state;
+            Touch(p);
+        }
+    }
+
+    /// <summary>A supply's lines become the batch's products (new lines added, changed ones updated, dropped ones
+    /// marked 9), and the supply's productList is answered with those products.</summary>
+    void BuildProducts(JsonObject supply, long tenantId)
+    {
+        var batchId = Str(supply, "supplyBatchId") ?? Str(supply, "id");
+        supply["supplyBatchId"] = batchId;
+        var batch = Find("supplybatch", tenantId, batchId);
+        var supplier = Find("supplier", tenantId, Str(supply, "supplierId"));
+        if (batch == null)
+        {
+            batch = new JsonObject
+            {
+                ["id"] = batchId, ["tenantId"] = tenantId, ["batchCode"] = "P" + batchId, ["supplyCode"] = Str(supply, "supplyCode"),
+                ["supplierId"] = Str(supply, "supplierId"), ["supplierName"] = Str(supplier, "supplierName"),
+                ["supplierRole"] = supplier?["supplierRole"]?.DeepClone(), ["carMode"] = supply["carMode"]?.DeepClone(), ["state"] = 1,
+            };
+            Rows["supplybatch"].Add(batch);
+        }
+        if (supply["carNo"] != null) batch["carNo"] = Str(supply, "carNo");
+        Touch(batch);
+        var lines = supply["productList"]?.AsArray();
+        if (lines == null) return;
+        var old = Of("product", tenantId).Where(p => Str(p, "supplyBatchId") == batchId).ToList();
+        var answer = new JsonArray();
+        foreach (var line in lines)
+        {
+            var tplId = Str(line, "productTemplateId");
+            var tpl = Find("producttemplate", tenantId, tplId);
+            var p = old.FirstOrDefault(o => Str(o, "productTemplateId") == tplId);
+            if (p == null)
+            {
+                p = new JsonObject
+                {
+                    ["id"] = NextId(), ["tenantId"] = tenantId, ["productTemplateId"] = tplId, ["supplyBatchId"] = batchId,
+                    ["supplyBatchCode"] = Str(batch, "batchCode"), ["supplierId"] = Str(supply, "supplierId"),
+                    ["supplierName"] = Str(supplier, "supplierName"), ["supplierRole"] = supplier?["supplierRole"]?.DeepClone(),
+                    ["productTypeId"] = Str(tpl, "productTypeId"), ["productCode"] = Str(tpl, "productCode"),
+                    ["productName"] = Str(tpl, "productName"), ["pinyin"] = Str(tpl, "pinyin"),
+                    ["productPackageId"] = Str(tpl, "productPackageId"), ["packageWeight"] = Dec(tpl, "packageWeight"),
+                    ["saleMode"] = 0, ["packagePrice"] = 0, ["weightPrice"] = 0, ["enableFlag"] = 1,
+                };
+                Rows["product"].Add(p);
+            }
+            else old.Remove(p);
+            p["supplyBatchState"] = State(batch);
+            p["supplyMode"] = line["supplyMode"]?.DeepClone();
+            p["supplyPrice"] = line["supplyPrice"]?.DeepClone();
+            p["supplyCount"] = Dec(line, "supplyCount");
+            p["supplyWeight"] = Dec(line, "supplyWeight");
+            p["inventoryCount"] = Dec(line, "supplyCount");
+            p["inventoryWeight"] = Dec(line, "supplyWeight");
+            p["costPrice"] = Dec(line, "supplyPrice");
+            Touch(p);
+            answer.Add(p.DeepClone());
+        }
+        foreach (var gone in old) { gone["supplyBatchState"] = 9; Touch(gone); answer.Add(gone.DeepClone()); }
+        supply["productList"] = answer;
+    }
+
+    // ---- documents ----
+
+    void Stamp(JsonObject doc, Session s)
+    {
+        var now = DateTime.Now;
+        doc["id"] ??= NextId();
+        doc["tenantId"] = s.TenantId;
+        doc["state"] = 1;
+        doc["createdTime"] ??= Fmt(now);
+        doc["createdTimestamp"] ??= new DateTimeOffset(DateTime.Parse(Str(doc, "createdTime"))).ToUnixTimeMilliseconds();
+        doc["recordedTime"] = Fmt(now);
+        doc["createdUser"] = s.EmployeeId;
+        doc["employeeCode"] ??= Str(Find("employee", s.TenantId, s.EmployeeId), "employeeCode");
+        doc["employeeName"] ??= s.EmployeeName;
+    }
+
+    /// <summary>Stores a new document. Returns the result code, message, stored row and others.</summary>
+    public (string, string, JsonObject, JsonObject) Create(Kind k, JsonObject doc, Session s)
+    {
+        doc["documentType"] ??= k.DefaultType;
+        if (k.Coll == "supplybalance")
+        {
+            var batch = Find("supplybatch", s.TenantId, Str(doc, "supplyBatchId"));
+            if (batch == null) return ("data.000002", "批次不存在！", null, null);
+            if (State(batch) != 1)
+                return ("sync_batch.000001", "该批次已核算或已作废！", null, new JsonObject { ["state"] = State(batch) });
+            doc["supplierId"] ??= Str(batch, "supplierId");
+            doc["supplyBatchCode"] ??= Str(batch, "batchCode");
+        }
+        if (Find(k.Coll, s.TenantId, Str(doc, "id")) != null) return ("data.000001", "数据已存在！", null, null);
+        Stamp(doc, s);
+        if (k.Coll == "supply") BuildProducts(doc, s.TenantId);
+        if (k.Coll == "supplybalance" && Str(doc, "documentType") == "DXHS") SetBatchState(s.TenantId, Str(doc, "supplyBatchId"), 3);
+        Rows[k.Coll].Add(doc);
+        Apply(k, doc, s.TenantId);
+        return ("1", "", doc, Others(k, doc, s.TenantId));
+    }
+
+    /// <summary>Changes a document still in the normal state: its old balance move is undone and the new one made.</summary>
+    public (string, string, JsonObject, JsonObject) Modify(Kind k, JsonObject body, Session s)
+    {
+        var doc = Find(k.Coll, s.TenantId, Str(body, "id"));
+        if (doc == null) return ("data.000002", "单据不存在！", null, null);
+        if (State(doc) != 1) return ("sync.000001", "单据状态已变更！", null, new JsonObject { ["state"] = State(doc) });
+        Reverse(k, doc, s.TenantId);
+        foreach (var (key, value) in body.ToList())
+            if (value != null && key != "id") doc[key] = value.DeepClone();
+        doc["modifiedTime"] = Fmt(DateTime.Now);
+        doc["modifiedUser"] = s.EmployeeId;
+        doc["modifiedEmployeeName"] = s.EmployeeName;
+        if (k.Coll == "supply") BuildProducts(doc, s.TenantId);
+        Apply(k, doc, s.TenantId);
+        return ("1", "", doc, Others(k, doc, s.TenantId));
+    }
+
+    /// <summary>Voids one document ({id}) or several ({userPayList:[{id}]}): state 0, the rejected time, user and
+    /// reason set, and the balance move undone. A document not in the normal state answers sync.000001 + its state.</summary>
+    public (string, string, JsonObject, JsonObject) Void(Kind k, JsonObject body, Session s)
+    {
+        var ids = body["userPayList"] is JsonArray many ? many.Select(p => Str(p, "id")).ToList() : new List<string> { Str(body, "id") };
+        var docs = ids.Select(id => Find(k.Coll, s.TenantId, id)).ToList();
+        if (docs.Count == 0 || docs.Any(d => d == null)) return ("data.000002", "单据不存在！", null, null);
+        var notNormal = docs.FirstOrDefault(d => State(d) != 1);
+        if (notNormal != null)
+            return ("sync.000001", State(notNormal) == 0 ? "单据已作废！" : "单据状态已变更！", null,
+                new JsonObject { ["state"] = State(notNormal) });
+        var now = Fmt(DateTime.Now);
+        foreach (var doc in docs)
+        {
+            doc["state"] = 0;
+            doc["rejectedTime"] = now;
+            doc["rejectedUser"] = s.EmployeeId;
+            doc["rejectedEmployeeName"] = s.EmployeeName;
+            doc["rejectedDescription"] = Str(body, "description");
+            Reverse(k, doc, s.TenantId);
+            if (k.Coll == "supplybalance") SetBatchState(s.TenantId, Str(doc, "supplyBatchId"), 1);
+            if (k.Coll == "supply") SetBatchState(s.TenantId, Str(doc, "supplyBatchId"), 0);
+        }
+        var last = docs[^1];
+        return ("1", "", last, Others(k, last, s.TenantId));
+    }
+
+    static readonly HashSet<string> NotFilters = new(StringComparer.OrdinalIgnoreCase)
+        { "pageIndex", "pageSize", "sortType", "sortField", "st", "et", "pt", "kw", "qkId", "withDefault" };
+
+    /// <summary>Rows of a kind filtered by the query (any field named in it, st/et and pt on createdTimestamp, kw,
+    /// qkId, withDefault), sorted and paged (pageIndex from 1). Returns the page and the count before paging.</summary>
+    public (List<JsonObject>, int) List(string coll, long tenantId, IQueryCollection q)
+    {
+        var rows = Of(coll, tenantId);
+        foreach (var (key, value) in q)
+            if (!NotFilters.Contains(key))
+                rows = rows.Where(r => r.FirstOrDefault(p => p.Key.Equals(key, StringComparison.OrdinalIgnoreCase)).Value is not JsonValue v
+                                       || v.ToString() == value.ToString());
+        long L(JsonObject r) => long.TryParse(Str(r, "createdTimestamp"), out var t) ? t : 0;
+        if (long.TryParse(q["st"], out var st)) rows = rows.Where(r => L(r) >= st);
+        if (long.TryParse(q["et"], out var et)) rows = rows.Where(r => L(r) <= et);
+        var desc = q["sortType"] != "asc";
+        if (long.TryParse(q["pt"], out var pt)) rows = rows.Where(r => desc ? L(r) < pt : L(r) > pt);
+        if (q["withDefault"] == "0") rows = rows.Where(r => Str(r, "vipCode") != "0000");
+        string kw = q["kw"];
+        if (!string.IsNullOrEmpty(kw))
+            rows = rows.Where(r => r.Any(p => p.Value is JsonValue v && p.Key != "id" && v.ToString().Contains(kw, StringComparison.OrdinalIgnoreCase)));
+        string qk = q["qkId"];
+        if (!string.IsNullOrEmpty(qk))
+            rows = rows.Where(r => new[] { "vipQkList", "supplierQkList", "qkList" }
+                .Any(f => r[f] is JsonArray a && a.Any(x => Str(x, "id") == qk)));
+        string field = q["sortField"];
+        if (string.IsNullOrEmpty(field)) field = "createdTimestamp";
+        Func<JsonObject, decimal> key1 = r => decimal.TryParse(Str(r, field), out var d) ? d : 0;
+        var all = (desc ? rows.OrderByDescending(key1) : rows.OrderBy(key1)).ToList();
+        var index = int.TryParse(q["pageIndex"], out var i) && i > 0 ? i : 1;
+        var size = int.TryParse(q["pageSize"], out var z) && z > 0 ? z : 20;
+        return (all.Skip((index - 1) * size).Take(size).ToList(), all.Count);
+    }
+}
