@@ -17,12 +17,20 @@ var app = builder.Build();
 var store = new Store(Path.Combine(AppContext.BaseDirectory, "seed.json"));
 var json = new JsonSerializerOptions { Encoder = JavaScriptEncoder.UnsafeRelaxedJsonEscaping };
 
+// Null members are left out, as the client's own requests do: Newtonsoft can't put a null into an int.
+JsonNode NoNulls(JsonNode n)
+{
+    if (n is JsonObject o) foreach (var (k, v) in o.ToList()) { if (v == null) o.Remove(k); else NoNulls(v); }
+    if (n is JsonArray a) foreach (var v in a) NoNulls(v);
+    return n;
+}
+
 IResult Reply(string code, string message, JsonNode data = null, JsonObject others = null, long total = 0) =>
-    Results.Text(new JsonObject
+    Results.Text(NoNulls(new JsonObject
     {
         ["code"] = code, ["message"] = message, ["data"] = data?.DeepClone(), ["sysTime"] = Fmt(DateTime.Now),
         ["others"] = others, ["total"] = total,
-    }.ToJsonString(json), "application/json; charset=utf-8");
+    }).ToJsonString(json), "application/json; charset=utf-8");
 
 IResult Ok(JsonNode data = null, JsonObject others = null, long total = 0) => Reply("1", "", data, others, total);
 
@@ -192,13 +200,13 @@ foreach (var (path, kind) in Kinds)
                 }
                 return Ok(ids);
             }
-            var (code, msg, row, others) = store.Create(kind, body.AsObject(), S(c));
+            var (code, msg, row, others) = store.Create(kind, body as JsonObject ?? new JsonObject(), S(c));
             return Reply(code, msg, row, others);
         }
     });
     app.MapPut(route, async Task<IResult> (HttpContext c) =>
     {
-        var body = (await Body(c.Request)).AsObject();
+        var body = await Body(c.Request) as JsonObject ?? new JsonObject();
         lock (store.Lock)
         {
             var (code, msg, row, others) = store.Modify(kind, body, S(c));
@@ -207,7 +215,7 @@ foreach (var (path, kind) in Kinds)
     });
     app.MapDelete(route, async Task<IResult> (HttpContext c) =>
     {
-        var body = (await Body(c.Request)).AsObject();
+        var body = await Body(c.Request) as JsonObject ?? new JsonObject();
         lock (store.Lock)
         {
             var (code, msg, row, others) = store.Void(kind, body, S(c));
@@ -237,7 +245,7 @@ app.MapGet("/api/tenant/vips/{id}", (HttpContext c, string id) => One(c, "vip", 
 // Products shown again / hidden: each [{id, enableFlag,...}] is merged into the stored product.
 app.MapPatch("/api/tenant/products/batch", async Task<IResult> (HttpContext c) =>
 {
-    var body = (await Body(c.Request)).AsArray();
+    var body = await Body(c.Request) as JsonArray ?? new JsonArray();
     lock (store.Lock)
     {
         var n = 0;
@@ -256,7 +264,7 @@ app.MapPatch("/api/tenant/products/batch", async Task<IResult> (HttpContext c) =
 // Notice (phone) orders: state change and a dated, paged list.
 app.MapPatch("/api/tenant/notice-orders", async Task<IResult> (HttpContext c) =>
 {
-    var body = (await Body(c.Request)).AsObject();
+    var body = await Body(c.Request) as JsonObject ?? new JsonObject();
     lock (store.Lock)
     {
         var row = store.Find("noticeorder", S(c).TenantId, Str(body, "id"));
