@@ -1,18 +1,19 @@
 using System;
 using System.Globalization;
 using System.Windows.Data;
+using ValriRa.common.utils;
 
 namespace ValriRa.common.convert
 {
     /// <summary>
-    /// Shows an amount with two decimals, e.g. 12.5 as "12.50"; null shows nothing.
+    /// Shows an amount as money text with two decimals (12.5 -> "12.50"); a null amount shows empty.
     /// </summary>
     public class MoneyConverter : IValueConverter
     {
         public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
         {
             if (value == null) return "";
-            return System.Convert.ToDecimal(value, CultureInfo.InvariantCulture).ToString("0.00", CultureInfo.InvariantCulture);
+            return MathCalculateUtil.RoundAsStringWithDecimalExactly(System.Convert.ToDecimal(value), 2);
         }
 
         public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
