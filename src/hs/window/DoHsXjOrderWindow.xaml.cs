@@ -181,10 +181,10 @@ namespace ValriRa.hs.window
         private void RenderHsData(SupplyBatch supplyBatch)
         {
             // A null charge list is replaced with an empty one so the loop below runs zero times.
-            if (supplyBatch.SzList == null) supplyBatch.SzList = new List<SupplierSz>(0);
+            if (supplyBatch.SzList == null) supplyBatch.SzList = new List<SupplyBalanceSz>(0);
 
             decimal temp = 0;
-            foreach (SupplierSz supplierSz in supplyBatch.SzList)
+            foreach (SupplyBalanceSz supplierSz in supplyBatch.SzList)
             {
                 _hsSummaryModel.ObservedSupplierSzs.Add(new HsSz()
                 {

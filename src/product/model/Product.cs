@@ -785,7 +785,7 @@ namespace ValriRa.product.model
             }
         }
 
-        [ByTable(Column ="HideProductCount")]
+        [ByTable(Column = "hidden_product_count", IgnoreAdd = true, IgnoreUpdate = true)]
         public decimal? HideProductCount { get; set; }
 
         public int? MqttOptType { get; set; }

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using ValriRa.common.model;
 using ValriRa.common.utils;
-using ValriRa.model;
 
 namespace ValriRa.supply.model
 {

@@ -1,5 +1,4 @@
 using System.Windows.Media;
-using ValriRa.common.view.control;
 
 namespace ValriRa.supply.model {
     /// <summary>

@@ -153,7 +153,7 @@ namespace ValriRa.supply.model
         }
         public List<T> ProductList { get; set; }
         public Int64? CreatedTimestamp { get; set; }
-        public List<SupplierDzItem> SupplierDzItemList { get; set; }
+        public List<DzSupplyBalanceItem> SupplierDzItemList { get; set; }
         public int Index { get; set; }
 
         public string DocumentTypeAsString

@@ -1,5 +1,4 @@
 using ValriRa.common.model;
-using ValriRa.common.view.control;
 
 namespace ValriRa.supply.model {
     /// <summary>

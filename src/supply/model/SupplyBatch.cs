@@ -1,9 +1,7 @@
 using Newtonsoft.Json;
 using System.Collections.Generic;
 using ValriRa.common.annotation;
-using ValriRa.common.util;
 using ValriRa.product.model;
-using ValriRa.sz.model;
 
 namespace ValriRa.supply.model
 {
@@ -104,12 +102,12 @@ namespace ValriRa.supply.model
 
 
 
-        private List<SupplierSz> szList;
+        private List<SupplyBalanceSz> szList;
 
         /// <summary>
         /// 供商扣款信息
         /// </summary>
-        public List<SupplierSz> SzList { get => szList; set => szList = value; }
+        public List<SupplyBalanceSz> SzList { get => szList; set => szList = value; }
 
         private List<Product> productList;
         /// <summary>
