@@ -4,6 +4,7 @@ using System.Reflection;
 using ValriRa.common.cache;
 using ValriRa.employee.model;
 using ValriRa.shift.service;
+using ValriRa.tenant.model;
 using Xunit;
 
 namespace ValriRa.Tests
@@ -14,9 +15,9 @@ namespace ValriRa.Tests
         /// Puts a t_system_param value into ParamCacheUtils' memory cache, which Get answers from
         /// without the database.
         /// </summary>
-        private static void CacheSystemParam(string key, string value)
+        private static void Cache(string map, string key, string value)
         {
-            var field = typeof(ParamCacheUtils).GetField("SystemParamMap", BindingFlags.NonPublic | BindingFlags.Static);
+            var field = typeof(ParamCacheUtils).GetField(map, BindingFlags.NonPublic | BindingFlags.Static);
             ((ConcurrentDictionary<string, string>)field.GetValue(null))[key] = value;
         }
 
@@ -25,7 +26,7 @@ namespace ValriRa.Tests
         {
             try
             {
-                CacheSystemParam("login_time", "2026-03-01 08:30:00");
+                Cache("SystemParamMap", "login_time", "2026-03-01 08:30:00");
                 TenantInfoCache.Employee = null;
                 Assert.Null(ShiftService.MakeShift());
 
@@ -41,6 +42,22 @@ namespace ValriRa.Tests
             finally
             {
                 TenantInfoCache.Employee = null;
+                ParamCacheUtils.Clear();
+            }
+        }
+
+        [Theory]
+        [InlineData("筐费", "筐费")]
+        [InlineData("  ", "附加费")]
+        public void ExtraName_IsTheShopsAlias_ElseTheDefaultLabel(string stored, string expected)
+        {
+            try
+            {
+                Cache("TenantConfigMap", TenantConfig.ExtraName, stored);
+                Assert.Equal(expected, TenantConfig.GetExtraName());
+            }
+            finally
+            {
                 ParamCacheUtils.Clear();
             }
         }
