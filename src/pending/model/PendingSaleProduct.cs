@@ -223,9 +223,8 @@ namespace ValriRa.pending.model
             get {
                 string result = "";
                 if (this.ExtraCount.GetValueOrDefault() != 0) {
-                    // SaleWindow.Current is read only here, so the extra-charge label is fetched
-                    // only when ExtraCount is nonzero.
-                    result += sale.window.SaleWindow.Current.GetExtraName() + ":" + this.ExtraCount.GetValueOrDefault() + "×" + common.utils.MathCalculateUtil.RoundAsStringWithDecimalExactly(this.ExtraPrice.GetValueOrDefault(), 2) + "=" + common.utils.MathCalculateUtil.RoundAsStringWithDecimalExactly(this.ExtraMoney.GetValueOrDefault(), 2);
+                    // The extra-charge label is fetched only when ExtraCount is nonzero.
+                    result += tenant.model.TenantConfig.GetExtraName() + ":" + this.ExtraCount.GetValueOrDefault() + "×" + common.utils.MathCalculateUtil.RoundAsStringWithDecimalExactly(this.ExtraPrice.GetValueOrDefault(), 2) + "=" + common.utils.MathCalculateUtil.RoundAsStringWithDecimalExactly(this.ExtraMoney.GetValueOrDefault(), 2);
                 }
                 if (this.PeelCount.GetValueOrDefault() != 0) {
                     // Gross weight is derived as PeelWeight plus ProductWeight. For example, a net

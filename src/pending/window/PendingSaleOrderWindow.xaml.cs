@@ -612,7 +612,7 @@ namespace ValriRa.pending.window
                             _selectedObservedSale.RejectedTime = rejectedTime;
                             // "GDFJ" marks the voided slip, as opposed to "GD" for a normal print.
                             _selectedObservedSale.DocumentType = "GDFJ";
-                            PrintUtils.PrintPendingSale(_selectedObservedSale, withAdjust: true);
+                            PrintUtils.PrintPendingSale(_selectedObservedSale, isDirectly: true);
                         }
                     }
                     catch (Exception exception)
@@ -720,7 +720,7 @@ namespace ValriRa.pending.window
             if (_selectedObservedSale == null) return;
             if (!PrintUtils.CanPrint(this)) return;
             _selectedObservedSale.DocumentType = "GD";
-            PrintUtils.PrintPendingSale(_selectedObservedSale);
+            PrintUtils.PrintPendingSale(_selectedObservedSale, false);
         }
     }
 }

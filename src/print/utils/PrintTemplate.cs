@@ -1,6 +1,4 @@
 using System;
-using System.Collections.Generic;
-using System.Linq;
 using System.Security;
 using System.Text;
 using ValriRa.common;
@@ -8,7 +6,6 @@ using ValriRa.common.utils;
 using ValriRa.tenant.model;
 using ValriRa.common.cache;
 using ValriRa.print.model;
-using ValriRa.print.device;
 using ValriRa.vip.model;
 
 namespace ValriRa.print.utils
@@ -2659,6 +2656,7 @@ public static string OrderTemplate = @"<FlowDocument xmlns='http://schemas.micro
                     #{Header}
                     #{Product}
                     #{Description}
+                    #{TenantInfoRow}
                 </TableCell>
             </TableRow>
         </TableRowGroup>

@@ -1,16 +1,10 @@
 using System;
-using System.Collections.Generic;
 using System.Threading.Tasks;
 using ValriRa.app;
-using ValriRa.basic.api;
 using ValriRa.common.utils;
-using ValriRa.local.printer;
 using ValriRa.print.model;
 using ValriRa.sale.model;
 using ValriRa.tenant.model;
-using ValriRa.user.model;
-using ValriRa.vip.api;
-using ValriRa.vip.model;
 
 namespace ValriRa.print.utils
 {
@@ -503,12 +497,12 @@ namespace ValriRa.print.utils
         {
             if (PrintConfig.Get("print_ticket_mode") == "w")
             {
-                // The task is not awaited, so any exception from PrintSaleAsync is not seen here.
-                Task.Run(async () => { await PrintSaleAsync(sale, vipAccountBalance, isDirectly); });
+                // The task is not awaited, so any exception from PrintSaleWide is not seen here.
+                Task.Run(() => PrintSaleWide(sale, vipAccountBalance, isDirectly));
             }
             else if (PrintTemplate.WmImageSource() == null && PrintTemplate.SkImageSource() == null)
             {
-                Task.Run(async () => { await PrintSaleBySingleAsync(sale, vipAccountBalance, isDirectly); });
+                Task.Run(() => PrintSaleSync(sale, vipAccountBalance, isDirectly));
             }
             else
             {

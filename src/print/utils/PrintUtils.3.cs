@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Generic;
 using System.Threading.Tasks;
 using ValriRa.common.utils;
 using ValriRa.pending.model;
@@ -460,7 +459,7 @@ namespace ValriRa.print.utils
 
         /// <summary>
         /// Wide mode takes priority over every other check. Otherwise, if neither PrintTemplate
-        /// image source is set, the ticket is printed through PrintPendingSaleJs on a worker task.
+        /// image source is set, the ticket is printed through PrintPendingSaleSync on a worker task.
         /// If either image is present, the sale is printed synchronously on the calling thread
         /// through PrintPendingSaleSync. Callers must not assume the call has finished printing
         /// when it returns.
@@ -473,7 +472,7 @@ namespace ValriRa.print.utils
             }
             else if (PrintTemplate.WmImageSource() == null && PrintTemplate.SkImageSource() == null)
             {
-                Task.Run(() => PrintPendingSaleJs(pendingSale, isDirectly));
+                Task.Run(() => PrintPendingSaleSync(pendingSale, isDirectly));
             }
             else
             {

@@ -1,16 +1,11 @@
 using System;
-using System.Collections.Generic;
-using System.Printing;
 using System.Threading.Tasks;
 using System.Windows.Controls;
-using System.Windows.Documents;
 using ValriRa.app;
 using ValriRa.basket.model;
-using ValriRa.business.model;
 using ValriRa.common;
 using ValriRa.common.byenum;
 using ValriRa.common.cache;
-using ValriRa.common.pojo;
 using ValriRa.common.utils;
 using ValriRa.sale.model;
 using ValriRa.supply.model;
@@ -31,14 +26,6 @@ namespace ValriRa.print.utils
             // The job runs in the background and the caller returns at once. Errors are only
             // logged by the worker, so the caller never learns whether printing failed.
             Task.Run(() => PrintSupplyBalanceSync(supplyBalance, supplierAccountBalance, isDirectly));
-        }
-
-        /// <summary>
-        /// 打印进销协议单(80mm)-(宽票打印)
-        /// </summary>
-        public static void PrintSupplyXj(SupplyBalance supplyBalance, bool isDirectly)
-        {
-            Task.Run(() => PrintSupplyXjWide(supplyBalance, isDirectly));
         }
         #endregion
 

@@ -6,7 +6,7 @@ using ValriRa.common.utils;
 using ValriRa.pending.model;
 using ValriRa.print.model;
 using ValriRa.sale.model;
-using ValriRa.sale.window;
+using ValriRa.tenant.model;
 using ValriRa.vip.model;
 
 namespace ValriRa.print.utils
@@ -177,7 +177,7 @@ namespace ValriRa.print.utils
                         {
                             ProductCode = "",
                             ProductCount = Math.Abs(proItem.ExtraCount.GetValueOrDefault()) + "",
-                            ProductName = SaleWindow.Current.GetExtraName() + "/" + proItem.ProductName,
+                            ProductName = TenantConfig.GetExtraName() + "/" + proItem.ProductName,
                             ProductSpec = "",
                             ProductPackageName = "",
                             UnitPrice = MathCalculateUtil.RoundAsStringWithDecimalExactly(proItem.ExtraPrice.GetValueOrDefault(), 2),
@@ -323,7 +323,7 @@ namespace ValriRa.print.utils
                 {
                     // The extra-fee and spending totals share one summary line and so one counted
                     // row.
-                    extrasumInfo = SaleWindow.Current.GetExtraName() + ":" + MathCalculateUtil.RoundAsStringWithDecimalExactly(Math.Abs(sale.ExtraMoney.GetValueOrDefault()), 2);
+                    extrasumInfo = TenantConfig.GetExtraName() + ":" + MathCalculateUtil.RoundAsStringWithDecimalExactly(Math.Abs(sale.ExtraMoney.GetValueOrDefault()), 2);
                 }
                 if (productInfo.PrintVipSzList.Count > 0)
                 {
@@ -482,7 +482,7 @@ namespace ValriRa.print.utils
                         {
                             ProductCode = "",
                             ProductCount = Math.Abs(proItem.ExtraCount.GetValueOrDefault()) + "",
-                            ProductName = SaleWindow.Current.GetExtraName() + "/" + proItem.ProductName, 
+                            ProductName = TenantConfig.GetExtraName() + "/" + proItem.ProductName, 
                             ProductSpec = "",
                             ProductPackageName = "",
                             UnitPrice = MathCalculateUtil.RoundAsStringWithDecimalExactly(proItem.ExtraPrice.GetValueOrDefault(), 2),
@@ -550,7 +550,7 @@ namespace ValriRa.print.utils
             string extrasumInfo = "";
             if (productInfo.PrintExtraList.Count > 0)
             {
-                extrasumInfo = SaleWindow.Current.GetExtraName() + ":" + MathCalculateUtil.RoundAsStringWithDecimalExactly(Math.Abs(sale.ExtraMoney.GetValueOrDefault()), 2);
+                extrasumInfo = TenantConfig.GetExtraName() + ":" + MathCalculateUtil.RoundAsStringWithDecimalExactly(Math.Abs(sale.ExtraMoney.GetValueOrDefault()), 2);
             }
             if (productInfo.PrintBasketList.Count > 0)
             {

@@ -1,35 +1,21 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Documents;
 using System.Windows.Markup;
-using System.Windows.Xps;
-using System.Windows.Xps.Serialization;
-using ValriRa.common;
 using ValriRa.common.byenum;
-using ValriRa.common.model;
 using ValriRa.common.utils;
 using ValriRa.inventory.model;
 using ValriRa.noticeorder.model;
 using ValriRa.pay.model;
-using ValriRa.pending.model;
 using ValriRa.print.model;
-using ValriRa.product.model;
-using ValriRa.sale.model;
 using ValriRa.supplier.model;
 using ValriRa.sz.model;
 using System.Windows.Controls;
 using System.Xml;
 using ValriRa.app;
 using System.IO;
-using ValriRa.sz.utils;
-using ValriRa.vip.model;
-using ValriRa.inventory.utils;
-using ValriRa.server.printserver.model;
-using ValriRa.server.printserver.server;
-using System.ComponentModel;
 using ValriRa.supply.model;
 
 namespace ValriRa.print.utils
@@ -123,7 +109,7 @@ namespace ValriRa.print.utils
                     productInfo.SummaryInfo += "支付方式:" + MakeSaleZffs(supply.PayList, true);
                 }
                 template = PrintTemplate.MakeSupplyProductListWide(template, productInfo, 0, hasMlInfo);
-                template = PrintTemplate.MakeTenantInfoWide(template);
+                template = PrintTemplate.MakeTenantInfoWide(template, 0);
                 //将订单内容长度转为像素值
                 var contentRowCount = supply.ItemList.Count;
                 var contentRowDiffCount = contentRowCount <= 3 ? 3 : contentRowCount;
@@ -166,8 +152,8 @@ namespace ValriRa.print.utils
                     .Replace("#{CreatedTime}", "录入:" + supplierPay.RecordedTime.GetValueOrDefault().ToString("yyyy-MM-dd HH:mm:ss"));
                 
                 //内容
-                if (supplierPay.DocumentType == TradeDocumentEnum.GSJS.Code || supplierPay.DocumentType == TradeDocumentEnum.GSJSFJ.Code ||
-                            supplierPay.DocumentType == TradeDocumentEnum.GSXDJS.Code || supplierPay.DocumentType == TradeDocumentEnum.GSXDJSFJ.Code)
+                if (supplierPay.DocumentType == DocumentTypeEnum.GSJS.Code || supplierPay.DocumentType == DocumentTypeEnum.GSJSFJ.Code ||
+                            supplierPay.DocumentType == DocumentTypeEnum.GSXDJS.Code || supplierPay.DocumentType == DocumentTypeEnum.GSXDJSFJ.Code)
                 {
                     template = PrintTemplate.MakeJsOrderContentWide(template, new ZfBzInfo()
                     {
@@ -177,9 +163,9 @@ namespace ValriRa.print.utils
                         Zffs = supplierPay.PayModesAsString,
                         Bz = (supplierPay.IsBd ? "(结:" + supplierPay.CreatedTime.GetValueOrDefault().ToString("MM-dd") + ")" : "") + supplierPay.Description,
                         ZfBz = IsZf(supplierPay.DocumentType) ? MakeZfBz(supplierPay.RejectedEmployeeName, supplierPay.RejectedTime.GetValueOrDefault(), supplierPay.RejectedDescription) : null
-                    });
+                    }, 0d, false);
                 }
-                else if (supplierPay.DocumentType == TradeDocumentEnum.GSTK.Code || supplierPay.DocumentType == TradeDocumentEnum.GSTKFJ.Code)
+                else if (supplierPay.DocumentType == DocumentTypeEnum.GSTK.Code || supplierPay.DocumentType == DocumentTypeEnum.GSTKFJ.Code)
                 {
                     template = PrintTemplate.MakeCzOrderContentWide(template, new ZfBzInfo()
                     {
@@ -188,7 +174,7 @@ namespace ValriRa.print.utils
                         Zffs = supplierPay.PayModesAsString,
                         Bz = supplierPay.Description,
                         ZfBz = IsZf(supplierPay.DocumentType) ? MakeZfBz(supplierPay.RejectedEmployeeName, supplierPay.RejectedTime.GetValueOrDefault(), supplierPay.RejectedDescription) : null
-                    });
+                    }, 0d);
                 }
                 else
                 {
@@ -197,7 +183,7 @@ namespace ValriRa.print.utils
                     return;
                 }
                 
-                template = PrintTemplate.MakeTenantInfoWide(template);
+                template = PrintTemplate.MakeTenantInfoWide(template, 0);
                 template = PrintTemplate.MakeFlowDocumentWide(supplierPay.DocumentType, template);
 
                 DoPrintWide(dialog, template, -1, 50);
@@ -230,8 +216,8 @@ namespace ValriRa.print.utils
                     .Replace("#{CreatedTime}", "录入:" + szOrder.RecordedTime.GetValueOrDefault().ToString("yyyy-MM-dd HH:mm:ss"))
                     .Replace("#{OrderCode}", "单号:" + szOrder.SzCode)
                     .Replace("#{PrintTime}", "打印:" + MakePrintTime(isDirectly, szOrder.RecordedTime.GetValueOrDefault(), IsZf(szOrder.DocumentType), szOrder.RejectedTime.GetValueOrDefault()));
-                template = PrintTemplate.MakeSzOrderContentWide(template, szOrder);
-                template = PrintTemplate.MakeTenantInfoWide(template);
+                template = PrintTemplate.MakeSzOrderContentWide(template, szOrder, 0);
+                template = PrintTemplate.MakeTenantInfoWide(template, 0);
                 template = PrintTemplate.MakeFlowDocumentWide(szOrder.DocumentType, template);
 
                 DoPrintWide(dialog, template, -1, 50);
@@ -263,8 +249,8 @@ namespace ValriRa.print.utils
                 template = template.Replace("#{TenantName}", MakeTenantName("DD", true));
                 template = PrintTemplate.MakeNoticeOrderTitle(template, noticeOrder, isDirectly);
 
-                template = PrintTemplate.MakeNoticeOrderContentWide(template, noticeOrder);
-                template = PrintTemplate.MakeTenantInfoWide(template);
+                template = PrintTemplate.MakeNoticeOrderContentWide(template, noticeOrder, 0);
+                template = PrintTemplate.MakeTenantInfoWide(template, 0);
 
                 var contentRowCount = noticeOrder.ProductList.Count;
                 var contentRowDiffCount = contentRowCount <= 3 ? 3 : contentRowCount;
@@ -298,8 +284,8 @@ namespace ValriRa.print.utils
                 template = template.Replace("#{TenantName}", MakeTenantName("PD", true));
                 template = PrintTemplate.MakeInventoryTitle(template, inventory, isDirectly);
 
-                template = PrintTemplate.MakeInventoryContentWide(template, inventory);
-                template = PrintTemplate.MakeTenantInfoWide(template);
+                template = PrintTemplate.MakeInventoryContentWide(template, inventory, 0);
+                template = PrintTemplate.MakeTenantInfoWide(template, 0);
 
                 var contentRowCount = inventory.ProductList.Count;
                 var contentRowDiffCount = contentRowCount <= 4 ? 4 : contentRowCount;
@@ -361,13 +347,13 @@ namespace ValriRa.print.utils
         {
             // The document types in this list are the voided (作废) variants. Every other type,
             // including null, returns false.
-            if (documentType == TradeDocumentEnum.XSFJ.Code || documentType == TradeDocumentEnum.XTFJ.Code || documentType == TradeDocumentEnum.JHFJ.Code || documentType == TradeDocumentEnum.DXJHFJ.Code ||
-                    documentType == TradeDocumentEnum.JTFJ.Code || documentType == TradeDocumentEnum.HYJSFJ.Code || documentType == TradeDocumentEnum.HYCZFJ.Code ||
-                    documentType == TradeDocumentEnum.GSJSFJ.Code || documentType == TradeDocumentEnum.ZCFJ.Code || documentType == TradeDocumentEnum.SRFJ.Code || documentType == TradeDocumentEnum.GDFJ.Code ||
-                        documentType == TradeDocumentEnum.DXHSFJ.Code || documentType == TradeDocumentEnum.HYTKFJ.Code || documentType == TradeDocumentEnum.GSTKFJ.Code ||
-                        documentType == TradeDocumentEnum.DXXJFJ.Code || documentType == TradeDocumentEnum.SYFJ.Code ||
-                        documentType == TradeDocumentEnum.TYFJ.Code ||
-                        documentType == TradeDocumentEnum.HYZCFJ.Code)
+            if (documentType == DocumentTypeEnum.XSFJ.Code || documentType == DocumentTypeEnum.XTFJ.Code || documentType == DocumentTypeEnum.JHFJ.Code || documentType == DocumentTypeEnum.DXJHFJ.Code ||
+                    documentType == DocumentTypeEnum.JTFJ.Code || documentType == DocumentTypeEnum.HYJSFJ.Code || documentType == DocumentTypeEnum.HYCZFJ.Code ||
+                    documentType == DocumentTypeEnum.GSJSFJ.Code || documentType == DocumentTypeEnum.ZCFJ.Code || documentType == DocumentTypeEnum.SRFJ.Code || documentType == DocumentTypeEnum.GDFJ.Code ||
+                        documentType == DocumentTypeEnum.DXHSFJ.Code || documentType == DocumentTypeEnum.HYTKFJ.Code || documentType == DocumentTypeEnum.GSTKFJ.Code ||
+                        documentType == DocumentTypeEnum.DXXJFJ.Code || documentType == DocumentTypeEnum.SYFJ.Code ||
+                        documentType == DocumentTypeEnum.TYFJ.Code ||
+                        documentType == DocumentTypeEnum.HYZCFJ.Code)
             {
                 return true;
             }
@@ -539,245 +525,6 @@ namespace ValriRa.print.utils
             }
         }
         #endregion
-        #endregion
-
-        #region 客户记录打印
-        public static void PrintJsxs(List<VipDz> vipDzList, DzSummaryInfo dzSummaryInfo, VipPay vipPay)
-        {
-            // Runs on a worker thread so the caller is not blocked while printing; any failure is
-            // only logged, and the caller is never told.
-            Task.Run(() =>
-            {
-                // Ticket mode "w" hands off to the wide-printer statement; every other mode uses
-                // the receipt template.
-                if (PrintConfig.Get("print_ticket_mode") == "w")
-                {
-                    PrintUtils.PrintClientJsxWide(vipDzList, dzSummaryInfo, vipPay);
-                }
-                else
-                {
-                    PrintDialog dialog = CheckPrinter();
-                    if (dialog == null)
-                    {
-                        return;
-                    }
-                    try
-                    {
-                        string template = PrintTemplate.JshxTemplate;
-                        // The placeholder is replaced with a whole centered Paragraph, and that
-                        // Paragraph carries its own #{FontSizeTitle} placeholder, which has to be
-                        // filled in later.
-                        template = template.Replace("#{TenantName}", "<Paragraph TextAlignment='Center' FontSize='#{FontSizeTitle}'>" + MakeTenantName("JSHX") + "</Paragraph>");
-                        DzListPrintTemplateUtils.DzListHander(template, vipDzList, vipPay.VipName);
-                    }
-                    catch (Exception ex)
-                    {
-                        App.log.Error(ex.Message);
-                        App.log.Error(ex.StackTrace);
-                    }
-                }
-            });
-        }
-        #endregion
-
-        #region 客户申请对账单
-        public static void PrintSqzd(List<VipDz> vipDzList, Vip vip, DzSummaryInfo dzSummaryInfo)
-        {
-            Task.Run(() =>
-            {
-                PrintDialog dialog = CheckPrinter();
-                if (dialog == null)
-                {
-                    return;
-                }
-                try
-                {
-                    string template = PrintTemplate.SqdzTemplate;
-                    template = template.Replace("#{TenantName}", "<Paragraph TextAlignment='Center' FontSize='#{FontSizeTitle}'>" + MakeTenantName("SQDZD") + "</Paragraph>");
-                    DzListPrintTemplateUtils.DzListHander(template, vipDzList, vip.VipName);
-                }
-                catch (Exception ex)
-                {
-                    App.log.Error(ex.Message);
-                    App.log.Error(ex.StackTrace);
-                }
-            });
-        }
-        #endregion
-
-        #region 客户全部对账单
-        public static void PrintQbzd(List<VipDz> vipDzList, Vip vip, DzSummaryInfo dzSummaryInfo)
-        {
-            Task.Run(() =>
-            {
-                PrintDialog dialog = CheckPrinter();
-                if (dialog == null)
-                {
-                    return;
-                }
-                try
-                {
-                    string template = PrintTemplate.QbdzTemplate;
-                    template = template.Replace("#{TenantName}", "<Paragraph TextAlignment='Center' FontSize='#{FontSizeTitle}'>" + MakeTenantName("QBDZD") + "</Paragraph>");
-                    DzListPrintTemplateUtils.DzListHander(template, vipDzList, vip.VipName);
-                }
-                catch (Exception ex)
-                {
-                    App.log.Error(ex.Message);
-                    App.log.Error(ex.StackTrace);
-                }
-            });
-        }
-        #endregion
-
-        #region 供商结算回执
-        public static void PrintSupplierJshs(List<SupplierDz<SupplyBalanceProduct>> supplyBalanceList, DzSummaryInfo dzSummaryInfo, SupplierPay supply)
-        {
-            Task.Run(() =>
-            {
-                PrintDialog dialog = CheckPrinter();
-                if (dialog == null)
-                {
-                    return;
-                }
-                try
-                {
-                    string template = PrintTemplate.SupplierJshxTemplate;
-                    template = template.Replace("#{TenantName}", "<Paragraph TextAlignment='Center' FontSize='#{FontSizeTitle}'>" + MakeTenantName("GSJSHX") + "</Paragraph>");
-                    DzListPrintTemplateUtils.SuupplierDzListHandler(template, supplyBalanceList, supply);
-                }
-                catch (Exception ex)
-                {
-                    App.log.Error(ex.Message);
-                    App.log.Error(ex.StackTrace);
-                }
-            });
-        }
-        #endregion
-
-        #region 供商申请对账单
-        public static void PrintSupplierSqzd(List<SupplierDz<SupplyBalanceProduct>> supplyBalanceList, Supplier supplier, DzSummaryInfo dzSummaryInfo)
-        {
-            Task.Run(() =>
-            {
-                PrintDialog dialog = CheckPrinter();
-                if (dialog == null)
-                {
-                    return;
-                }
-                try
-                {
-                    string template = PrintTemplate.SupplierSqdzTemplate;
-                    template = template.Replace("#{TenantName}", "<Paragraph TextAlignment='Center' FontSize='#{FontSizeTitle}'>" + MakeTenantName("SQDZD") + "</Paragraph>");
-                    DzListPrintTemplateUtils.SuupplierDzListHandler(template, supplyBalanceList, null, supplier);
-                }
-                catch (Exception ex)
-                {
-                    App.log.Error(ex.Message);
-                    App.log.Error(ex.StackTrace);
-                }
-            });
-        }
-        #endregion
-
-        #region 供商全部对账单
-        public static void PrintSupplierQbzd(List<SupplierDz<SupplyBalanceProduct>> supplyBalanceList, Supplier supplier, DzSummaryInfo dzSummaryInfo)
-        {
-            Task.Run(() =>
-            {
-                PrintDialog dialog = CheckPrinter();
-                if (dialog == null)
-                {
-                    return;
-                }
-                try
-                {
-                    string template = PrintTemplate.SupplierQbdzTemplate;
-                    template = template.Replace("#{TenantName}", "<Paragraph TextAlignment='Center' FontSize='#{FontSizeTitle}'>" + MakeTenantName("QBDZD") + "</Paragraph>");
-                    DzListPrintTemplateUtils.SuupplierDzListHandler(template, supplyBalanceList, null, supplier);
-                }
-                catch (Exception ex)
-                {
-                    App.log.Error(ex.Message);
-                    App.log.Error(ex.StackTrace);
-                }
-            });
-        }
-        #endregion
-
-        #region 供商结算交货
-        public static void PrintGsJsjh(List<SupplierDz<Product>> supplierDzList, DzSummaryInfo dzSummaryInfo, SupplierPay supply)
-        {
-            Task.Run(() =>
-            {
-                PrintDialog dialog = CheckPrinter();
-                if (dialog == null)
-                {
-                    return;
-                }
-                try
-                {
-                    string template = PrintTemplate.SupplierJshxTemplate;
-                    template = template.Replace("#{TenantName}", "<Paragraph TextAlignment='Center' FontSize='#{FontSizeTitle}'>" + MakeTenantName("GSJSHX") + "</Paragraph>");
-                    DzListPrintTemplateUtils.SupplierDzListHandlerForJsjh(template, supplierDzList, supply);
-                }
-                catch (Exception ex)
-                {
-                    App.log.Error(ex.Message);
-                    App.log.Error(ex.StackTrace);
-                }
-            });
-        }
-        #endregion
-
-        #region 供商申请对账单
-        public static void PrintGsSqzd(List<SupplierDz<Product>> supplierDzList, Supplier supplier, DzSummaryInfo dzSummaryInfo)
-        {
-            Task.Run(() =>
-            {
-                PrintDialog dialog = CheckPrinter();
-                if (dialog == null)
-                {
-                    return;
-                }
-                try
-                {
-                    string template = PrintTemplate.SupplierSqdzTemplate;
-                    template = template.Replace("#{TenantName}", "<Paragraph TextAlignment='Center' FontSize='#{FontSizeTitle}'>" + MakeTenantName("SQDZD") + "</Paragraph>");
-                    DzListPrintTemplateUtils.SupplierDzListHandlerForJsjh(template, supplierDzList, null, supplier);
-                }
-                catch (Exception ex)
-                {
-                    App.log.Error(ex.Message);
-                    App.log.Error(ex.StackTrace);
-                }
-            });
-        }
-        #endregion
-
-        #region 供商全部对账单
-        public static void PrintGsQbzd(List<SupplierDz<Product>> supplierDzList, Supplier supplier, DzSummaryInfo dzSummaryInfo)
-        {
-            Task.Run(() =>
-            {
-                PrintDialog dialog = CheckPrinter();
-                if (dialog == null)
-                {
-                    return;
-                }
-                try
-                {
-                    string template = PrintTemplate.SupplierQbdzTemplate;
-                    template = template.Replace("#{TenantName}", "<Paragraph TextAlignment='Center' FontSize='#{FontSizeTitle}'>" + MakeTenantName("QBDZD") + "</Paragraph>");
-                    DzListPrintTemplateUtils.SupplierDzListHandlerForJsjh(template, supplierDzList, null, supplier);
-                }
-                catch (Exception ex)
-                {
-                    App.log.Error(ex.Message);
-                    App.log.Error(ex.StackTrace);
-                }
-            });
-        }
         #endregion
 
         #region 通用方法

@@ -1,38 +1,19 @@
-using ValriRa.common.model;
-using ValriRa.common.ui;
 using ValriRa.common.utils;
-using ValriRa.cust.model;
-using ValriRa.main.model;
 using ValriRa.print.model;
-using ValriRa.product.model;
 using ValriRa.supplier.model;
 using ValriRa.supply.model;
 using ValriRa.tenant.model;
 using ValriRa.vip.model;
 using System;
-using System.Collections.Generic;
-using System.Diagnostics;
-using System.Management;
-using System.Net.Http;
-using System.Windows;
 using System.Windows.Controls;
-using ValriRa.supply.network;
-using ValriRa.sysutils.utils;
-using System.Printing;
-using ValriRa.supply.ui;
-using ValriRa.employee.model;
 using ValriRa.app;
-using Newtonsoft.Json.Linq;
-using ValriRa.common.network;
-using Newtonsoft.Json;
-using ValriRa.vip.ui;
 
 namespace ValriRa.print.utils
 {
     public static partial class PrintUtils
     {
         // 打印会员结算
-        public static void PrintVipJs(VipPay vipPay, decimal vipAccountBalance, bool isDirectly)
+        private static void PrintVip(VipPay vipPay, decimal vipAccountBalance, bool isDirectly)
         {
             // The wide layout is chosen before any printer check, so that path has to look for a
             // printer itself. It also skips the last-print save below.
@@ -148,7 +129,7 @@ namespace ValriRa.print.utils
         }
 
         // 打印供商结算
-        public static void PrintSupplierJs(SupplierPay supplierPay, decimal supplierAccountBalance, bool isDirectly)
+        private static void PrintSupplier(SupplierPay supplierPay, decimal supplierAccountBalance, bool isDirectly)
         {
             if (PrintConfig.Get("print_ticket_mode") == "w")
             {
@@ -250,7 +231,7 @@ namespace ValriRa.print.utils
         }
 
         // 打印供应单
-        public static void PrintSupply(Supply supply, decimal supplierAccountBalance, bool isDirectly)
+        private static void PrintSupplyJs(Supply supply, decimal supplierAccountBalance, bool isDirectly)
         {
             if (PrintConfig.Get("print_ticket_mode") == "w")
             {

@@ -17,7 +17,7 @@ namespace ValriRa.print.utils
         /// the settlement template with XAML paragraph strings: products, commission, expenses,
         /// settled amount and remarks.
         /// </summary>
-        public static void PrintSupplyBalance(SupplyBalance supplyBalance, decimal supplierAccountBalance, bool isDirectly)
+        private static void PrintSupplyBalanceSync(SupplyBalance supplyBalance, decimal supplierAccountBalance, bool isDirectly)
         {
             #region 检查小票模式
             // Wide mode is delegated wholesale and returns before any printer check or last-print
@@ -368,7 +368,7 @@ namespace ValriRa.print.utils
         /// four-column table depending on print_horizontal, followed by gain and loss totals and a
         /// remark.
         /// </summary>
-        public static void PrintInventory(Inventory inventory, bool isDirectly)
+        private static void PrintInventorySync(Inventory inventory, bool isDirectly)
         {
             #region 检查小票模式
             if (PrintConfig.Get("print_ticket_mode") == "w")

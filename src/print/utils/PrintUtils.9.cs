@@ -1,20 +1,10 @@
-using log4net;
-using Newtonsoft.Json;
 using ValriRa.app;
-using ValriRa.basket.model;
-using ValriRa.product.model;
 using ValriRa.print.model;
-using ValriRa.print.page;
-using ValriRa.sys.model;
-using ValriRa.sys;
 using ValriRa.vip.model;
 using System;
 using System.Collections.Generic;
-using System.Printing;
-using System.Windows;
 using System.Windows.Controls;
 using ValriRa.common.model;
-using ValriRa.supplier.model;
 using ValriRa.supply.model;
 using ValriRa.sz.model;
 using ValriRa.common.utils;
@@ -28,7 +18,7 @@ namespace ValriRa.print.utils
         /// it; otherwise the narrow template is filled placeholder by placeholder and printed.
         /// isDirectly is only passed on to the wide layout, so the narrow path ignores it.
         /// </summary>
-        public static void PrintSz(SzOrder szOrder, bool isDirectly)
+        private static void PrintSzSync(SzOrder szOrder, bool isDirectly)
         {
                 if (PrintConfig.Get("print_ticket_mode") == "w")
                 {
@@ -60,7 +50,7 @@ namespace ValriRa.print.utils
 
                     // ZC and ZCFJ are the two document types printed as expenses. Every other type
                     // is printed with the income labels.
-                    bool isZc = (szOrder.DocumentType == DocumentTypeEnum.ZC.ToString()) || (szOrder.DocumentType == DocumentTypeEnum.ZCFJ.ToString());
+                    bool isZc = (szOrder.DocumentType == DocumentTypeEnum.ZC.Code) || (szOrder.DocumentType == DocumentTypeEnum.ZCFJ.Code);
 
                     string jsInfo = "<Paragraph BorderBrush='#666' BorderThickness='0 1 0 0' Margin='0 5 0 0' Padding='0 5 0 0' TextAlignment='Left'>" +
                             (isZc ? "支出名称:" : "收入名称:") + szOrder.SzTypeName + "<LineBreak/>" +
@@ -121,10 +111,10 @@ namespace ValriRa.print.utils
 
 
         /// <summary>
-        /// Prints a customer payment or charge slip in the same way as PrintSz, but always with
+        /// Prints a customer payment or charge slip in the same way as PrintSzSync, but always with
         /// expense labels and with a balance block added. isDirectly only reaches the wide layout.
         /// </summary>
-        public static void PrintVipSz(VipSz vipSz, decimal vipAccountBalance, bool isDirectly)
+        private static void PrintVipSzSync(VipSz vipSz, decimal vipAccountBalance, bool isDirectly)
         {
                 if (PrintConfig.Get("print_ticket_mode") == "w")
                 {
@@ -200,18 +190,10 @@ namespace ValriRa.print.utils
         }
 
         /// <summary>
-        /// Basket receipts always use the wide layout, whatever print_ticket_mode is set to.
-        /// </summary>
-        public static void PrintBasket(Basket basket, decimal vipAccountBalance, bool isDirectly)
-        {
-            PrintBasketWide(basket, vipAccountBalance, isDirectly);
-        }
-
-        /// <summary>
         /// The statement printers below follow one pattern. They check for a printer, then in "w"
         /// mode build the wide body, which also reports its height, and print it with DoPrintWide
         /// using 30 as the last argument; otherwise they print the narrow body with DoPrint. All of
-        /// them pass "XS" as the document type, whatever the statement is. Unlike PrintSz, the
+        /// them pass "XS" as the document type, whatever the statement is. Unlike PrintSzSync, the
         /// printer check sits inside the try, and nothing is saved as the last print.
         /// </summary>
         public static void PrintJsxs(List<VipDz> vipDzList, DzSummaryInfo dzSummaryInfo, VipPay vipPay)

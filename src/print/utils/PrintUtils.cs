@@ -1,33 +1,18 @@
 using System.Windows;
 using System.Windows.Controls;
-using System.Windows.Documents;
 using System.Linq;
 using ValriRa.sale.model;
 using System;
 using System.Threading.Tasks;
 using ValriRa.noticeorder.model;
-using ValriRa.noticeorder.service;
 using ValriRa.confirm.window;
 using System.Drawing.Printing;
-using System.Collections.Generic;
 using System.Printing;
-using XpsToImg.Core;
 using ValriRa.tenant.model;
-using ValriRa.common;
+using ValriRa.common.cache;
 using ValriRa.common.utils;
-using ValriRa.print.view;
-using System.Windows.Documents.Serialization;
-using System.Windows.Xps;
-using System.Windows.Xps.Packaging;
-using static System.String;
-using System.Printing.IndexedProperties;
-using ValriRa.application.basket.model;
-using ValriRa.employee.utils;
 using ValriRa.print.model;
-using ValriRa.stockInventory.model;
 using ValriRa.app;
-using ValriRa.noticeorder.utils;
-using ValriRa.loader;
 
 namespace ValriRa.print.utils
 {
@@ -121,22 +106,30 @@ namespace ValriRa.print.utils
             //采用线程静默处理
             Task.Run(() =>
             {
+                if (PrintConfig.Get("print_ticket_mode") == "w")
+                {
+                    PrintOrderWide(noticeOrder, isDirectly);
+                    return;
+                }
+
                 PrintDialog pDialog = CheckPrinter();
                 if (pDialog == null)
                 {
                     return;
                 }
 				
-                string xaml = PrintTemplate.NoticeOrderTemplate;
+                string xaml = PrintTemplate.OrderTemplate;
 
-                var tenantName = "<Paragraph TextAlignment='Center' FontSize='#{FontSizeTitle}'>丰和农产品商行</Paragraph>";
+                var tenantName = "<Paragraph TextAlignment='Center' FontSize='#{FontSizeTitle}'>" + MakeTenantName("DD", true) + "</Paragraph>";
 
                 xaml = xaml.Replace("#{TenantName}", tenantName);
 
                 string header = "<Paragraph Margin='0 5 0 0' TextAlignment='Left'>";
-                var time = noticeOrder.CreatedTime.ToString("yyyy-MM-dd HH:mm:ss");
-                string orderCode = noticeOrder.NoticeOrderCode;
-                var employeeName = noticeOrder.EmployeeName;
+                var time = noticeOrder.CreatedTime.GetValueOrDefault().ToString("yyyy-MM-dd HH:mm:ss");
+                string orderCode = noticeOrder.OrderCode;
+                // The order comes from the customer; the employee printed is the one logged in, as
+                // on the wide slip.
+                var employeeName = TenantInfoCache.Employee.EmployeeName;
                 var description = noticeOrder.Description;
                 header += $"时间:{time}<LineBreak/>单号:{orderCode}<LineBreak/>职员:{employeeName}<LineBreak/>";
                 if (!String.IsNullOrWhiteSpace(description))
@@ -146,11 +139,10 @@ namespace ValriRa.print.utils
                 header += "</Paragraph>";
                 xaml = xaml.Replace("#{Header}", header);
 
-                string priceUnit = "元";
                 string weightUnit = TenantConfig.GetProductWeightUnit();
                 string product = "";
 
-                foreach (var item in noticeOrder.NoticeOrderProductList)
+                foreach (var item in noticeOrder.ProductList)
                 {
                     product += "<Paragraph BorderBrush='#666' BorderThickness='0 1 0 0' Margin='0 2 0 0' TextAlignment='Left'>";
 
@@ -191,50 +183,25 @@ namespace ValriRa.print.utils
                     }
 
                     // When both count and weight are zero, the purchase label prints with an empty
-                    // value.
-                    var purchaseCount = "" + PrintTemplate.WrapperBySmallFontSizeRun("采购:") + PrintTemplate.WrapperByMiddleFontSizeRun(count + " ");
-
-                    var prepareCount = "" + PrintTemplate.WrapperByMiddleFontSizeRun(" " + item.Count + item.Unit);
-
-                    var seq = PrintTemplate.WrapperByMiddleFontSizeRun(item.ProductSeq);
-
+                    // value. Owner, batch and price are the columns of the wide slip
+                    // (MakeNoticeOrderContentWide).
                     product +=
-                        $"{PrintTemplate.WrapperBySmallFontSizeRun("产地:")}{item.AreaName}" +
-                        $"<LineBreak/>{PrintTemplate.WrapperBySmallFontSizeRun("车位:")}{seq}" +
-                        $"<LineBreak/>{PrintTemplate.WrapperBySmallFontSizeRun("货名:")}" +
-                        $"{PrintTemplate.WrapperBySmallFontSizeRun(productName)}" +
-                        $"<LineBreak/>{purchaseCount}{PrintTemplate.WrapperBySmallFontSizeRun("备货:")}{prepareCount}";
+                        $"货主:{item.SupplierName}" +
+                        $"<LineBreak/>批次:{item.SupplyBatchCode}" +
+                        $"<LineBreak/>货名:{productName}" +
+                        $"<LineBreak/>单价:{item.ProductPriceAsString}" +
+                        $"<LineBreak/>采购:{count}";
 
                     product += "</Paragraph>";
                 }
 
                 xaml = xaml.Replace("#{Product}", product);
+                xaml = xaml.Replace("#{Description}", "");
 
-                // The image block is added when either image exists. Otherwise the placeholder is
-                // removed so the XAML still parses.
-                if (TUploadPhotoUtils.PrintReWmImage != null || TUploadPhotoUtils.PrintReSkImage != null)
-                {
-                    var imageXaml = PrintTemplate.MakeImageString();
-                    xaml = xaml.Replace("#{ImageInfo}", imageXaml);
-                }
-                else
-                {
-                    xaml = xaml.Replace("#{ImageInfo}", "");
-                }
-
-                // Tenant info is filled after all order placeholders, just before the document is
-                // built.
-                PrintTemplate.MakeTenantInfo(ref xaml);
-                DoPrint(pDialog, PrintTemplate.MakeFlowDocument(noticeOrder.DocumentType, xaml), isDirectly);
-
-                // 判断：条形码打印
-                if (PrintConfig.Get(PrintConfigDefine.PRINT_BARCODE) == "1")
-                {
-                    foreach (var item in noticeOrder.NoticeOrderProductList)
-                    {
-                        PrintTemplate.PrintBarCode(item.Barcode);
-                    }
-                }
+                // Tenant info (with the QR images) is filled after all order placeholders, just
+                // before the document is built.
+                xaml = PrintTemplate.MakeTenantInfo(xaml, true);
+                DoPrint(pDialog, PrintTemplate.MakeFlowDocument(null, xaml, true));
             });
         }
 

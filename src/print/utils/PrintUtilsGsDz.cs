@@ -1,4 +1,3 @@
-using System;
 using System.Collections.Generic;
 using ValriRa.common.byenum;
 using ValriRa.common.cache;

@@ -1,7 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Windows;
-using System.Windows.Controls;
 using ValriRa.common.model;
 using ValriRa.supplier.model;
 using ValriRa.supply.model;

@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Printing;
-using System.Windows.Documents;
 using ValriRa.basket.model;
 using ValriRa.common;
 using ValriRa.common.byenum;
@@ -10,10 +8,7 @@ using ValriRa.common.cache;
 using ValriRa.common.model;
 using ValriRa.common.utils;
 using ValriRa.print.model;
-using ValriRa.product.model;
 using ValriRa.sale.model;
-using ValriRa.sale.window;
-using ValriRa.tenant.cache;
 using ValriRa.tenant.model;
 using ValriRa.vip.model;
 
@@ -403,7 +398,7 @@ namespace ValriRa.print.utils {
                     if (!string.IsNullOrWhiteSpace(tailPrint)) {
                         tailPrint = tailPrint + "<LineBreak/>";
                     }
-                    tailPrint = tailPrint + SaleWindow.Current.GetExtraName() + ":" + saleProduct.ExtraCount.GetValueOrDefault()
+                    tailPrint = tailPrint + TenantConfig.GetExtraName() + ":" + saleProduct.ExtraCount.GetValueOrDefault()
                                 + "×" + MathCalculateUtil.RoundAsStringWithDecimalExactly(Math.Abs(saleProduct.ExtraPrice.GetValueOrDefault()), 2)
                                 + "=" + MathCalculateUtil.RoundAsStringWithDecimalExactly(Math.Abs(saleProduct.ExtraMoney.GetValueOrDefault()), 2);
             }
@@ -991,7 +986,7 @@ namespace ValriRa.print.utils {
                         money = p.ExtraMoney.GetValueOrDefault();
                         var p2 = new WideItem {
                             CreatedTime = day, DocumentType = docName,
-                            ProductName = SaleWindow.Current.GetExtraName() + "(" + p.ProductName + ")",
+                            ProductName = TenantConfig.GetExtraName() + "(" + p.ProductName + ")",
                             ProductCount = DecimalToString(Math.Abs(p.ExtraCount.GetValueOrDefault()), true),
                             ProductPrice = MathCalculateUtil.RoundAsStringWithDecimalExactly(p.ExtraPrice.GetValueOrDefault(), 2),
                             ProductMoney = MathCalculateUtil.RoundAsStringWithDecimalExactly(money, 2)
@@ -1005,7 +1000,7 @@ namespace ValriRa.print.utils {
                         // A combined name longer than 9 characters is assumed to wrap to a second
                         // line inside the product column, so the estimated height gets one extra
                         // wrap.
-                        if ((SaleWindow.Current.GetExtraName() + p.ProductName).Length > 9) {
+                        if ((TenantConfig.GetExtraName() + p.ProductName).Length > 9) {
                             WrapLineExtraRowsCount++;
                         }
                     }

@@ -1,6 +1,6 @@
 using System.Windows.Controls;
 using ValriRa.common.utils;
-using ValriRa.sale.window;
+using ValriRa.tenant.model;
 
 namespace ValriRa.sale.model
 {
@@ -232,8 +232,8 @@ namespace ValriRa.sale.model
                 string cExtraPriceAndExtraMoneyAndCauseAsString = "";
                 if ((ExtraCount ?? 0) != 0)
                 {
-                    // SaleWindow.Current is read only when there is an extra charge.
-                    string cExtra = SaleWindow.Current.GetExtraName() +":";
+                    // The extra-charge label is read only when there is an extra charge.
+                    string cExtra = TenantConfig.GetExtraName() +":";
                     cExtraPriceAndExtraMoneyAndCauseAsString = cExtraPriceAndExtraMoneyAndCauseAsString + cExtra + ExtraCount
                         + "×" + MathCalculateUtil.RoundAsStringWithDecimalExactly(ExtraPrice ?? 0,2)
                         + "=" + MathCalculateUtil.RoundAsStringWithDecimalExactly(ExtraMoney ?? 0,2);

@@ -78,7 +78,7 @@ namespace ValriRa.sale.window
                 Convert.ToDecimal(
                     SqliteHelper.Instance.ExecuteScalar("select account_balance from t_vip where id = @id",
                         new[] { new SQLiteParameter("@id", _vipPay.VipId) }));
-            PrintUtils.PrintVipJs(_vipPay, balance);
+            PrintUtils.PrintVipJs(_vipPay, balance, false);
         }
 
         private void DoZf(object sender, RoutedEventArgs e)

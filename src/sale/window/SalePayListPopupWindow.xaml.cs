@@ -274,7 +274,7 @@ namespace ValriRa.sale.window
                                 pay.RejectedEmployeeName = TenantInfoCache.Employee.EmployeeName;
 
                                 // Receipts print one at a time, off the UI thread.
-                                await Task.Run(() => { PrintUtils.PrintVipJs(pay, accountBalance); });
+                                await Task.Run(() => { PrintUtils.PrintVipJs(pay, accountBalance, true); });
                             }
                         }
                     }

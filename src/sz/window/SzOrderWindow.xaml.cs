@@ -246,7 +246,7 @@ namespace ValriRa.sz.window
                 return;
             }
             // 打印收支单
-            PrintUtils.PrintSz(_szOrder);
+            PrintUtils.PrintSz(_szOrder, false);
         }
 
         private void SzOrderWindow_OnLoaded(object sender, RoutedEventArgs e)

@@ -1,5 +1,5 @@
 using ValriRa.common;
-using ValriRa.sale.window;
+using ValriRa.tenant.model;
 using System.Windows.Threading;
 
 namespace ValriRa.vip.model
@@ -16,10 +16,10 @@ namespace ValriRa.vip.model
 
         #region 属性
         /// <summary>
-        /// Evaluated on every read, not cached, so it reflects SaleWindow.Current at the time of
-        /// the call and fails if no current sale window exists.
+        /// Evaluated on every read, not cached, so it reflects the tenant setting at the time of
+        /// the call.
         /// </summary>
-        public string ExtraName => SaleWindow.Current.GetExtraName();
+        public string ExtraName => TenantConfig.GetExtraName();
     
         /// <summary>
         /// Holds the figure including handling fees, while _productMoney holds goods only; the gap

@@ -97,7 +97,7 @@ namespace ValriRa.vip.page
             _observedVipSz.SzTypeName = _observedVipSz.VipSzItemList[0].SzTypeName;
 
             decimal accountBalance = VipService.SelectAccountBalance(_observedVipSz.VipId);
-            PrintUtils.PrintVipSz(_observedVipSz, accountBalance);
+            PrintUtils.PrintVipSz(_observedVipSz, accountBalance, false);
         }
 
         private void VipSzSummaryControl_OnZFClick(object sender, RoutedEventArgs e)
