@@ -201,7 +201,7 @@ namespace ValriRa.print.utils
                 // Tenant info (with the QR images) is filled after all order placeholders, just
                 // before the document is built.
                 xaml = PrintTemplate.MakeTenantInfo(xaml, true);
-                DoPrint(pDialog, PrintTemplate.MakeFlowDocument(null, xaml, true));
+                DoPrint(pDialog, PrintTemplate.MakeFlowDocument(noticeOrder.DocumentType, xaml, true));
             });
         }
 
