@@ -4,6 +4,7 @@ using ValriRa.vip.model;
 using System;
 using System.Collections.Generic;
 using System.Windows.Controls;
+using ValriRa.common.byenum;
 using ValriRa.common.model;
 using ValriRa.supply.model;
 using ValriRa.sz.model;
