@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Linq;
 using ValriRa.basket.model;
 using ValriRa.common;
 using ValriRa.common.byenum;
