@@ -171,7 +171,7 @@ namespace ValriRa.supply.window
                             // the void details.
                             _supplierPay.RejectedEmployeeName =
                                             TenantInfoCache.Employee.EmployeeName;
-                            _supplierPay.DocumentType = "GSJSFJ";
+                            _supplierPay.DocumentType = _supplierPay.DocumentType == "GSXDJS" ? "GSXDJSFJ" : "GSJSFJ";
                             _supplierPay.RejectedDescription = postSupplierPay.Description;
                             _supplierPay.RejectedTime = rejectedTime;
                             PrintUtils.PrintSupplierJs(_supplierPay, accountBalanceD, true);

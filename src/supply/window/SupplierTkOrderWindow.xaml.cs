@@ -56,7 +56,7 @@ namespace ValriRa.supply.window
 
             Address.Text = "地址:" + common.cache.TenantInfoCache.TenantInfo.Address;
 
-            Vip.Text = supplierNamePrefix + supplierPay.SupplierName;
+            Vip.Text = supplierNamePrefix;
 
             MobilePhone.Text = "手机:" + supplierPay.SupplierMobilePhone;
 

@@ -36,8 +36,6 @@ namespace ValriRa.supply.window {
         // 是否正在结账，防止重复结账
         private volatile bool _isOnJsOrder = false;
 
-        private readonly SupplierOrderWindow _supplierOrderWindow;
-
         /// <summary>
         /// Keeps the calling window, because ShowDialog replaces Owner with the shade window and
         /// DoZf still needs the caller to reload it.
@@ -49,7 +47,6 @@ namespace ValriRa.supply.window {
             InitializeComponent();
             Owner = _owner = owner;
             _supplierRoleEnum = supplierRoleEnum;
-            _supplierOrderWindow = owner as SupplierOrderWindow;
 
             double basicFontSize = (double) Application.Current.Resources["BasicFontSize"];
 
@@ -303,7 +300,7 @@ namespace ValriRa.supply.window {
                                     break;
                                 }
                                 case "GSXDJS": {
-                                    pay.DocumentType = "GSJSFJ";
+                                    pay.DocumentType = "GSXDJSFJ";
                                     pay.RejectedEmployeeName = TenantInfoCache.Employee.EmployeeName;
                                     pay.RejectedDescription = description;
                                     pay.RejectedTime = rejectedTime;

@@ -8,12 +8,10 @@ using System.Windows.Input;
 using ValriRa.app;
 using ValriRa.confirm.window;
 using ValriRa.customize;
-using ValriRa.main.pager;
 using ValriRa.main.window;
 using ValriRa.product.model;
 using ValriRa.product.service;
 using ValriRa.supply.model;
-using ValriRa._api.local;
 using System.Collections.ObjectModel;
 
 namespace ValriRa.supply.window

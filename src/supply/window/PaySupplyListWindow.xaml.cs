@@ -1,0 +1,45 @@
+using System.Collections.Generic;
+using System.Threading.Tasks;
+using System.Windows;
+using System.Windows.Input;
+using ValriRa.common;
+using ValriRa.common.utils;
+using ValriRa.supplier.model;
+using ValriRa.supply.model;
+
+namespace ValriRa.supply.window
+{
+    /// <summary>
+    /// The 进货单s a payment settled (GET /tenant/supplier/pays/{id}/supplies).
+    /// </summary>
+    public partial class PaySupplyListWindow : Window
+    {
+        private readonly SupplierPay _supplierPay;
+
+        public PaySupplyListWindow(Window owner, SupplierPay supplierPay)
+        {
+            InitializeComponent();
+            Owner = owner;
+            _supplierPay = supplierPay;
+            Title = "进货单明细";
+            HeaderTextBlock.Text = "单号:" + supplierPay.PayCode + "  金额:"
+                                   + MathCalculateUtil.RoundAsStringWithDecimalExactly(supplierPay.PayMoney.GetValueOrDefault(), 2);
+        }
+
+        private async void Window_OnLoaded(object sender, RoutedEventArgs e)
+        {
+            var result = await Task.Run(() => ByHttpClient.Get<List<Supply>>("/tenant/supplier/pays/" + _supplierPay.Id + "/supplies"));
+            if (result.Code != "1")
+            {
+                ByHttpClient.HandleErrorMessage(result, this);
+                return;
+            }
+            OrderListView.ItemsSource = result.Data;
+        }
+
+        private void Window_OnKeyDown(object sender, KeyEventArgs e)
+        {
+            if (e.Key == Key.Escape) Close();
+        }
+    }
+}
