@@ -176,6 +176,12 @@ namespace ValriRa.sale.window
             }
         }
 
+        private void Supply_Click(object sender, RoutedEventArgs e) => new supply.window.SupplyWindow(this).Show();
+
+        private void SupplierOrder_Click(object sender, RoutedEventArgs e) => supply.window.SupplierOrderWindow.Open(this, supply.service.SupplierService.SelectById(_model.SelectedSupplierId));
+
+        private void SupplierList_Click(object sender, RoutedEventArgs e) => new supply.window.SupplierListWindow(this).Show();
+
         private void Exit_Click(object sender, RoutedEventArgs e)
         {
             Application.Current.Shutdown();

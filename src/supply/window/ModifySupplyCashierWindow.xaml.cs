@@ -204,7 +204,8 @@ namespace ValriRa.supply.window
 
         /// <summary>
         /// The request of a supply with its lines (only the quantity of the line's mode), its
-        /// money and one pay line for what is paid (none when nothing is).
+        /// money and one pay line for what is paid (none when nothing is paid or no way of paying
+        /// is given, as for a consignor's goods).
         /// </summary>
         public static PostSupply MakePostSupply(Supply supply, decimal mlMoney, string payMode)
         {
@@ -224,7 +225,7 @@ namespace ValriRa.supply.window
                 PayList = new List<PostPay>(),
                 ProductList = new List<PostSupplyProduct>()
             };
-            if (postSupply.RealMoney != 0)
+            if (payMode != null && postSupply.RealMoney != 0)
                 postSupply.PayList.Add(new PostPay { PayMode = payMode, Money = postSupply.RealMoney });
             foreach (var item in supply.ItemList)
             {

@@ -54,6 +54,21 @@ namespace ValriRa.supply.window
             Loaded += (sender, e) => Reload();
         }
 
+        /// <summary>
+        /// The documents of a supplier in the window of its role (GsOrderWindow for 供商); with no
+        /// supplier, the supplier list to pick one from.
+        /// </summary>
+        public static void Open(Window owner, Supplier supplier)
+        {
+            if (!PermissionEnum.Check(PermissionEnum.Supply, owner, true)) return;
+            if (supplier == null)
+                new SupplierListWindow(owner).Show();
+            else if (supplier.SupplierRole == SupplierRoleEnum.Hz.Code)
+                new SupplierOrderWindow(owner, SupplierRoleEnum.Hz, supplier).Show();
+            else
+                new GsOrderWindow(owner, supplier).Show();
+        }
+
         public void Reload()
         {
             _pageIndex = 1;
