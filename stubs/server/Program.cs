@@ -276,6 +276,35 @@ app.MapPatch("/api/tenant/notice-orders", async Task<IResult> (HttpContext c) =>
 });
 app.MapGet("/api/tenant/notice-orders/web", (HttpContext c) => Listing(c, "noticeorder", true));
 
+// Suppliers: a change of the details the shop keeps (name, phones, address, tag, note).
+app.MapPut("/api/tenant/suppliers", async Task<IResult> (HttpContext c) =>
+{
+    var body = await Body(c.Request) as JsonObject ?? new JsonObject();
+    lock (store.Lock)
+    {
+        var row = store.Find("supplier", S(c).TenantId, Str(body, "id"));
+        if (row == null) return Reply("data.000002", "供商不存在！");
+        foreach (var key in new[] { "supplierName", "mobilePhone", "telephone", "address", "tag", "description" })
+            row[key] = body[key]?.DeepClone();
+        store.Touch(row);
+        return Ok(row);
+    }
+});
+
+// What a supplier payment settled: the documents named in its supplierQkList (supplies, or settlements).
+foreach (var (path, coll) in new[] { ("supplies", "supply"), ("supply-balances", "supplybalance") })
+    app.MapGet("/api/tenant/supplier/pays/{id}/" + path, (HttpContext c, string id) =>
+    {
+        lock (store.Lock)
+        {
+            var pay = store.Find("supplierpay", S(c).TenantId, id);
+            if (pay == null) return Reply("data.000002", "单据不存在！");
+            var ids = (pay["supplierQkList"]?.AsArray() ?? new JsonArray()).Select(q => Str(q, "id")).ToHashSet();
+            return Ok(new JsonArray(store.Of(coll, S(c).TenantId).Where(d => ids.Contains(Str(d, "id")))
+                .Select(d => (JsonNode)d.DeepClone()).ToArray()));
+        }
+    });
+
 // ---- registration of a new shop ----
 app.MapGet("/api/platform/tenant/exist-account", (string username) =>
 {

@@ -189,6 +189,17 @@ public class Store
         }
     }
 
+    /// <summary>A supplier payment gets its code and the supplier's code, name, phone and role.</summary>
+    void FillSupplierPay(JsonObject pay, long tenantId)
+    {
+        var supplier = Find("supplier", tenantId, Str(pay, "supplierId"));
+        pay["payCode"] ??= Str(pay, "documentType") + DateTime.Now.ToString("yyyyMMdd") + Str(pay, "id");
+        pay["supplierCode"] = Str(supplier, "supplierCode");
+        pay["supplierName"] = Str(supplier, "supplierName");
+        pay["supplierMobilePhone"] = Str(supplier, "mobilePhone");
+        pay["supplierRole"] = supplier?["supplierRole"]?.DeepClone();
+    }
+
     /// <summary>A supply's lines become the batch's products (new lines added, changed ones updated, dropped ones
     /// marked 9), and the supply's productList is answered with those products.</summary>
     void BuildProducts(JsonObject supply, long tenantId)
@@ -209,8 +220,32 @@ public class Store
         }
         if (supply["carNo"] != null) batch["carNo"] = Str(supply, "carNo");
         Touch(batch);
+        supply["supplyCode"] ??= Str(supply, "documentType") + DateTime.Now.ToString("yyyyMMdd") + Str(supply, "id");
+        supply["supplyBatchCode"] = Str(batch, "batchCode");
+        supply["supplyBatchState"] = State(batch);
+        supply["supplierCode"] = Str(supplier, "supplierCode");
+        supply["supplierName"] = Str(supplier, "supplierName");
+        supply["supplierMobilePhone"] = Str(supplier, "mobilePhone");
+        supply["supplierRole"] = supplier?["supplierRole"]?.DeepClone();
         var lines = supply["productList"]?.AsArray();
         if (lines == null) return;
+        // the lines as the document shows them (itemList), with their money and totals
+        var items = new JsonArray();
+        foreach (var line in lines)
+        {
+            var tpl = Find("producttemplate", tenantId, Str(line, "productTemplateId"));
+            var qty = Str(line, "supplyMode") == "1" ? Dec(line, "supplyWeight") : Dec(line, "supplyCount");
+            var item = line.DeepClone().AsObject();
+            item["productCode"] = Str(tpl, "productCode");
+            item["productName"] = Str(tpl, "productName");
+            item["productPackageName"] = Str(Find("productpackage", tenantId, Str(tpl, "productPackageId")), "productPackageName");
+            item["supplyMoney"] = Math.Round(qty * Dec(line, "supplyPrice"), 2);
+            item["saleOrderCount"] = 0;
+            items.Add(item);
+        }
+        supply["itemList"] = items;
+        supply["supplyCount"] = lines.Sum(l => Dec(l, "supplyCount"));
+        supply["supplyWeight"] = lines.Sum(l => Dec(l, "supplyWeight"));
         var old = Of("product", tenantId).Where(p => Str(p, "supplyBatchId") == batchId).ToList();
         var answer = new JsonArray();
         foreach (var line in lines)
@@ -280,6 +315,7 @@ public class Store
         if (Find(k.Coll, s.TenantId, Str(doc, "id")) != null) return ("data.000001", "数据已存在！", null, null);
         Stamp(doc, s);
         if (k.Coll == "supply") BuildProducts(doc, s.TenantId);
+        if (k.Coll == "supplierpay") FillSupplierPay(doc, s.TenantId);
         if (k.Coll == "supplybalance" && Str(doc, "documentType") == "DXHS") SetBatchState(s.TenantId, Str(doc, "supplyBatchId"), 3);
         Rows[k.Coll].Add(doc);
         Apply(k, doc, s.TenantId);
