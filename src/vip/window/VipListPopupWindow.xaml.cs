@@ -218,7 +218,6 @@ namespace ValriRa.vip.window
         {
             if (VipListBox.SelectedItem == null) return;
             Vip vip = (Vip)VipListBox.SelectedItem;
-            DoClose();
             SelectVipAndClose(vip);
         }
 
