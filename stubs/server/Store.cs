@@ -161,11 +161,29 @@ public class Store
         var e = Effect(k, d);
         _effects[Str(d, "id")] = e;
         Move(k, d, tenantId, e);
+        if (k.Coll == "sale") MoveStock(d, tenantId, -1);
     }
 
     void Reverse(Kind k, JsonObject d, long tenantId)
     {
-        if (_effects.Remove(Str(d, "id"), out var e)) Move(k, d, tenantId, -e);
+        if (!_effects.Remove(Str(d, "id"), out var e)) return;
+        Move(k, d, tenantId, -e);
+        if (k.Coll == "sale") MoveStock(d, tenantId, 1);
+    }
+
+    /// <summary>A sale takes its lines' count and weight off the products' stock (a return, XT, puts them back);
+    /// sign -1 applies the sale, 1 undoes it.</summary>
+    void MoveStock(JsonObject d, long tenantId, int sign)
+    {
+        if (Str(d, "documentType") is "XT") sign = -sign;
+        foreach (var line in d["productList"]?.AsArray() ?? new JsonArray())
+        {
+            var p = Find("product", tenantId, Str(line, "productId"));
+            if (p == null) continue;
+            p["inventoryCount"] = Dec(p, "inventoryCount") + sign * Dec(line, "productCount");
+            p["inventoryWeight"] = Dec(p, "inventoryWeight") + sign * (Dec(line, "productWeight") + Dec(line, "peelWeight"));
+            Touch(p);
+        }
     }
 
     public JsonObject Others(Kind k, JsonObject d, long tenantId)
@@ -278,7 +296,18 @@ public class Store
             doc["supplyBatchCode"] ??= Str(batch, "batchCode");
         }
         if (Find(k.Coll, s.TenantId, Str(doc, "id")) != null) return ("data.000001", "数据已存在！", null, null);
+        if (k.Coll == "sale" && Str(doc, "pendingSaleId") is string pendingId)
+        {
+            // checking out a held order settles it (state 2), so it leaves the pending list
+            var pending = Find("pendingsale", s.TenantId, pendingId);
+            if (pending == null) return ("data.000002", "挂单不存在！", null, null);
+            if (State(pending) != 1)
+                return ("sync.000001", "挂单已结账或已作废！", null, new JsonObject { ["state"] = State(pending) });
+            pending["state"] = 2;
+            Touch(pending);
+        }
         Stamp(doc, s);
+        if (k.Coll == "sale") doc["saleCode"] ??= Str(doc, "documentType") + DateTime.Now.ToString("yyyyMMdd") + Str(doc, "id");
         if (k.Coll == "supply") BuildProducts(doc, s.TenantId);
         if (k.Coll == "supplybalance" && Str(doc, "documentType") == "DXHS") SetBatchState(s.TenantId, Str(doc, "supplyBatchId"), 3);
         Rows[k.Coll].Add(doc);
