@@ -1,4 +1,3 @@
-using System.Windows.Controls;
 using ValriRa.common.utils;
 using ValriRa.tenant.model;
 

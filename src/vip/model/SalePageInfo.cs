@@ -1,6 +1,5 @@
 using ValriRa.common;
 using ValriRa.tenant.model;
-using System.Windows.Threading;
 
 namespace ValriRa.vip.model
 {
@@ -16,7 +15,7 @@ namespace ValriRa.vip.model
 
         #region 属性
         /// <summary>
-        /// Evaluated on every read, not cached, so it reflects the tenant setting at the time of
+        /// Evaluated on every read, not cached, so it follows the tenant setting at the time of
         /// the call.
         /// </summary>
         public string ExtraName => TenantConfig.GetExtraName();
