@@ -539,9 +539,11 @@ namespace ValriRa.pending.window
             // the tenant's ALLOW_BASKET config is "1".
             var basketModels = new ObservableCollection<BasketModel>();
 
-            new SaleCashierWindow(this, containsConsignment,
+            var saleCashierWindow = new SaleCashierWindow(this, containsConsignment,
                 new SaleTenantConfig() {AllowBasket = TenantConfig.Get("ALLOW_BASKET") == "1"},
-                sale, vip, vipSzItems, basketModels).ShowDialog();
+                sale, vip, vipSzItems, basketModels);
+            saleCashierWindow.CashierSuccess = s => RemoveCurrentAndReload();
+            saleCashierWindow.ShowDialog();
         }
 
         /// <summary>

@@ -16,7 +16,6 @@ using ValriRa.common.utils;
 using ValriRa.confirm.window;
 using ValriRa.main.window;
 using ValriRa.pay.model;
-using ValriRa.pending.window;
 using ValriRa.print.model;
 using ValriRa.print.utils;
 using ValriRa.result;
@@ -35,11 +34,11 @@ namespace ValriRa.sale.window
         public delegate void CashierSuccessDelegate(Sale sale);
 
         /// <summary>
-        /// Called after the sale was stored, so the caller can clear its cart.
+        /// Called after the sale was stored and this window closed: the sale screen clears its
+        /// cart, the held-order list drops the order.
         /// </summary>
         public CashierSuccessDelegate CashierSuccess;
 
-        private readonly Window _callerWindow;
         private readonly bool _containsConsignment;
         private readonly SaleTenantConfig _saleTenantConfig;
         private readonly Sale _sale;
@@ -58,7 +57,7 @@ namespace ValriRa.sale.window
                 throw new Exception("缺少必要的参数！");
             }
             InitializeComponent();
-            Owner = _callerWindow = owner;
+            Owner = owner;
             double fontSize = (double)Application.Current.Resources["BasicFontSize"];
             Width = fontSize * 48;
             Height = fontSize * 34;
@@ -346,11 +345,6 @@ namespace ValriRa.sale.window
             }
 
             DoClose();
-            PendingSaleOrderWindow pendingSaleOrderWindow = _callerWindow as PendingSaleOrderWindow;
-            if (pendingSaleOrderWindow != null)
-            {
-                pendingSaleOrderWindow.RemoveCurrentAndReload();
-            }
             if (!string.IsNullOrWhiteSpace(_sale.PendingSaleId) && SaleWindow.Current != null)
             {
                 Task.Run(() => SaleWindow.Current?.RetrievePendingOrders());
