@@ -97,6 +97,36 @@ namespace ValriRa.Tests
         }
 
         [Fact]
+        public void CartSale_CarriesTheLinesAndTheirBasketTareAndExtraTotals_ReturnsNegative()
+        {
+            var byPackage = Line(2, 88.5m, 3m, 60m);
+            byPackage.EnableBasket = true; byPackage.BasketCount = 3; byPackage.BasketPrice = 10m; byPackage.BasketMoney = 30m;
+            byPackage.EnableExtra = true; byPackage.ExtraCount = 3; byPackage.ExtraPrice = 2m; byPackage.ExtraMoney = 6m;
+            var byWeight = Line(1, 3.35m, 4m, 12.5m);
+            byWeight.EnablePeel = true; byWeight.PeelCount = 2; byWeight.UnitPeelWeight = 0.75m; byWeight.PeelWeight = 1.5m;
+            byWeight.ExtraCount = 9; byWeight.ExtraMoney = 99m;
+
+            Sale sale = SaleCashier.MakeSale(new[] { byPackage, byWeight });
+            Assert.Equal("XS", sale.DocumentType);
+            Assert.Equal(307.38m, sale.SaleMoney);
+            Assert.Equal(3, sale.BasketCount);
+            Assert.Equal(30m, sale.BasketMoney);
+            Assert.Equal(3, sale.ExtraCount);
+            Assert.Equal(6m, sale.ExtraMoney);
+            Assert.Equal(2, sale.PeelCount);
+            Assert.Equal(1.5m, sale.PeelWeight);
+            Assert.Null(sale.ProductList[1].ExtraMoney);
+
+            byPackage.SaleFunc = 2;
+            byWeight.SaleFunc = 2;
+            sale = SaleCashier.MakeSale(new[] { byPackage, byWeight });
+            Assert.Equal("XT", sale.DocumentType);
+            Assert.Equal(-307.38m, sale.SaleMoney);
+            Assert.Equal(-3m, sale.ProductList[0].ProductCount);
+            Assert.Equal(-30m, sale.BasketMoney);
+        }
+
+        [Fact]
         public void Settle_TotalsGoodsBasketsExtrasExpensesAndReturns_LessTheRoundingOff()
         {
             var sale = new Sale

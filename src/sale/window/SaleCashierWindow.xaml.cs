@@ -18,6 +18,7 @@ using ValriRa.main.window;
 using ValriRa.pay.model;
 using ValriRa.print.model;
 using ValriRa.print.utils;
+using ValriRa.product.model;
 using ValriRa.result;
 using ValriRa.sale.model;
 using ValriRa.vip.model;
@@ -495,6 +496,58 @@ namespace ValriRa.sale.window
             sale.MlMoney = MathCalculateUtil.Round(mlMoney, 2);
             sale.RealMoney = sale.SaleMoney - sale.MlMoney;
             sale.TotalRealMoney = sale.TotalSaleMoney - sale.MlMoney;
+        }
+
+        /// <summary>
+        /// The sale of the sale screen's cart, for checkout: one line per cart line with its
+        /// basket, tare and extra-charge parts where they are on, and their totals. Return lines
+        /// (SaleFunc 2) count negative; a cart of returns only is a return (XT).
+        /// </summary>
+        public static Sale MakeSale(IEnumerable<CartProduct> cartProducts)
+        {
+            var sale = new Sale { ProductList = new List<SaleProduct>(), BasketCount = 0, BasketMoney = 0m, ExtraCount = 0, ExtraMoney = 0m, PeelCount = 0, PeelWeight = 0m };
+            foreach (CartProduct cp in cartProducts)
+            {
+                int sign = cp.SaleFunc == 2 ? -1 : 1;
+                Product p = cp.Product;
+                var line = new SaleProduct
+                {
+                    ProductId = p.Id, ProductName = p.ProductName, ProductCode = p.ProductCode, ProductSpec = p.ProductSpec,
+                    ProductPackageName = p.ProductPackageName, SupplierId = p.SupplierId, SupplierName = p.SupplierName,
+                    SupplierRole = p.SupplierRole, SupplyBatchId = p.SupplyBatchId, SupplyBatchCode = p.SupplyBatchCode,
+                    SupplyMode = p.SupplyMode, SaleMode = p.SaleMode,
+                    ProductCount = sign * cp.Count, ProductWeight = sign * cp.Weight, ProductPrice = cp.Price, SaleMoney = sign * cp.TotalMoney,
+                    BasketFlag = cp.EnableBasket ? 1 : 0, PeelFlag = cp.EnablePeel ? 1 : 0, ExtraFlag = cp.EnableExtra ? 1 : 0
+                };
+                if (cp.EnableBasket)
+                {
+                    line.BasketCount = sign * cp.BasketCount;
+                    line.BasketPrice = cp.BasketPrice;
+                    line.BasketMoney = sign * cp.BasketMoney;
+                    sale.BasketCount += line.BasketCount;
+                    sale.BasketMoney += line.BasketMoney;
+                }
+                if (cp.EnablePeel)
+                {
+                    line.PeelCount = cp.PeelCount;
+                    line.UnitPeelWeight = cp.UnitPeelWeight;
+                    line.PeelWeight = cp.PeelWeight;
+                    sale.PeelCount += cp.PeelCount;
+                    sale.PeelWeight += cp.PeelWeight;
+                }
+                if (cp.EnableExtra)
+                {
+                    line.ExtraCount = sign * cp.ExtraCount;
+                    line.ExtraPrice = cp.ExtraPrice;
+                    line.ExtraMoney = sign * cp.ExtraMoney;
+                    sale.ExtraCount += line.ExtraCount;
+                    sale.ExtraMoney += line.ExtraMoney;
+                }
+                sale.ProductList.Add(line);
+            }
+            sale.DocumentType = sale.ProductList.Count > 0 && cartProducts.All(cp => cp.SaleFunc == 2) ? "XT" : "XS";
+            sale.SaleMoney = sale.ProductList.Sum(l => l.SaleMoney.GetValueOrDefault());
+            return sale;
         }
 
         /// <summary>
