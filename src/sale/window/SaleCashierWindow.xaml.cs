@@ -346,9 +346,11 @@ namespace ValriRa.sale.window
             }
 
             DoClose();
-            if (!string.IsNullOrWhiteSpace(_sale.PendingSaleId) && SaleWindow.Current != null)
+            SaleWindow saleWindow = SaleWindow.Current;
+            if (!string.IsNullOrWhiteSpace(_sale.PendingSaleId) && saleWindow != null)
             {
-                Task.Run(() => SaleWindow.Current?.RetrievePendingOrders());
+                // The pending count is a blocking server call.
+                _ = Task.Run(() => saleWindow.RetrievePendingOrders());
             }
             if (CashierSuccess != null)
             {
