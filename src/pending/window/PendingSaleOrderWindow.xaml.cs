@@ -414,10 +414,9 @@ namespace ValriRa.pending.window
             if (_selectedObservedSale == null) return;
             foreach (var observedPendingSaleProduct in _selectedObservedSale.ProductList)
             {
-                // Products in supply batch state 1 or 2 block payment. The message depends on
-                // whether the state equals OrderStateEnum.Hs.Code.
-                if (observedPendingSaleProduct.SupplyBatchState == 1 ||
-                    observedPendingSaleProduct.SupplyBatchState == 2)
+                // Products of a deleted (0, 9) or accounted (3) supply batch block payment. The
+                // message depends on whether the state equals OrderStateEnum.Hs.Code.
+                if (observedPendingSaleProduct.IsDel || observedPendingSaleProduct.IsHs)
                 {
                     var msg = "该挂单存在已删除商品  不能收银！";
                     if (observedPendingSaleProduct.SupplyBatchState == OrderStateEnum.Hs.Code)
