@@ -6,8 +6,13 @@ using System.Windows.Media;
 using ValriRa.common;
 using ValriRa.common.cache;
 using ValriRa.common.interval;
+using ValriRa.confirm.window;
 using ValriRa.login.window;
+using ValriRa.noticeorder.service;
+using ValriRa.noticeorder.window;
+using ValriRa.pending.window;
 using ValriRa.sale.model;
+using ValriRa.sale.service;
 using ValriRa.shift.service;
 using ValriRa.sync.service;
 using ValriRa.tenant.model;
@@ -26,6 +31,8 @@ namespace ValriRa.sale.window
 
         private readonly SaleWindowModel _model = new SaleWindowModel();
 
+        private NoticeOrderWindow _noticeOrderWindow;
+
         public SaleWindow()
         {
             InitializeComponent();
@@ -42,6 +49,7 @@ namespace ValriRa.sale.window
             SyncService.SyncComplete += OnSyncComplete;
             ByMqttClient.MessageDealer += OnMqttMessage;
             Task.Run(() => RetrievePendingOrders());
+            Loaded += (s, e) => UpdateNoticeOrders();
         }
 
         public string GetExtraName()
@@ -154,6 +162,28 @@ namespace ValriRa.sale.window
         private void OnSyncComplete()
         {
             Dispatcher.BeginInvoke(new Action(() => _model.TryToResetTenantConfig()));
+            UpdateNoticeOrders();
+        }
+
+        /// <summary>
+        /// 订货通知：the popup is opened when orders wait (state 2) and then keeps its own count,
+        /// hiding itself when none is left.
+        /// </summary>
+        private void UpdateNoticeOrders()
+        {
+            Dispatcher.BeginInvoke(new Action(() =>
+            {
+                if (_noticeOrderWindow != null)
+                {
+                    _noticeOrderWindow.UpdateOrderCount();
+                }
+                else if (NoticeOrderService.SelectCountByState(2) > 0)
+                {
+                    _noticeOrderWindow = new NoticeOrderWindow(this);
+                    _noticeOrderWindow.Closed += (s, e) => _noticeOrderWindow = null;
+                    _noticeOrderWindow.Show();
+                }
+            }));
         }
 
         private void OnMqttMessage(string key, object o)
@@ -162,6 +192,9 @@ namespace ValriRa.sale.window
             {
                 case "pendingsalescount":
                     UpdateGdCount((long)o);
+                    break;
+                case "noticeorder":
+                    UpdateNoticeOrders();
                     break;
                 case "tenantconfig":
                     Dispatcher.BeginInvoke(new Action(() => _model.TryToResetTenantConfig()));
@@ -174,6 +207,24 @@ namespace ValriRa.sale.window
                     }));
                     break;
             }
+        }
+
+        private void PendingSaleMenuItem_Click(object sender, RoutedEventArgs e)
+        {
+            new PendingSaleOrderWindow(this).Show();
+        }
+
+        /// <summary>
+        /// 公告: the announcements, one after another, in a message window.
+        /// </summary>
+        private async void NoticeTextBlock_OnMouseUp(object sender, System.Windows.Input.MouseButtonEventArgs e)
+        {
+            NoticeTextBlock.Visibility = Visibility.Collapsed;
+            var announcements = await Task.Run(() => AnnouncementService.QueryAnnouncement());
+            if (announcements == null || announcements.Count == 0) return;
+            var text = string.Join("\n\n", announcements.ConvertAll(a =>
+                a.Title + "  " + a.CreatedTime.ToString("yyyy-MM-dd HH:mm") + "\n" + a.Content));
+            new MessageWindow(text, false, true, this).ShowDialog(false, true);
         }
 
         private void Exit_Click(object sender, RoutedEventArgs e)
