@@ -1,9 +1,5 @@
 using System.Windows;
-using System.Windows.Controls;
 using System.Windows.Input;
-using ValriRa.common;
-using ValriRa.common.model;
-using ValriRa.common.utils;
 using ValriRa.main.window;
 
 namespace ValriRa.confirm.window

@@ -1,7 +1,5 @@
 using System.Windows;
-using System.Windows.Controls;
 using System.Windows.Input;
-using System.Windows.Threading;
 using ValriRa.main.window;
 
 namespace ValriRa.confirm.window
