@@ -148,14 +148,14 @@ namespace ValriRa.confirm.window
 
         private void PrintCheckBox_OnChecked(object sender, RoutedEventArgs e)
         {
-            // The VIP and non-VIP cases keep separate print settings. The change is saved as soon
-            // as the box is ticked.
-            PrintConfig.Set(_isVip ? "print_vip_js" : "print_supplier_js", "1");
+            // Saved under print_js, the key the settlement and refund windows read. The change is
+            // saved as soon as the box is ticked.
+            PrintConfig.Set(PrintConfig.PrintJs, "1");
         }
 
         private void PrintCheckBox_OnUnchecked(object sender, RoutedEventArgs e)
         {
-            PrintConfig.Set(_isVip ? "print_vip_js" : "print_supplier_js", "0");
+            PrintConfig.Set(PrintConfig.PrintJs, "0");
         }
     }
 }
