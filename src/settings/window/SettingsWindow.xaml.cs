@@ -1,6 +1,7 @@
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
+using System.Windows.Navigation;
 using ValriRa.customize;
 using ValriRa.main.window;
 using ValriRa.settings.page;
@@ -64,6 +65,18 @@ namespace ValriRa.settings.window
                 page = _accountPage ?? (_accountPage = new AccountPage(this));
             }
             ContentFrame.Content = page;
+        }
+
+        /// <summary>
+        /// Pages change only through the three buttons; the frame's back/forward keys would show a
+        /// page other than the highlighted one.
+        /// </summary>
+        private void ContentFrame_OnNavigating(object sender, NavigatingCancelEventArgs e)
+        {
+            if (e.NavigationMode == NavigationMode.Back || e.NavigationMode == NavigationMode.Forward)
+            {
+                e.Cancel = true;
+            }
         }
 
         private void AccountButton_Click(object sender, RoutedEventArgs e)
