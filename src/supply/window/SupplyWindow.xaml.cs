@@ -144,7 +144,7 @@ namespace ValriRa.supply.window
 
         private string CheckInput(Supplier supplier)
         {
-            if (supplier == null) return _supplyInfo.SupplierNameWithCode + "！";
+            if (supplier == null) return "请" + _supplyInfo.SupplierNameWithCode + "！";
             if (_observedRows.Count == 0) return "请添加商品！";
             if (_supplyInfo.CarNoTypeCode == 1 && !string.IsNullOrWhiteSpace(_supplyInfo.CarNo) && !InputCheck.NameCheck(_supplyInfo.CarNo))
                 return "车号只能为汉字，字母和数字！";
