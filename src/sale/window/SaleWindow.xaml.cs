@@ -13,6 +13,7 @@ using ValriRa.noticeorder.window;
 using ValriRa.pending.window;
 using ValriRa.sale.model;
 using ValriRa.sale.service;
+using ValriRa.settings.window;
 using ValriRa.shift.service;
 using ValriRa.sync.service;
 using ValriRa.tenant.model;
@@ -212,6 +213,11 @@ namespace ValriRa.sale.window
         private void PendingSaleMenuItem_Click(object sender, RoutedEventArgs e)
         {
             new PendingSaleOrderWindow(this).Show();
+        }
+
+        private void SettingsMenuItem_Click(object sender, RoutedEventArgs e)
+        {
+            new SettingsWindow(this).ShowDialog();
         }
 
         /// <summary>
