@@ -6,11 +6,9 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using ValriRa.app;
-using ValriRa.application.model;
 using ValriRa.common;
 using ValriRa.common.byenum;
 using ValriRa.common.cache;
-using ValriRa.common.orm;
 using ValriRa.common.utils;
 using ValriRa.confirm.window;
 using ValriRa.customize;
@@ -80,6 +78,24 @@ namespace ValriRa.hs.window
             ProductFillInListView.ItemsSource = _hsSummaryModel.ObservedHsProducts;
 
             SupplierZcListView.ItemsSource = _hsSummaryModel.ObservedSupplierSzs;
+
+            HsTypeModeComboBox.SelectedItem = (HsTypeEnum)_hsSummaryModel.HsTypeCode;
+            PrintCheckBox.IsChecked = PrintConfig.IsPrintItem("print_hs");
+        }
+
+        /// <summary>
+        /// The chosen mode decides where the fee total comes from: the per-product fees (Batch) or
+        /// the one typed total (ProductUnit).
+        /// </summary>
+        private void HsTypeModeComboBox_OnSelectionChanged(object sender, SelectionChangedEventArgs e)
+        {
+            if (HsTypeModeComboBox.SelectedItem == null) return;
+            _hsSummaryModel.HsTypeCode = (int)(HsTypeEnum)HsTypeModeComboBox.SelectedItem;
+            DxMoneyTextBox.IsEnabled = !_hsSummaryModel.ShowProductForFillDx;
+            if (_hsSummaryModel.ShowProductForFillDx)
+                DxFee_OnTextChanged(null, null);
+            else
+                _hsSummaryModel.TotalDxMoney = string.IsNullOrWhiteSpace(_hsSummaryModel.TotalDxMoneyAsString) ? 0 : Convert.ToDecimal(_hsSummaryModel.TotalDxMoneyAsString);
         }
 
         private void PrintCheckBox_OnChecked(object sender, RoutedEventArgs e)
@@ -436,7 +452,7 @@ namespace ValriRa.hs.window
                 // one above.
                 LoadingWindow.Current.Hide();
 
-                ((XjOrderListWindow)_owner).Reload();
+                (_owner as XjOrderListWindow)?.Reload();
                 _isOnHs = false;
             }
         }

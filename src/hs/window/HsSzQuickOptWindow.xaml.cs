@@ -242,8 +242,7 @@ namespace ValriRa.hs.window
             AddSzOrder(szOrder);
 
             //主界面刷新
-            if (_owner is HsWindow) ((HsWindow)_owner).AddSz(szOrder);
-            else if (_owner is DoHsXjOrderWindow) ((DoHsXjOrderWindow)_owner).AddSz(szOrder);
+            if (_owner is DoHsXjOrderWindow) ((DoHsXjOrderWindow)_owner).AddSz(szOrder);
 
         }
 
@@ -262,8 +261,7 @@ namespace ValriRa.hs.window
 
 
             //主界面刷新
-            if (_owner is HsWindow) ((HsWindow)_owner).RemoveSz(szOrder);
-            else if (_owner is DoHsXjOrderWindow) ((DoHsXjOrderWindow)_owner).RemoveSz(szOrder);
+            if (_owner is DoHsXjOrderWindow) ((DoHsXjOrderWindow)_owner).RemoveSz(szOrder);
 
         }
 
