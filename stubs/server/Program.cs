@@ -238,6 +238,20 @@ app.MapGet("/api/tenant/docs/{documentType}/{id}/check/{state:int}", (HttpContex
     }
 });
 
+// A consignor's batch to settle: its products with what they sold, and its charges (none are booked here, so none).
+app.MapGet("/api/tenant/supply-batches/{id}", (HttpContext c, string id) =>
+{
+    lock (store.Lock)
+    {
+        var batch = store.Find("supplybatch", S(c).TenantId, id);
+        if (batch == null) return Reply("data.000002", "批次不存在！");
+        var row = batch.DeepClone().AsObject();
+        row["productList"] = store.BatchProducts(S(c).TenantId, id);
+        row["szList"] ??= new JsonArray();
+        return Ok(row);
+    }
+});
+
 // Customers: list (kw over names/codes/phones, withDefault=0 leaves out 临时客户) and one by id.
 app.MapGet("/api/tenant/vips", (HttpContext c) => Listing(c, "vip", true));
 app.MapGet("/api/tenant/vips/{id}", (HttpContext c, string id) => One(c, "vip", id));

@@ -29,6 +29,7 @@ public class Store
         ["supplies"] = new("supply", "supplier", "JH"),
         ["supplier/pays"] = new("supplierpay", "supplier", "GSJS"),
         ["supply-balances"] = new("supplybalance", "supplier", "DXHS"),
+        ["inventories"] = new("inventory", "supplier", "PD"),
         ["shifts"] = new("shift", null, null),
     };
 
@@ -248,6 +249,120 @@ public class Store
         supply["productList"] = answer;
     }
 
+    // ---- consignment settlement (DXHS), income/expense (ZC/SR) and stock-taking (PD) ----
+
+    static string Code(JsonObject doc) => Str(doc, "documentType") + DateTime.Now.ToString("yyyyMMdd") + Str(doc, "id");
+
+    /// <summary>A batch's products (dropped ones, state 9, left out), each with what it sold over the sales in the
+    /// normal state: count, weight, money, real money and the number of sales (a return, XT, counts back).</summary>
+    public JsonArray BatchProducts(long tenantId, string batchId)
+    {
+        var sales = Of("sale", tenantId).Where(d => State(d) == 1).ToList();
+        var answer = new JsonArray();
+        foreach (var p in Of("product", tenantId).Where(p => Str(p, "supplyBatchId") == batchId && Str(p, "supplyBatchState") != "9"))
+        {
+            decimal count = 0, weight = 0, money = 0, real = 0;
+            var orders = 0;
+            foreach (var sale in sales)
+            {
+                var sign = Str(sale, "documentType") is "XT" ? -1 : 1;
+                var lines = (sale["productList"]?.AsArray() ?? new JsonArray()).Where(l => Str(l, "productId") == Str(p, "id")).ToList();
+                if (lines.Count == 0) continue;
+                orders += sign;
+                foreach (var l in lines)
+                {
+                    count += sign * Dec(l, "productCount");
+                    weight += sign * Dec(l, "productWeight");
+                    money += sign * Dec(l, "saleMoney");
+                    real += sign * (l["realMoney"] != null ? Dec(l, "realMoney") : Dec(l, "saleMoney"));
+                }
+            }
+            var row = p.DeepClone().AsObject();
+            row["saleCount"] = count;
+            row["saleWeight"] = weight;
+            row["saleMoney"] = money;
+            row["saleRealMoney"] = real;
+            row["saleOrderCount"] = orders;
+            answer.Add(row);
+        }
+        return answer;
+    }
+
+    /// <summary>A settlement gets its code, supplier and car, the batch's product lines with what they sold (fee per
+    /// unit sold, by weight for supply mode 1, else by count), the named charges and the totals.</summary>
+    void FillBalance(JsonObject doc, long tenantId)
+    {
+        var batch = Find("supplybatch", tenantId, Str(doc, "supplyBatchId"));
+        var supplier = Find("supplier", tenantId, Str(doc, "supplierId"));
+        doc["balanceCode"] ??= Code(doc);
+        doc["supplierName"] ??= Str(supplier, "supplierName");
+        doc["supplierCode"] ??= Str(supplier, "supplierCode");
+        doc["carNo"] ??= Str(batch, "carNo");
+        doc["carMode"] ??= batch?["carMode"]?.DeepClone();
+        var fees = new Dictionary<string, decimal>();
+        foreach (var l in doc["productList"]?.AsArray() ?? new JsonArray()) fees[Str(l, "productId") ?? ""] = Dec(l, "unitDxFee");
+        var lines = BatchProducts(tenantId, Str(doc, "supplyBatchId"));
+        decimal sale = 0, dx = 0;
+        foreach (var l in lines)
+        {
+            var fee = fees.GetValueOrDefault(Str(l, "id") ?? "");
+            var sold = Str(l, "supplyMode") == "1" ? Dec(l, "saleWeight") : Dec(l, "saleCount");
+            l["unitDxFee"] = fee;
+            l["dxMoney"] = Math.Round(fee * sold, 2);
+            dx += Math.Round(fee * sold, 2);
+            sale += Dec(l, "saleRealMoney");
+        }
+        doc["productList"] = lines;
+        doc["saleRealMoney"] = sale;
+        if (Str(doc, "hsType") == "2") doc["dxMoney"] = dx;
+        decimal sz = 0;
+        foreach (var l in doc["szList"]?.AsArray() ?? new JsonArray())
+        {
+            l["szTypeName"] ??= Str(Find("sztype", tenantId, Str(l, "szTypeId")), "szTypeName");
+            sz += Dec(l, "payMoney");
+        }
+        doc["szMoney"] = sz;
+    }
+
+    void FillSz(JsonObject doc, long tenantId)
+    {
+        doc["szCode"] ??= Code(doc);
+        doc["szTypeName"] ??= Str(Find("sztype", tenantId, Str(doc, "szTypeId")), "szTypeName");
+    }
+
+    /// <summary>A stock-taking sets each counted product's stock (pieces for supply mode 2, weight for 1) to the count;
+    /// each line keeps before/after, the change and its money at the product's cost price, and the document the sum.</summary>
+    void TakeStock(JsonObject doc, long tenantId)
+    {
+        doc["inventoryCode"] ??= Code(doc);
+        decimal total = 0;
+        var px = 0;
+        foreach (var line in doc["productList"]?.AsArray() ?? new JsonArray())
+        {
+            var p = Find("product", tenantId, Str(line, "productId"));
+            var after = Dec(line, "inventoryAfter");
+            var changed = after - Dec(line, "inventoryBefore");
+            var money = Math.Round(changed * Dec(p, "costPrice"), 2);
+            line["id"] = NextId();
+            line["px"] = ++px;
+            line["inventoryId"] = Str(doc, "id");
+            line["changedCount"] = changed;
+            line["inventoryMoney"] = money;
+            line["productName"] = Str(p, "productName");
+            line["productCode"] = Str(p, "productCode");
+            line["supplyMode"] = p?["supplyMode"]?.DeepClone();
+            line["supplyBatchCode"] = Str(p, "supplyBatchCode");
+            total += money;
+            if (p == null) continue;
+            doc["supplierId"] ??= Str(p, "supplierId");
+            if (Str(p, "supplyMode") == "2") p["inventoryCount"] = after;
+            else if (Str(p, "supplyMode") == "1") p["inventoryWeight"] = after;
+            Touch(p);
+        }
+        doc["inventoryMoney"] = total;
+        doc["supplierName"] ??= Str(Find("supplier", tenantId, Str(doc, "supplierId")), "supplierName");
+    }
+
     // ---- documents ----
 
     void Stamp(JsonObject doc, Session s)
@@ -281,6 +396,9 @@ public class Store
         Stamp(doc, s);
         if (k.Coll == "supply") BuildProducts(doc, s.TenantId);
         if (k.Coll == "supplybalance" && Str(doc, "documentType") == "DXHS") SetBatchState(s.TenantId, Str(doc, "supplyBatchId"), 3);
+        if (k.Coll == "supplybalance") FillBalance(doc, s.TenantId);
+        if (k.Coll == "szorder") FillSz(doc, s.TenantId);
+        if (k.Coll == "inventory") TakeStock(doc, s.TenantId);
         Rows[k.Coll].Add(doc);
         Apply(k, doc, s.TenantId);
         return ("1", "", doc, Others(k, doc, s.TenantId));
