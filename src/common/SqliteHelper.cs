@@ -279,6 +279,36 @@ namespace ValriRa.common
                         "`created_time` DATETIME,"+
                         "`created_timestamp` BIGINT)",
                     },
+                    new TransModel{ Sql = "CREATE TABLE t_inventory(" +
+                        "`id` VARCHAR(64) NOT NULL," +
+                        "`inventory_code` VARCHAR(64)," +
+                        "`supplier_id` VARCHAR(64)," +
+                        "`inventory_money` DECIMAL(14,2)," +
+                        "`employee_name` VARCHAR(64)," +
+                        "`employee_code` VARCHAR(64)," +
+                        "`document_type` VARCHAR(16)," +
+                        "`recorded_time` DATETIME," +
+                        "`modified_time` DATETIME," +
+                        "`rejected_time` DATETIME," +
+                        "`rejected_user` VARCHAR(64)," +
+                        "`rejected_description` VARCHAR(256)," +
+                        "`description` VARCHAR(256)," +
+                        "`created_time` DATETIME," +
+                        "`created_timestamp` BIGINT(20)," +
+                        "`created_user` VARCHAR(64)," +
+                        "PRIMARY KEY(id));" },
+                    new TransModel{ Sql = "CREATE TABLE t_inventory_product(" +
+                        "`id` VARCHAR(64) NOT NULL," +
+                        "`px` INTEGER," +
+                        "`inventory_id` VARCHAR(64) NOT NULL," +
+                        "`product_id` VARCHAR(64) NOT NULL," +
+                        "`inventory_before` DECIMAL(14,2)," +
+                        "`inventory_after` DECIMAL(14,2)," +
+                        "`changed_count` DECIMAL(14,2)," +
+                        "`inventory_money` DECIMAL(14,2)," +
+                        "`supply_batch_code` VARCHAR(64)," +
+                        "`supply_mode` TINYINT(1)," +
+                        "PRIMARY KEY(id));" },
                 };
 
                 // The tables are created one statement at a time, with no transaction. A failing
@@ -398,6 +428,14 @@ namespace ValriRa.common
                 new TransModel()
                 {
                     Sql = $"DELETE FROM sqlite_sequence WHERE name = 't_quick_note'"
+                },
+                new TransModel()
+                {
+                    Sql = "DELETE FROM t_inventory"
+                },
+                new TransModel()
+                {
+                    Sql = "DELETE FROM t_inventory_product"
                 }
             };
 

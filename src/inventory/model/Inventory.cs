@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using ValriRa.common.annotation;
 using ValriRa.common.model;
 
 namespace ValriRa.inventory.model
@@ -7,6 +8,7 @@ namespace ValriRa.inventory.model
     /// A stock-count document with its lines. Every property only stores and returns its field:
     /// nothing is validated, so null, empty or negative values pass through unchanged.
     /// </summary>
+    [ByTable(Table = "t_inventory")]
     public class Inventory : OrderBaseModel
     {
         /// <summary>
@@ -48,6 +50,7 @@ namespace ValriRa.inventory.model
         /// <summary>
         /// 唯一标识
         /// </summary>
+        [ByTable(Column = "id", PrimaryKey = true)]
         public string Id {
             get {
                 return _id;
@@ -58,6 +61,7 @@ namespace ValriRa.inventory.model
         }
 
 
+        [ByTable(Column = "inventory_code")]
         public string InventoryCode {
             get {
                 return _inventoryCode;
@@ -67,6 +71,7 @@ namespace ValriRa.inventory.model
             }
         }
 
+        [ByTable(Column = "supplier_id")]
         public string SupplierId {
             get {
                 return _supplierId;
@@ -76,6 +81,7 @@ namespace ValriRa.inventory.model
             }
         }
 
+        [ByTable(Column = "supplier_name", IgnoreAdd = true, IgnoreUpdate = true)]
         public string SupplierName {
             get {
                 return _supplierName;
@@ -85,6 +91,7 @@ namespace ValriRa.inventory.model
             }
         }
 
+        [ByTable(Column = "supplier_code", IgnoreAdd = true, IgnoreUpdate = true)]
         public string SupplierCode {
             get {
                 return _supplierCode;
@@ -94,6 +101,7 @@ namespace ValriRa.inventory.model
             }
         }
 
+        [ByTable(Column = "supplier_mobile_phone", IgnoreAdd = true, IgnoreUpdate = true)]
         public string SupplierMobilePhone {
             get {
                 return _supplierMobilePhone;
@@ -128,6 +136,7 @@ namespace ValriRa.inventory.model
         /// Nullable, so null stays distinct from a zero amount; nothing here sums it from the
         /// lines' amounts.
         /// </summary>
+        [ByTable(Column = "inventory_money")]
         public decimal? InventoryMoney
         {
             get {
@@ -142,6 +151,7 @@ namespace ValriRa.inventory.model
         /// One field serves both roles named in its comment; nothing here records which one
         /// applies.
         /// </summary>
+        [ByTable(Column = "employee_name")]
         public string EmployeeName
         {
             get {
@@ -152,6 +162,7 @@ namespace ValriRa.inventory.model
             }
         }
 
+        [ByTable(Column = "employee_code")]
         public string EmployeeCode
         {
             get {

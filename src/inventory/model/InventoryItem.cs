@@ -1,3 +1,4 @@
+using ValriRa.common.annotation;
 using ValriRa.common.utils;
 using ValriRa.print.model;
 using ValriRa.tenant.model;
@@ -8,6 +9,7 @@ namespace ValriRa.inventory.model
     /// One line of a stock count. Apart from Unit, properties store and return their fields without
     /// checks.
     /// </summary>
+    [ByTable(Table = "t_inventory_product")]
     public class InventoryItem
     {
         /// <summary>
@@ -54,6 +56,7 @@ namespace ValriRa.inventory.model
         private int? _supplyMode;
         private string _unit = null;
 
+        [ByTable(Column = "id", PrimaryKey = true)]
         public string Id
         {
             get {
@@ -69,6 +72,7 @@ namespace ValriRa.inventory.model
         /// The field comment says numbering starts at 1, but nothing here enforces that; null or 0
         /// are stored as given.
         /// </summary>
+        [ByTable(Column = "px")]
         public int? Px
         {
             get {
@@ -79,6 +83,7 @@ namespace ValriRa.inventory.model
             }
         }
 
+        [ByTable(Column = "inventory_id")]
         public string InventoryId
         {
             get {
@@ -90,6 +95,7 @@ namespace ValriRa.inventory.model
         }
 
 
+        [ByTable(Column = "product_id")]
         public string ProductId
         {
             get {
@@ -100,6 +106,7 @@ namespace ValriRa.inventory.model
             }
         }
 
+        [ByTable(Column = "inventory_before")]
         public decimal? InventoryBefore
         {
             get {
@@ -110,6 +117,7 @@ namespace ValriRa.inventory.model
             }
         }
 
+        [ByTable(Column = "inventory_after")]
         public decimal? InventoryAfter
         {
             get {
@@ -124,6 +132,7 @@ namespace ValriRa.inventory.model
         /// Stored as given; nothing here derives it, so it need not equal InventoryAfter minus
         /// InventoryBefore.
         /// </summary>
+        [ByTable(Column = "changed_count")]
         public decimal? ChangedCount
         {
             get {
@@ -134,6 +143,7 @@ namespace ValriRa.inventory.model
             }
         }
 
+        [ByTable(Column = "inventory_money")]
         public decimal? InventoryMoney
         {
             get {
@@ -144,6 +154,7 @@ namespace ValriRa.inventory.model
             }
         }
 
+        [ByTable(Column = "product_code", IgnoreAdd = true, IgnoreUpdate = true)]
         public string ProductCode {
             get {
                 return _productCode;
@@ -153,6 +164,7 @@ namespace ValriRa.inventory.model
             }
         }
 
+        [ByTable(Column = "product_name", IgnoreAdd = true, IgnoreUpdate = true)]
         public string ProductName {
             get {
                 return _productName;
@@ -162,6 +174,7 @@ namespace ValriRa.inventory.model
             }
         }
 
+        [ByTable(Column = "supply_batch_code")]
         public string SupplyBatchCode
         {
             get {
@@ -172,6 +185,7 @@ namespace ValriRa.inventory.model
             }
         }
 
+        [ByTable(Column = "product_cost_price", IgnoreAdd = true, IgnoreUpdate = true)]
         public decimal? ProductCostPrice
         {
             get {
@@ -182,6 +196,7 @@ namespace ValriRa.inventory.model
             }
         }
 
+        [ByTable(Column = "supply_mode")]
         public int? SupplyMode
         {
             get {
