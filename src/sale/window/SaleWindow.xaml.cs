@@ -176,6 +176,12 @@ namespace ValriRa.sale.window
             }
         }
 
+        private void XjOrderListMenuItem_Click(object sender, RoutedEventArgs e) { new hs.window.XjOrderListWindow(this).ShowDialog(); }
+
+        private void SzMenuItem_Click(object sender, RoutedEventArgs e) { new sz.window.SzWindow(this).ShowDialog(); }
+
+        private void InventoryMenuItem_Click(object sender, RoutedEventArgs e) { new inventory.window.InventoryWindow(this).ShowDialog(); }
+
         private void Exit_Click(object sender, RoutedEventArgs e)
         {
             Application.Current.Shutdown();
