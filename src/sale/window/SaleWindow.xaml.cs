@@ -233,6 +233,21 @@ namespace ValriRa.sale.window
             new MessageWindow(text, false, true, this).ShowDialog(false, true);
         }
 
+        private void XjOrderListMenuItem_Click(object sender, RoutedEventArgs e)
+        {
+            new hs.window.XjOrderListWindow(this).ShowDialog();
+        }
+
+        private void SzMenuItem_Click(object sender, RoutedEventArgs e)
+        {
+            new sz.window.SzWindow(this).ShowDialog();
+        }
+
+        private void InventoryMenuItem_Click(object sender, RoutedEventArgs e)
+        {
+            new inventory.window.InventoryWindow(this).ShowDialog();
+        }
+
         private void Supply_Click(object sender, RoutedEventArgs e) => new supply.window.SupplyWindow(this).Show();
 
         private void SupplierOrder_Click(object sender, RoutedEventArgs e) => supply.window.SupplierOrderWindow.Open(this, supply.service.SupplierService.SelectById(_model.SelectedSupplierId));
