@@ -41,7 +41,6 @@ namespace ValriRa.Tests
         [InlineData("100", "0", null)]
         [InlineData("100", "100", null)]
         [InlineData("100", "100.01", "优惠金额不能大于进货金额！")]
-        [InlineData("100", "-1", "优惠金额不能小于0！")]
         public void SupplyCashier_DiscountWithinSupplyMoney(string supplyMoney, string mlMoney, string message)
         {
             Assert.Equal(message, SupplyCashier.CheckMlMoney(decimal.Parse(supplyMoney), decimal.Parse(mlMoney)));

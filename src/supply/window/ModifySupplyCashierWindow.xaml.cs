@@ -185,8 +185,8 @@ namespace ValriRa.supply.window
     }
 
     /// <summary>
-    /// Money rules of paying a supply: the discount may not be negative nor above the supply
-    /// money, what is paid is the supply money less the discount, in one way of paying.
+    /// Money rules of paying a supply: the discount may not be above the supply money, what is
+    /// paid is the supply money less the discount, in one way of paying.
     /// </summary>
     public static class SupplyCashier
     {
@@ -195,8 +195,6 @@ namespace ValriRa.supply.window
         /// </summary>
         public static string CheckMlMoney(decimal supplyMoney, decimal mlMoney)
         {
-            if (mlMoney < 0)
-                return "优惠金额不能小于0！";
             if (mlMoney > supplyMoney)
                 return "优惠金额不能大于进货金额！";
             return null;
