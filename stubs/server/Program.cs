@@ -238,6 +238,18 @@ app.MapGet("/api/tenant/docs/{documentType}/{id}/check/{state:int}", (HttpContex
     }
 });
 
+// The sales a customer payment settled (its vipQkList).
+app.MapGet("/api/tenant/vip/pays/{id}/sales", (HttpContext c, string id) =>
+{
+    lock (store.Lock)
+    {
+        var pay = store.Find("vippay", S(c).TenantId, id);
+        if (pay == null) return Reply("data.000002", "单据不存在！");
+        var sales = store.SettledDocs(pay, S(c).TenantId).Where(d => d != null && Str(d, "saleCode") != null).ToList();
+        return Ok(Page(sales, false));
+    }
+});
+
 // Customers: list (kw over names/codes/phones, withDefault=0 leaves out 临时客户) and one by id.
 app.MapGet("/api/tenant/vips", (HttpContext c) => Listing(c, "vip", true));
 app.MapGet("/api/tenant/vips/{id}", (HttpContext c, string id) => One(c, "vip", id));

@@ -129,7 +129,8 @@ public class Store
             case "basket":
                 return back ? CreditMoney(d) : -CreditMoney(d);
             case "vippay":
-                return type is "HYTK" or "HYQK" ? -PaidMoney(d) : PaidMoney(d);
+                // a settlement's discount (mlMoney) clears debt as the money paid does
+                return type is "HYTK" or "HYQK" ? -PaidMoney(d) : PaidMoney(d) + Math.Abs(Dec(d, "mlMoney"));
             case "vipsz":
                 return -CreditMoney(d);
             case "szorder":
@@ -306,7 +307,14 @@ public class Store
             pending["state"] = 2;
             Touch(pending);
         }
+        var settled = k.Coll == "vippay" ? SettledDocs(doc, s.TenantId) : new List<JsonObject>();
+        if (settled.Any(d => d == null)) return ("data.000002", "结算的单据不存在！", null, null);
+        var notOpen = settled.FirstOrDefault(d => State(d) != 1);
+        if (notOpen != null)
+            return ("sync.000001", State(notOpen) == 0 ? "单据已作废！" : "单据已结算！", null, new JsonObject { ["state"] = State(notOpen) });
         Stamp(doc, s);
+        if (k.Coll == "vippay") doc["payCode"] ??= Str(doc, "documentType") + DateTime.Now.ToString("yyyyMMdd") + Str(doc, "id");
+        SetSettled(settled, 9);
         if (k.Coll == "sale") doc["saleCode"] ??= Str(doc, "documentType") + DateTime.Now.ToString("yyyyMMdd") + Str(doc, "id");
         if (k.Coll == "supply") BuildProducts(doc, s.TenantId);
         if (k.Coll == "supplybalance" && Str(doc, "documentType") == "DXHS") SetBatchState(s.TenantId, Str(doc, "supplyBatchId"), 3);
@@ -352,11 +360,26 @@ public class Store
             doc["rejectedEmployeeName"] = s.EmployeeName;
             doc["rejectedDescription"] = Str(body, "description");
             Reverse(k, doc, s.TenantId);
+            if (k.Coll == "vippay") SetSettled(SettledDocs(doc, s.TenantId).Where(d => d != null).ToList(), 1);
             if (k.Coll == "supplybalance") SetBatchState(s.TenantId, Str(doc, "supplyBatchId"), 1);
             if (k.Coll == "supply") SetBatchState(s.TenantId, Str(doc, "supplyBatchId"), 0);
         }
         var last = docs[^1];
         return ("1", "", last, Others(k, last, s.TenantId));
+    }
+
+    /// <summary>The customer's documents (sales, deposits, expenses) a payment settles: its vipQkList; null for an
+    /// unknown id.</summary>
+    public List<JsonObject> SettledDocs(JsonObject pay, long tenantId) =>
+        (pay["vipQkList"]?.AsArray() ?? new JsonArray())
+        .Select(q => new[] { "sale", "basket", "vipsz" }.Select(c => Find(c, tenantId, Str(q, "id"))).FirstOrDefault(d => d != null))
+        .ToList();
+
+    /// <summary>A settled document is in state 9 (so it can no longer be changed or settled again); voiding the
+    /// payment opens it again (1).</summary>
+    void SetSettled(List<JsonObject> docs, int state)
+    {
+        foreach (var d in docs) { d["state"] = state; Touch(d); }
     }
 
     static readonly HashSet<string> NotFilters = new(StringComparer.OrdinalIgnoreCase)

@@ -9,7 +9,6 @@ using System.Windows.Documents;
 using System.Windows.Input;
 using ValriRa.app;
 using ValriRa.basket.model;
-using ValriRa.basket.utils;
 using ValriRa.basket.window;
 using ValriRa.common;
 using ValriRa.common.byenum;
@@ -380,11 +379,10 @@ namespace ValriRa.basket.page
             if (!basketItemHasModified)
             {
                 // When counts and prices are unchanged, a note that differs from the original
-                // still counts as a change. A null original note is set to "" so that an empty box
-                // counts as unchanged.
+                // still counts as a change. A null original note compares as "" so that an empty box
+                // counts as unchanged (the Description setter keeps a blank note as null).
                 var description = DescriptionTextBox.Text.Trim();//fp-1492 关联订单 有修改备注 可以正常保存
-                if (_observedBasket.Description == null) _observedBasket.Description = "";
-                if (description == _observedBasket.Description)
+                if (description == (_observedBasket.Description ?? ""))
                 {
                     new MessageWindow(_isTy ? "退筐信息无修改！" : "押筐信息无修改！", false, false, _ownerWindow, MessageType.Info).ShowDialog(false, true, 0);
                     return;

@@ -204,7 +204,7 @@ namespace ValriRa.sale.window
 
         private volatile bool _isOnZf = false;
         private ShadeWindow _shadeWindow;
-        public void ShowDialog()
+        public new void ShowDialog()
         {
             _shadeWindow = new ShadeWindow { Owner = Owner };
             _shadeWindow.Show();

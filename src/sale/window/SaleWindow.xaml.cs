@@ -176,6 +176,8 @@ namespace ValriRa.sale.window
             }
         }
 
+        private void VipOrder_Click(object sender, RoutedEventArgs e) => vip.window.VipOrderWindow.PickVipAndOpen(this);
+
         private void Exit_Click(object sender, RoutedEventArgs e)
         {
             Application.Current.Shutdown();

@@ -204,7 +204,7 @@ namespace ValriRa.sale.window
                     new[] { new SQLiteParameter("@id", _vipPay.VipId) })), false);
         }
 
-        public void ShowDialog()
+        public new void ShowDialog()
         {
             _shadeWindow = new ShadeWindow()
             {

@@ -9,7 +9,6 @@ using ValriRa.common.utils;
 using ValriRa.common.cache;
 using ValriRa.common.interface1;
 using ValriRa.print.model;
-using ValriRa.print.printer.executor;
 using ValriRa.print.utils;
 using ValriRa.vip.model;
 using Microsoft.Win32;
@@ -186,7 +185,7 @@ namespace ValriRa.vip.page
                                     }
 
                                     _observedVipSz.RejectedEmployeeName = TenantInfoCache.Employee.EmployeeName;
-                                    _observedVipSz.RejectedDescription = _observedVipSz.Description;
+                                    _observedVipSz.RejectedDescription = postVipSz.Description;
                                     _observedVipSz.RejectedTime = responseDataTime;
                                     _observedVipSz.DocumentType = "HYZCFJ";
                                     PrintUtils.PrintVipSz(_observedVipSz, accountBalance, true);
