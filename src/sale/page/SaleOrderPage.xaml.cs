@@ -724,6 +724,7 @@ namespace ValriRa.sale.page
                             modifyValid = true;
                         }
                     }
+                    ++p;
                 }
                 else if (modifiableSaleProduct.SaleProduct.IsTy)
                 {
@@ -767,6 +768,7 @@ namespace ValriRa.sale.page
                             modifyValid = true;
                         }
                     }
+                    ++p;
                 }
                 else
                 {
@@ -1102,8 +1104,6 @@ namespace ValriRa.sale.page
             // refreshes the summary on each change. Convert.ToDecimal parses the text with the
             // current culture.
             var originTotalProductMoney = Convert.ToDecimal(ModifyTotalProductMoney.Text);
-            var originTotalZyMoney = Convert.ToDecimal(ModifyTotalBasketMoney1.Text);
-            var originTotalSzMoney = Convert.ToDecimal(ModifyTotalBasketMoney2.Text);
 
             var outBasketCount = 0;
             var inBasketCount = 0;
@@ -1257,11 +1257,6 @@ namespace ValriRa.sale.page
             // SaleMoney is the rounded goods total shown in the summary, not a sum of the posted
             // lines.
             postSale.SaleMoney = originTotalProductMoney;
-            postSale.BasketCount = outBasketCount;
-            postSale.BasketInCount = inBasketCount;
-            postSale.BasketMoney = originTotalZyMoney;
-            postSale.BasketInMoney = originTotalSzMoney;
-
             postSale.BasketCount = outBasketCount;
             postSale.BasketMoney = outBasketMoney;
             postSale.BasketInCount = inBasketCount;
@@ -2025,7 +2020,7 @@ namespace ValriRa.sale.page
                 try
                 {
                     var inputTextBoxes = ControlHelper.GetChildObjects<TextBox>(ModifyProductListBox.ItemContainerGenerator.ContainerFromItem(ModifyProductListBox.Items[i]), "");
-                    inputTextBoxes[0].Focus();
+                    inputTextBoxes[4].Focus();
                 }
                 catch (Exception ex)
                 {
@@ -2040,7 +2035,7 @@ namespace ValriRa.sale.page
                 try
                 {
                     var inputTextBoxes = ControlHelper.GetChildObjects<TextBox>(ModifyProductListBox.ItemContainerGenerator.ContainerFromItem(ModifyProductListBox.Items[i]), "");
-                    inputTextBoxes[0].Focus();
+                    inputTextBoxes[4].Focus();
                 }
                 catch (Exception ex)
                 {
