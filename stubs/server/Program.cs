@@ -250,9 +250,50 @@ app.MapGet("/api/tenant/vip/pays/{id}/sales", (HttpContext c, string id) =>
     }
 });
 
-// Customers: list (kw over names/codes/phones, withDefault=0 leaves out 临时客户) and one by id.
+// Customers: list (kw over names/codes/phones, withDefault=0 leaves out 临时客户), one by id, new and changed.
 app.MapGet("/api/tenant/vips", (HttpContext c) => Listing(c, "vip", true));
 app.MapGet("/api/tenant/vips/{id}", (HttpContext c, string id) => One(c, "vip", id));
+// Customer details from the customer window: a new one gets the next code and no balance; a change merges the
+// fields sent. The local copies follow through sync-data.
+string[] vipFields = { "vipName", "mobilePhone", "telephone", "tag", "address", "description" };
+IResult SaveVip(JsonObject b, HttpContext c, bool isNew)
+{
+    if (string.IsNullOrWhiteSpace(Str(b, "vipName"))) return Reply("vip.000001", "客户名称不能为空！");
+    var tenantId = S(c).TenantId;
+    var rows = store.Of("vip", tenantId).ToList();
+    if (rows.Any(v => Str(v, "vipName") == Str(b, "vipName") && Str(v, "id") != Str(b, "id")))
+        return Reply("vip.000002", "客户名称已存在！");
+    JsonObject row;
+    if (isNew)
+    {
+        var next = rows.Select(v => int.TryParse(Str(v, "vipCode"), out var n) ? n : 0).DefaultIfEmpty(0).Max() + 1;
+        row = new JsonObject
+        {
+            ["id"] = store.NextId(), ["tenantId"] = tenantId, ["vipCode"] = next.ToString("D4"), ["px"] = next,
+            ["accountBalance"] = 0, ["allowCredit"] = 1, ["enableFlag"] = 1,
+        };
+        store.Rows["vip"].Add(row);
+    }
+    else
+    {
+        row = store.Find("vip", tenantId, Str(b, "id"));
+        if (row == null) return Reply("data.000002", "客户不存在！");
+    }
+    foreach (var f in vipFields)
+        if (isNew || b.ContainsKey(f)) row[f] = b[f]?.DeepClone();
+    store.Touch(row);
+    return Ok(row);
+}
+app.MapPost("/api/tenant/vips", async Task<IResult> (HttpContext c) =>
+{
+    var b = await Body(c.Request) as JsonObject ?? new JsonObject();
+    lock (store.Lock) return SaveVip(b, c, true);
+});
+app.MapPut("/api/tenant/vips", async Task<IResult> (HttpContext c) =>
+{
+    var b = await Body(c.Request) as JsonObject ?? new JsonObject();
+    lock (store.Lock) return SaveVip(b, c, false);
+});
 
 // Products shown again / hidden: each [{id, enableFlag,...}] is merged into the stored product.
 app.MapPatch("/api/tenant/products/batch", async Task<IResult> (HttpContext c) =>

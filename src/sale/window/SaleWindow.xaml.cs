@@ -210,6 +210,8 @@ namespace ValriRa.sale.window
             }
         }
 
+        private void VipList_Click(object sender, RoutedEventArgs e) => new vip.window.VipListWindow(this).Show();
+
         private void VipOrder_Click(object sender, RoutedEventArgs e) => vip.window.VipOrderWindow.PickVipAndOpen(this);
 
         private void PendingSaleMenuItem_Click(object sender, RoutedEventArgs e)
