@@ -132,12 +132,16 @@ namespace ValriRa.vip.window
         }
 
         /// <summary>
-        /// A voided document (rejected) has nothing left to settle.
+        /// A voided document (rejected) has nothing left to settle, nor has a return (XT, TY), whose
+        /// credit lowers the debt instead.
         /// </summary>
         private static decimal SelectableQkMoney(object doc)
         {
-            if (doc is Sale sale) return sale.RejectedTime.HasValue ? 0 : QkMoneyOf(sale.PayList);
-            if (doc is Basket basket) return basket.RejectedTime.HasValue ? 0 : QkMoneyOf(basket.PayList);
+            if (doc is Sale sale)
+                return sale.RejectedTime.HasValue || sale.DocumentType == "XT" ? 0 : QkMoneyOf(sale.PayList);
+            if (doc is Basket basket)
+                return basket.RejectedTime.HasValue || basket.DocumentType == "TY" || basket.DocumentType == "XTTY"
+                    ? 0 : QkMoneyOf(basket.PayList);
             if (doc is VipSz vipSz) return vipSz.RejectedTime.HasValue ? 0 : QkMoneyOf(vipSz.PayList);
             return 0;
         }
