@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Controls;
@@ -10,7 +11,6 @@ using ValriRa.common;
 using ValriRa.common.byenum;
 using ValriRa.common.utils;
 using ValriRa.confirm.window;
-using ValriRa.pay.model;
 using ValriRa.print.model;
 using ValriRa.print.utils;
 using ValriRa.sale.model;
@@ -51,8 +51,66 @@ namespace ValriRa.sale.window
             _cashierModel.AllowYe = _cashierModel.AllowSz = vip != null;
             _cashierModel.VipYe = vip == null ? 0 : vip.AccountBalance.GetValueOrDefault();
             VipTextBlock.Text = vip == null ? "临时客户" : vip.VipName + "  余额:" + _cashierModel.VipYe;
+            var payModes = SaleCashier.AllowedPayModes(vip);
+            PayMode1ComboBox.ItemsSource = payModes;
+            PayMode2ComboBox.ItemsSource = payModes;
             DataContext = _cashierModel;
             PayMoneyTextBox.Text = _cashierModel.RealMoneyAsString;
+        }
+
+        private void Multi_Changed(object sender, RoutedEventArgs e)
+        {
+            var multi = _cashierModel.MultiChecked;
+            _cashierModel.SinglePayModeVisibility = multi ? Visibility.Collapsed : Visibility.Visible;
+            _cashierModel.MultiPayModeVisibility = multi ? Visibility.Visible : Visibility.Collapsed;
+            if (!multi) return;
+            _cashierModel.PayMode1 = _cashierModel.PayMode1 ?? PayModeEnum.XJ;
+            _cashierModel.PayMoney2 = "";
+            _cashierModel.PayMoney1 = _cashierModel.RealMoneyAsString;
+        }
+
+        private static decimal Parse(string money)
+        {
+            return string.IsNullOrWhiteSpace(money) ? 0 : Convert.ToDecimal(money);
+        }
+
+        /// <summary>
+        /// The ways of paying and their money, or null after telling what is wrong.
+        /// </summary>
+        private List<KeyValuePair<PayModeEnum, decimal>> MakePays()
+        {
+            var realMoney = _cashierModel.RealMoney;
+            var pays = new List<KeyValuePair<PayModeEnum, decimal>>();
+            if (_cashierModel.MultiChecked)
+            {
+                if (_cashierModel.PayMode1 == null || _cashierModel.PayMode2 == null ||
+                    _cashierModel.PayMode1 == _cashierModel.PayMode2)
+                {
+                    new MessageWindow("请选择两种不同的支付方式！", false, false, this, MessageType.Info).ShowDialog(false, true, 0);
+                    return null;
+                }
+                pays.Add(new KeyValuePair<PayModeEnum, decimal>(_cashierModel.PayMode1, Parse(_cashierModel.PayMoney1)));
+                pays.Add(new KeyValuePair<PayModeEnum, decimal>(_cashierModel.PayMode2, Parse(_cashierModel.PayMoney2)));
+                pays = pays.FindAll(p => p.Value != 0);
+            }
+            else
+            {
+                if (_cashierModel.PayMode == PayModeEnum.XJ && realMoney > 0 &&
+                    SaleCashier.ChangeMoney(realMoney, _cashierModel.PayMoney) == null)
+                {
+                    new MessageWindow("实收金额不足！", false, false, this, MessageType.Info).ShowDialog(false, true, 0);
+                    return null;
+                }
+                pays.Add(new KeyValuePair<PayModeEnum, decimal>(_cashierModel.PayMode, realMoney));
+            }
+            foreach (var pay in pays)
+            {
+                var message = SaleCashier.CheckPay(pay.Key, pay.Value, _vip);
+                if (message == null) continue;
+                new MessageWindow(message, false, false, this, MessageType.Info).ShowDialog(false, true, 0);
+                return null;
+            }
+            return pays;
         }
 
         private void PayMode_Checked(object sender, RoutedEventArgs e)
@@ -75,32 +133,22 @@ namespace ValriRa.sale.window
                 return;
             }
             _cashierModel.PayMoney = text;
-            var received = string.IsNullOrWhiteSpace(text) ? 0 : Convert.ToDecimal(text);
             _cashierModel.ReturnedMoney = MathCalculateUtil.RoundAsStringWithDecimalExactly(
-                Math.Max(0, received - _cashierModel.RealMoney), 2);
+                SaleCashier.ChangeMoney(_cashierModel.RealMoney, text) ?? 0, 2);
         }
 
         private async void Confirm_OnClick(object sender, RoutedEventArgs e)
         {
             if (_isSubmitting) return;
-            var payMode = _cashierModel.PayMode;
+            var pays = MakePays();
+            if (pays == null) return;
             var realMoney = _cashierModel.RealMoney;
-            var received = string.IsNullOrWhiteSpace(_cashierModel.PayMoney) ? 0 : Convert.ToDecimal(_cashierModel.PayMoney);
-            if (payMode == PayModeEnum.XJ && received < realMoney)
-            {
-                new MessageWindow("实收金额不足！", false, false, this, MessageType.Info).ShowDialog(false, true, 0);
-                return;
-            }
-            if (payMode == PayModeEnum.YE && _cashierModel.VipYe < realMoney)
-            {
-                new MessageWindow("余额不足！", false, false, this, MessageType.Info).ShowDialog(false, true, 0);
-                return;
-            }
             _isSubmitting = true;
-            _postSale.PayModes = payMode.Code;
+            _postSale.PayModes = string.Join(",", pays.Select(p => p.Key.Code));
             _postSale.RealMoney = realMoney;
-            _postSale.ReceivedMoney = payMode == PayModeEnum.XJ ? received : realMoney;
-            _postSale.PayList = new List<Pay> { new Pay { PayMode = payMode.Code, Money = realMoney } };
+            _postSale.ReceivedMoney = !_cashierModel.MultiChecked && _cashierModel.PayMode == PayModeEnum.XJ
+                ? Parse(_cashierModel.PayMoney) : realMoney;
+            _postSale.PayList = SaleCashier.MakePayList(pays, 0);
             var zf = false;
             var fresh = false;
             Sale resultSale = null;
