@@ -276,10 +276,28 @@ namespace ValriRa.vip.window
             }
         }
 
+        /// <summary>
+        /// While the shown sale or deposit is being edited, the list stays as it is: the edit is
+        /// finished (收银) or cancelled in the page first.
+        /// </summary>
+        private bool RefuseWhileModifying()
+        {
+            var modifying = (_selectedDoc is Sale && _saleOrderPage.OnModifyMode()) ||
+                            (_selectedDoc is Basket && _basketOrderPage.OnModifyMode());
+            if (modifying)
+                new MessageWindow("请先完成或取消修改！", false, false, this, MessageType.Info).ShowDialog(false, true, 0);
+            return modifying;
+        }
+
         private void DocListView_OnSelectionChanged(object sender, SelectionChangedEventArgs e)
         {
             var doc = DocListView.SelectedItem;
             if (doc == null || doc == _selectedDoc) return;
+            if (RefuseWhileModifying())
+            {
+                DocListView.SelectedItem = _observedDocs.Contains(_selectedDoc) ? _selectedDoc : null;
+                return;
+            }
             RetrieveAndShow(doc);
         }
 
@@ -528,6 +546,13 @@ namespace ValriRa.vip.window
         {
             var path = (string)((RadioButton)sender).Tag;
             if (path == _docPath) return;
+            if (RefuseWhileModifying())
+            {
+                // back to the kind still shown
+                foreach (var radioButton in FilterPanel.Children.OfType<RadioButton>())
+                    if ((string)radioButton.Tag == _docPath) radioButton.IsChecked = true;
+                return;
+            }
             _docPath = path;
             _selectedQk.Clear();
             ResetSelectedInfo();
@@ -537,20 +562,21 @@ namespace ValriRa.vip.window
 
         private void Search_Click(object sender, RoutedEventArgs e)
         {
+            if (RefuseWhileModifying()) return;
             _pageInfo.PageIndex = 0;
             RetrieveDocs();
         }
 
         private void PreviousPageButton_OnClick(object sender, RoutedEventArgs e)
         {
-            if (_pageInfo.PageIndex <= 0) return;
+            if (_pageInfo.PageIndex <= 0 || RefuseWhileModifying()) return;
             _pageInfo.PageIndex -= 1;
             RetrieveDocs();
         }
 
         private void NextPageButton_OnClick(object sender, RoutedEventArgs e)
         {
-            if (_pageInfo.PageIndex + 1 >= _pageInfo.TotalPage) return;
+            if (_pageInfo.PageIndex + 1 >= _pageInfo.TotalPage || RefuseWhileModifying()) return;
             _pageInfo.PageIndex += 1;
             RetrieveDocs();
         }
