@@ -421,8 +421,15 @@ public class Store
             pending["state"] = 2;
             Touch(pending);
         }
+        if (k.Coll is "sale" or "pendingsale" && Str(doc, "vipId") == null)
+        {
+            // a walk-in sale or held order is booked to the shop's default customer (code 0000)
+            var walkIn = Of("vip", s.TenantId).FirstOrDefault(v => Str(v, "vipCode") == "0000");
+            doc["vipId"] = Str(walkIn, "id");
+            doc["vipName"] ??= Str(walkIn, "vipName");
+        }
         Stamp(doc, s);
-        if (k.Coll == "sale") doc["saleCode"] ??= Str(doc, "documentType") + DateTime.Now.ToString("yyyyMMdd") + Str(doc, "id");
+        if (k.Coll is "sale" or "pendingsale") doc["saleCode"] ??= Str(doc, "documentType") + DateTime.Now.ToString("yyyyMMdd") + Str(doc, "id");
         if (k.Coll == "supply") BuildProducts(doc, s.TenantId);
         if (k.Coll == "supplybalance" && Str(doc, "documentType") == "DXHS") SetBatchState(s.TenantId, Str(doc, "supplyBatchId"), 3);
         if (k.Coll == "supplybalance") FillBalance(doc, s.TenantId);

@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.Linq;
 using ValriRa.basket.model;
 using ValriRa.common.byenum;
+using ValriRa.pending.model;
 using ValriRa.product.model;
 using ValriRa.sale.model;
 using ValriRa.sale.window;
@@ -174,6 +175,46 @@ namespace ValriRa.Tests
             Assert.Equal(new[] { "XJ", "SZ", "YH" }, payList.Select(p => p.PayMode));
             Assert.Equal(new decimal?[] { 200m, 140m, 3.38m }, payList.Select(p => p.Money));
             Assert.Single(SaleCashier.MakePayList(pays.Take(1), 0m));
+        }
+
+        [Theory]
+        [InlineData(1, "5")] // by weight: the weight price
+        [InlineData(2, "90")] // by package: the package price
+        [InlineData(0, "0")] // no sale mode: no price
+        public void NewCartLine_TakesTheListPriceOfItsSaleMode_AndTheProductDefaults(int saleMode, string price)
+        {
+            var product = new Product { SaleMode = saleMode, WeightPrice = 5m, PackagePrice = 90m,
+                EnableBasket = 1, BasketPrice = 10m, EnablePeel = 0, UnitPeelWeight = 0.5m, EnableExtra = 1, ExtraPrice = 2m };
+            CartProduct line = SaleCart.NewCartProduct(product, 2);
+            Assert.Equal(decimal.Parse(price), line.Price);
+            Assert.Equal(2, line.SaleFunc);
+            Assert.True(line.EnableBasket);
+            Assert.Equal(10m, line.BasketPrice);
+            Assert.False(line.EnablePeel);
+            Assert.True(line.EnableExtra);
+            Assert.Equal(2m, line.ExtraPrice);
+        }
+
+        [Fact]
+        public void HeldOrder_CarriesTheCartLinesAndTotals_ForTheCustomer()
+        {
+            var byPackage = Line(2, 88.5m, 3m, 60m);
+            byPackage.EnableBasket = true; byPackage.BasketCount = 3; byPackage.BasketPrice = 10m; byPackage.BasketMoney = 30m;
+            byPackage.Product.SupplierRole = 1;
+            var byWeight = Line(1, 3.35m, 4m, 12.5m);
+            byWeight.SaleFunc = 2;
+
+            PendingSale pending = SaleCart.MakePendingSale(new[] { byPackage, byWeight }, new Vip { Id = "82", VipName = "赵六" });
+            Assert.Equal("GD", pending.DocumentType);
+            Assert.Equal("82", pending.VipId);
+            Assert.Equal(223.62m, pending.SaleMoney); // 265.50 - 41.88
+            Assert.Equal(30m, pending.BasketMoney);
+            Assert.Equal(new int?[] { 1, 2 }, pending.ProductList.Select(p => p.Px));
+            Assert.Equal(1, pending.ProductList[0].SupplierRole);
+            Assert.Equal(-12.5m, pending.ProductList[1].ProductWeight);
+            Assert.Equal(-1m, pending.ProductCount);
+
+            Assert.Null(SaleCart.MakePendingSale(new[] { byPackage }, null).VipId); // walk-in
         }
     }
 }
