@@ -351,9 +351,12 @@ namespace ValriRa.sale.window
             {
                 source.AddRange(GetProducts(_model.SelectedSupplierId));
             }
+            var matching = new List<Product>();
+            var ids = new HashSet<string>();
             foreach (Product product in source)
             {
-                if (product.EnableFlag == 0 || !product.Like(_model.SearchText)) continue;
+                if (product.EnableFlag == 0 || !product.Like(_model.SearchText) || !ids.Add(product.Id)) continue;
+                matching.Add(product);
                 string typeId = product.ProductTypeId ?? "";
                 List<Product> ofType;
                 if (!_model.ProductsByTypeIdMap.TryGetValue(typeId, out ofType))
@@ -362,11 +365,11 @@ namespace ValriRa.sale.window
                 }
                 ofType.Add(product);
             }
-            foreach (Product product in source)
+            List<Product> shown;
+            if (_selectedProductTypeId == null) shown = matching;
+            else if (!_model.ProductsByTypeIdMap.TryGetValue(_selectedProductTypeId, out shown)) shown = new List<Product>();
+            foreach (Product product in shown)
             {
-                if (product.EnableFlag == 0 || !product.Like(_model.SearchText)) continue;
-                if (_selectedProductTypeId != null && product.ProductTypeId != _selectedProductTypeId) continue;
-                if (_model.ObservedProductByIdMap.ContainsKey(product.Id)) continue;
                 _model.ObservedProductByIdMap[product.Id] = product;
                 _model.ObservedProducts.Add(product);
             }
