@@ -57,6 +57,11 @@ namespace ValriRa.sale.window
 
         private readonly ObservableCollection<ProductType> _observedProductTypes = new ObservableCollection<ProductType>();
         private string _selectedProductTypeId;
+
+        /// <summary>
+        /// 自营批次按批次显示：批次id -> 供商id
+        /// </summary>
+        private readonly Dictionary<string, string> _gsBatchSupplierIds = new Dictionary<string, string>();
         private volatile bool _isOnSubmit;
 
         public SaleWindow()
@@ -247,12 +252,14 @@ namespace ValriRa.sale.window
             {
                 _model.SupplierList.AddRange(SupplierService.SelectHz());
             }
+            _gsBatchSupplierIds.Clear();
             var gsSuppliers = SupplierService.SelectAll(SupplierRoleEnum.Gs.Code).ToDictionary(s => s.Id);
             foreach (SupplyBatch batch in SupplierService.SelectGsSupplyBatch())
             {
                 if (batch.State != OrderStateEnum.Normal.Code) continue;
                 Supplier supplier;
                 gsSuppliers.TryGetValue(batch.SupplierId ?? "", out supplier);
+                _gsBatchSupplierIds[batch.Id] = batch.SupplierId;
                 _model.SupplierList.Add(new Supplier
                 {
                     Id = batch.Id,
@@ -298,6 +305,16 @@ namespace ValriRa.sale.window
             int hidden = selected == null ? 0 : selected.HiddenProductCount.GetValueOrDefault();
             HiddenProductButton.Content = "隐藏的商品(" + hidden + ")";
             HiddenProductButton.Visibility = hidden > 0 ? Visibility.Visible : Visibility.Collapsed;
+        }
+
+        /// <summary>
+        /// The supplier of the shown goods: for a self-run batch, its supplier.
+        /// </summary>
+        private string SelectedSupplierOfGoods()
+        {
+            string supplierId;
+            if (_model.SelectedSupplierId != null && _gsBatchSupplierIds.TryGetValue(_model.SelectedSupplierId, out supplierId)) return supplierId;
+            return _model.SelectedSupplierId;
         }
 
         private Supplier SelectedSupplier()
@@ -661,7 +678,7 @@ namespace ValriRa.sale.window
 
         private void Supply_Click(object sender, RoutedEventArgs e) => new supply.window.SupplyWindow(this).Show();
 
-        private void SupplierOrder_Click(object sender, RoutedEventArgs e) => supply.window.SupplierOrderWindow.Open(this, supply.service.SupplierService.SelectById(_model.SelectedSupplierId));
+        private void SupplierOrder_Click(object sender, RoutedEventArgs e) => supply.window.SupplierOrderWindow.Open(this, supply.service.SupplierService.SelectById(SelectedSupplierOfGoods()));
 
         private void SupplierList_Click(object sender, RoutedEventArgs e) => new supply.window.SupplierListWindow(this).Show();
 
