@@ -462,10 +462,17 @@ public class Store
         var notOpen = settled.FirstOrDefault(d => State(d) != 1);
         if (notOpen != null)
             return ("sync.000001", State(notOpen) == 0 ? "单据已作废！" : "单据已结算！", null, new JsonObject { ["state"] = State(notOpen) });
+        if (k.Coll is "sale" or "pendingsale" && Str(doc, "vipId") == null)
+        {
+            // a walk-in sale or held order is booked to the shop's default customer (code 0000)
+            var walkIn = Of("vip", s.TenantId).FirstOrDefault(v => Str(v, "vipCode") == "0000");
+            doc["vipId"] = Str(walkIn, "id");
+            doc["vipName"] ??= Str(walkIn, "vipName");
+        }
         Stamp(doc, s);
         if (k.Coll == "vippay") doc["payCode"] ??= Str(doc, "documentType") + DateTime.Now.ToString("yyyyMMdd") + Str(doc, "id");
         SetSettled(settled, 9);
-        if (k.Coll == "sale") doc["saleCode"] ??= Str(doc, "documentType") + DateTime.Now.ToString("yyyyMMdd") + Str(doc, "id");
+        if (k.Coll is "sale" or "pendingsale") doc["saleCode"] ??= Str(doc, "documentType") + DateTime.Now.ToString("yyyyMMdd") + Str(doc, "id");
         if (k.Coll == "supply") BuildProducts(doc, s.TenantId);
         if (k.Coll == "supplierpay") FillSupplierPay(doc, s.TenantId);
         if (k.Coll == "supplybalance" && Str(doc, "documentType") == "DXHS") SetBatchState(s.TenantId, Str(doc, "supplyBatchId"), 3);
