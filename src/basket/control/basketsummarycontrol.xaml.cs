@@ -1,5 +1,4 @@
 using System.Windows;
-using System.Windows.Controls;
 using ValriRa.common;
 using ValriRa.common.byenum;
 using ValriRa.common.cache;

@@ -1,11 +1,9 @@
 using System;
 using System.Collections.ObjectModel;
 using System.Collections.Generic;
-using ValriRa.common;
 using ValriRa.common.byenum;
 using ValriRa.common.model;
 using ValriRa.common.utils;
-using ValriRa.pay.model;
 
 namespace ValriRa.basket.model
 {

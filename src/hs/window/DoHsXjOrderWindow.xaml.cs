@@ -21,9 +21,7 @@ using ValriRa.product.service;
 using ValriRa.result;
 using ValriRa.supply.model;
 using ValriRa.supply.service;
-using ValriRa.sync.service;
 using ValriRa.system.model;
-using ValriRa.sz.model;
 
 namespace ValriRa.hs.window
 {

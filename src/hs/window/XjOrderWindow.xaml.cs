@@ -13,7 +13,6 @@ using ValriRa.confirm.window;
 using ValriRa.hs.model;
 using ValriRa.main.window;
 using ValriRa.supply.model;
-using ValriRa.tenant.model;
 using ValriRa.result;
 using ValriRa.print.utils;
 

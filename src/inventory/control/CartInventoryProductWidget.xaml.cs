@@ -1,6 +1,5 @@
 using System.Windows;
 using System.Windows.Controls;
-using ValriRa.common.utils;
 using ValriRa.inventory.model;
 
 namespace ValriRa.inventory.control

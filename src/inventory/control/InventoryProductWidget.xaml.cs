@@ -1,9 +1,7 @@
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
-using ValriRa.common.utils;
 using ValriRa.inventory.model;
-using ValriRa.print.model;
 using ValriRa.tenant.model;
 
 namespace ValriRa.inventory.control

@@ -1,5 +1,4 @@
 using ValriRa.common.annotation;
-using ValriRa.common.utils;
 using ValriRa.print.model;
 using ValriRa.tenant.model;
 

@@ -10,7 +10,6 @@ using ValriRa.common.utils;
 using ValriRa.confirm.window;
 using ValriRa.employee.service;
 using ValriRa.login.model;
-using ValriRa.result;
 using ValriRa.sale.window;
 using ValriRa.shift.service;
 using ValriRa.sync.service;

@@ -1,7 +1,5 @@
 using Newtonsoft.Json;
-using Newtonsoft.Json.Linq;
 using System;
-using System.Collections.Generic;
 using System.Windows;
 using ValriRa.common.annotation;
 using ValriRa.common.byenum;

@@ -1,15 +1,12 @@
-using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Threading.Tasks;
 using System.Windows;
-using System.Windows.Controls;
 using System.Windows.Documents;
 using System.Windows.Input;
 using ValriRa.common;
 using ValriRa.common.byenum;
-using ValriRa.common.utils;
 using ValriRa.main.window;
 using ValriRa.noticeorder.model;
 using ValriRa.noticeorder.service;

@@ -1,4 +1,3 @@
-using System.Collections.Generic;
 using ValriRa.common.annotation;
 
 namespace ValriRa.pending.model

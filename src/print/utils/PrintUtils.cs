@@ -518,7 +518,7 @@ namespace ValriRa.print.utils
             {
                 Task.Run(() =>
                     {
-                        PrintSaleTestSync(sale, vipAccountBalance);
+                        PrintSaleTestWide(sale);
                     });
 
                 return;

@@ -3,7 +3,6 @@ using System.Collections.ObjectModel;
 using System.Windows;
 using ValriRa.common.model;
 using ValriRa.common.utils;
-using ValriRa.product.model;
 using ValriRa.tenant.model;
 using ValriRa.vip.model;
 

@@ -1,10 +1,8 @@
 using System;
-using System.Collections.Generic;
 using System.Linq;
 using ValriRa.common;
 using ValriRa.common.model;
 using ValriRa.common.utils;
-using ValriRa.product.model;
 using ValriRa.supply.model;
 using ValriRa.tenant.model;
 

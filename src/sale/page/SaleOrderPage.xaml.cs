@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
 using System.Windows;
-using System.Diagnostics;
 using System.Threading.Tasks;
 using System.Windows.Controls;
 using System.Windows.Input;
@@ -20,11 +19,8 @@ using ValriRa.print.model;
 using ValriRa.print.utils;
 using ValriRa.vip.model;
 using ValriRa.tenant.model;
-using ValriRa.result;
 using ValriRa.basket.model;
-using ValriRa.pay.model;
 using ValriRa.vip.service;
-using System.Runtime.CompilerServices;
 using ValriRa.common.cache;
 
 namespace ValriRa.sale.page

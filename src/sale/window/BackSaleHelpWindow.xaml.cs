@@ -1,8 +1,5 @@
-using System;
 using System.Windows;
-using System.Windows.Controls.Primitives;
 using System.Windows.Input;
-using System.Windows.Media.Animation;
 
 namespace ValriRa.sale.window
 {

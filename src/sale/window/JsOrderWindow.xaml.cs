@@ -1,7 +1,6 @@
 using System;
 using System.Data.SQLite;
 using System.Windows;
-using System.Windows.Controls;
 using System.Windows.Input;
 using ValriRa.app;
 using ValriRa.common;
@@ -9,7 +8,6 @@ using ValriRa.common.byenum;
 using ValriRa.common.cache;
 using ValriRa.common.utils;
 using ValriRa.confirm.window;
-using ValriRa.customize;
 using ValriRa.main.window;
 using ValriRa.print.model;
 using ValriRa.print.utils;

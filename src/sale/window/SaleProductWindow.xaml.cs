@@ -6,7 +6,6 @@ using ValriRa.common.byenum;
 using ValriRa.common.utils;
 using ValriRa.confirm.window;
 using ValriRa.main.window;
-using ValriRa.product.model;
 using ValriRa.product.window;
 using ValriRa.sale.model;
 using ValriRa.vip.model;

@@ -12,7 +12,6 @@ using ValriRa.confirm.window;
 using ValriRa.main.window;
 using ValriRa.print.model;
 using ValriRa.print.utils;
-using ValriRa.result;
 using ValriRa.vip.model;
 using ValriRa.vip.service;
 

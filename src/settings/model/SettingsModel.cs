@@ -1,6 +1,5 @@
 using System.ComponentModel;
 using System.Runtime.CompilerServices;
-using ValriRa.common;
 using ValriRa.common.model;
 using ValriRa.Properties;
 

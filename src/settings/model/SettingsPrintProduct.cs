@@ -1,4 +1,3 @@
-using ValriRa.common;
 using ValriRa.common.model;
 using ValriRa.tenant.model;
 

@@ -10,7 +10,6 @@ using ValriRa.common.byenum;
 using ValriRa.common.interval;
 using ValriRa.common.utils;
 using ValriRa.confirm.window;
-using ValriRa.customize;
 using ValriRa.login.window;
 using ValriRa.sale.window;
 using ValriRa.settings.window;

@@ -1,5 +1,4 @@
 using System;
-using ValriRa.common.annotation;
 
 namespace ValriRa.supply.model
 {

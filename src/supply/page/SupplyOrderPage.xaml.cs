@@ -22,7 +22,6 @@ using ValriRa.supply.control;
 using ValriRa.supply.model;
 using ValriRa.supply.service;
 using ValriRa.supply.window;
-using ValriRa.system.model;
 
 namespace ValriRa.supply.page
 {

@@ -10,7 +10,6 @@ using ValriRa.common.utils;
 using ValriRa.confirm.window;
 using ValriRa.print.model;
 using ValriRa.print.utils;
-using ValriRa.result;
 using ValriRa.supplier.model;
 using ValriRa.supply.model;
 using ValriRa.supply.service;

@@ -7,7 +7,6 @@ using System.Windows.Documents;
 using System.Windows.Input;
 using ValriRa.app;
 using ValriRa.confirm.window;
-using ValriRa.customize;
 using ValriRa.main.window;
 using ValriRa.product.model;
 using ValriRa.product.service;

@@ -13,7 +13,6 @@ using ValriRa.confirm.window;
 using ValriRa.main.window;
 using ValriRa.print.model;
 using ValriRa.print.utils;
-using ValriRa.result;
 using ValriRa.sz.model;
 
 namespace ValriRa.sz.window

@@ -11,7 +11,6 @@ using ValriRa.common.interface1;
 using ValriRa.print.model;
 using ValriRa.print.utils;
 using ValriRa.vip.model;
-using Microsoft.Win32;
 using ValriRa.vip.control;
 using ValriRa.vip.service;
 using System.Collections.ObjectModel;

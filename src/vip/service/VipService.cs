@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Linq;
 using ValriRa.vip.model;
 
 namespace ValriRa.vip.service

@@ -1,4 +1,3 @@
-using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
@@ -81,7 +80,7 @@ namespace ValriRa.vip.window
                 if (!string.IsNullOrWhiteSpace(_vipListModel.Keyword))
                     url = url + "&kw=" + _vipListModel.Keyword.Trim();
                 LoadingWindow.Current.Show(this);
-                Result<List<Vip>> result = await Task.Run(() => ByHttpClient.Get<List<Vip>>(url, new Dictionary<string, string>(1) { { "Bellanix-Query-Count", "1" } }, true));
+                Result<List<Vip>> result = await Task.Run(() => ByHttpClient.Get<List<Vip>>(url, new Dictionary<string, string>(1) { { "Lcyg-Query-Count", "1" } }, true));
                 LoadingWindow.Current.Hide();
                 if (result.Code != "1")
                 {

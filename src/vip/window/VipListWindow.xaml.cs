@@ -54,7 +54,7 @@ namespace ValriRa.vip.window
                     url += "&kw=" + _vipListModel.Keyword.Trim();
                 LoadingWindow.Current.Show(this);
                 var result = await Task.Run(() => ByHttpClient.Get<List<Vip>>(url,
-                    new Dictionary<string, string> { { "Bellanix-Query-Count", "1" } }));
+                    new Dictionary<string, string> { { "Lcyg-Query-Count", "1" } }));
                 LoadingWindow.Current.Hide();
                 if (result.Code != "1")
                 {
