@@ -1,4 +1,3 @@
-using Newtonsoft.Json;
 using System.Collections.Generic;
 using ValriRa.common.annotation;
 using ValriRa.common.model;
