@@ -80,26 +80,34 @@ namespace ValriRa.hs.window
             _loading = true;
             try
             {
-                if (_hsPage.PageIndex < 0) _hsPage.PageIndex = 0;
-                string url = $"/tenant/supply-balances?state=1&sortType=desc&pageIndex={_hsPage.PageIndex + 1}&pageSize={_hsPage.PageSize}";
-                var result = await Task.Run(() => ByHttpClient.Get<List<SupplyBalance>>(url,
-                    new Dictionary<string, string>(1) { { "Lcyg-Query-Count", "1" } }, true));
-                if (result.Code == "1")
-                {
-                    _hsPage.Count = result.Total;
-                    _observedSupplyBalances.Clear();
-                    if (result.Data != null)
-                        foreach (SupplyBalance supplyBalance in result.Data)
-                            _observedSupplyBalances.Add(supplyBalance);
-                }
-                else
-                {
-                    ByHttpClient.HandleErrorMessage(result, this);
-                }
+                await RetrievePage("/tenant/supply-balances?state=1&sortType=desc", _hsPage, _observedSupplyBalances, this);
             }
             finally
             {
                 _loading = false;
+            }
+        }
+
+        /// <summary>
+        /// 取回一页单据（带总数）放进列表，SzWindow 也用
+        /// </summary>
+        internal static async Task RetrievePage<T>(string path, ByPage page, ObservableCollection<T> observed, Window owner)
+        {
+            if (page.PageIndex < 0) page.PageIndex = 0;
+            string url = $"{path}&pageIndex={page.PageIndex + 1}&pageSize={page.PageSize}";
+            var result = await Task.Run(() => ByHttpClient.Get<List<T>>(url,
+                new Dictionary<string, string>(1) { { "Lcyg-Query-Count", "1" } }, true));
+            if (result.Code == "1")
+            {
+                page.Count = result.Total;
+                observed.Clear();
+                if (result.Data != null)
+                    foreach (T item in result.Data)
+                        observed.Add(item);
+            }
+            else
+            {
+                ByHttpClient.HandleErrorMessage(result, owner);
             }
         }
 

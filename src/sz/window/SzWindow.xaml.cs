@@ -10,6 +10,7 @@ using ValriRa.common;
 using ValriRa.common.byenum;
 using ValriRa.common.utils;
 using ValriRa.confirm.window;
+using ValriRa.hs.window;
 using ValriRa.print.model;
 using ValriRa.print.utils;
 using ValriRa.sz.model;
@@ -81,22 +82,7 @@ namespace ValriRa.sz.window
             _loading = true;
             try
             {
-                if (_szPageInfo.PageIndex < 0) _szPageInfo.PageIndex = 0;
-                string url = $"/tenant/sz-orders?state=1&sortType=desc&pageIndex={_szPageInfo.PageIndex + 1}&pageSize={_szPageInfo.PageSize}";
-                var result = await Task.Run(() => ByHttpClient.Get<List<SzOrder>>(url,
-                    new Dictionary<string, string>(1) { { "Lcyg-Query-Count", "1" } }, true));
-                if (result.Code == "1")
-                {
-                    _szPageInfo.Count = result.Total;
-                    _observedSzOrders.Clear();
-                    if (result.Data != null)
-                        foreach (SzOrder szOrder in result.Data)
-                            _observedSzOrders.Add(szOrder);
-                }
-                else
-                {
-                    ByHttpClient.HandleErrorMessage(result, this);
-                }
+                await XjOrderListWindow.RetrievePage("/tenant/sz-orders?state=1&sortType=desc", _szPageInfo, _observedSzOrders, this);
             }
             finally
             {
