@@ -267,8 +267,8 @@ app.MapGet("/api/tenant/vip/pays/{id}/sales", (HttpContext c, string id) =>
 // Customers: list (kw over names/codes/phones, withDefault=0 leaves out 临时客户), one by id, new and changed.
 app.MapGet("/api/tenant/vips", (HttpContext c) => Listing(c, "vip", true));
 app.MapGet("/api/tenant/vips/{id}", (HttpContext c, string id) => One(c, "vip", id));
-// Customer details from the customer window: a new one gets the next code and no balance; a change merges the
-// fields sent. The local copies follow through sync-data.
+// Customer details from the customer window: a new one gets the next code and no balance; a change sets every
+// detail field from the form (a field left blank is not sent, so it is cleared). The local copies follow through sync-data.
 string[] vipFields = { "vipName", "mobilePhone", "telephone", "tag", "address", "description" };
 IResult SaveVip(JsonObject b, HttpContext c, bool isNew)
 {
@@ -293,8 +293,7 @@ IResult SaveVip(JsonObject b, HttpContext c, bool isNew)
         row = store.Find("vip", tenantId, Str(b, "id"));
         if (row == null) return Reply("data.000002", "客户不存在！");
     }
-    foreach (var f in vipFields)
-        if (isNew || b.ContainsKey(f)) row[f] = b[f]?.DeepClone();
+    foreach (var f in vipFields) row[f] = b[f]?.DeepClone();
     store.Touch(row);
     return Ok(row);
 }

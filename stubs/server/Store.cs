@@ -491,8 +491,9 @@ public class Store
         if (doc == null) return ("data.000002", "单据不存在！", null, null);
         if (State(doc) != 1) return ("sync.000001", "单据状态已变更！", null, new JsonObject { ["state"] = State(doc) });
         Reverse(k, doc, s.TenantId);
+        // a supply keeps the car mode it was booked with: the change form sends carMode 0 (the client's int default)
         foreach (var (key, value) in body.ToList())
-            if (value != null && key != "id") doc[key] = value.DeepClone();
+            if (value != null && key != "id" && !(k.Coll == "supply" && key == "carMode")) doc[key] = value.DeepClone();
         doc["modifiedTime"] = Fmt(DateTime.Now);
         doc["modifiedUser"] = s.EmployeeId;
         doc["modifiedEmployeeName"] = s.EmployeeName;
@@ -501,8 +502,8 @@ public class Store
         return ("1", "", doc, Others(k, doc, s.TenantId));
     }
 
-    /// <summary>Voids one document ({id}) or several ({userPayList:[{id}]}): state 0, the rejected time, user and
-    /// reason set, and the balance move undone. A document not in the normal state answers sync.000001 + its state.</summary>
+    /// <summary>Voids one document ({id}) or several ({userPayList:[{id}]}): state 0, its void type, the rejected time,
+    /// user and reason set, and the balance move undone. A document not in the normal state answers sync.000001 + its state.</summary>
     public (string, string, JsonObject, JsonObject) Void(Kind k, JsonObject body, Session s)
     {
         var ids = body["userPayList"] is JsonArray many ? many.Select(p => Str(p, "id")).ToList() : new List<string> { Str(body, "id") };
@@ -521,6 +522,7 @@ public class Store
             doc["rejectedEmployeeName"] = s.EmployeeName;
             doc["rejectedDescription"] = Str(body, "description");
             Reverse(k, doc, s.TenantId);
+            doc["documentType"] = VoidType(Str(doc, "documentType"));
             if (k.Coll == "vippay") SetSettled(SettledDocs(doc, s.TenantId).Where(d => d != null).ToList(), 1);
             if (k.Coll == "supplybalance") SetBatchState(s.TenantId, Str(doc, "supplyBatchId"), 1);
             if (k.Coll == "supply") SetBatchState(s.TenantId, Str(doc, "supplyBatchId"), 0);
@@ -528,6 +530,17 @@ public class Store
         var last = docs[^1];
         return ("1", "", last, Others(k, last, s.TenantId));
     }
+
+    /// <summary>A voided document takes its void type (XS to XSFJ; a basket deposit XSSY/SY to SYFJ, a basket return
+    /// XTTY/TY to TYFJ), as the client relabels it after a void.</summary>
+    static string VoidType(string type) => type switch
+    {
+        null => null,
+        "XSSY" or "SY" => "SYFJ",
+        "XTTY" or "TY" => "TYFJ",
+        _ when type.EndsWith("FJ") => type,
+        _ => type + "FJ",
+    };
 
     /// <summary>The customer's documents (sales, deposits, expenses) a payment settles: its vipQkList; null for an
     /// unknown id.</summary>
