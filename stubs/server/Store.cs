@@ -559,6 +559,10 @@ public class Store
     static readonly HashSet<string> NotFilters = new(StringComparer.OrdinalIgnoreCase)
         { "pageIndex", "pageSize", "sortType", "sortField", "st", "et", "pt", "kw", "qkId", "withDefault" };
 
+    /// <summary>The fields kw searches: names, codes, phones, pinyin and tag (not ids, numbers or times).</summary>
+    static bool KwField(string key) =>
+        key.EndsWith("Name") || key.EndsWith("Code") || key.EndsWith("Phone") || key is "pinyin" or "telephone" or "tag";
+
     /// <summary>Rows of a kind filtered by the query (any field named in it, st/et and pt on createdTimestamp, kw,
     /// qkId, withDefault), sorted and paged (pageIndex from 1). Returns the page and the count before paging.</summary>
     public (List<JsonObject>, int) List(string coll, long tenantId, IQueryCollection q)
@@ -576,7 +580,8 @@ public class Store
         if (q["withDefault"] == "0") rows = rows.Where(r => Str(r, "vipCode") != "0000");
         string kw = q["kw"];
         if (!string.IsNullOrEmpty(kw))
-            rows = rows.Where(r => r.Any(p => p.Value is JsonValue v && p.Key != "id" && v.ToString().Contains(kw, StringComparison.OrdinalIgnoreCase)));
+            rows = rows.Where(r => r.Any(p =>
+                p.Value is JsonValue v && KwField(p.Key) && v.ToString().Contains(kw, StringComparison.OrdinalIgnoreCase)));
         string qk = q["qkId"];
         if (!string.IsNullOrEmpty(qk))
             rows = rows.Where(r => new[] { "vipQkList", "supplierQkList", "qkList" }
