@@ -216,5 +216,24 @@ namespace ValriRa.Tests
 
             Assert.Null(SaleCart.MakePendingSale(new[] { byPackage }, null).VipId); // walk-in
         }
+
+        [Fact]
+        public void ReusedSaleLine_IsTheCartLineItWasSoldFrom()
+        {
+            var returned = Line(2, 88.5m, 3m, 60m);
+            returned.SaleFunc = 2;
+            returned.EnableBasket = true; returned.BasketCount = 3; returned.BasketPrice = 10m; returned.BasketMoney = 30m;
+            returned.EnablePeel = true; returned.PeelCount = 2; returned.UnitPeelWeight = 0.75m; returned.PeelWeight = 1.5m;
+            returned.Product.EnableExtra = 1;
+
+            CartProduct line = SaleCart.ToCartProduct(returned.Product, SaleCashier.MakeSale(new[] { returned }).ProductList[0]);
+            Assert.Equal(2, line.SaleFunc);
+            Assert.Equal(new[] { 3m, 60m, 88.5m, 265.50m }, new[] { line.Count, line.Weight, line.Price, line.TotalMoney });
+            Assert.True(line.EnableBasket);
+            Assert.Equal(3, line.BasketCount);
+            Assert.Equal(30m, line.BasketMoney);
+            Assert.Equal(1.5m, line.PeelWeight);
+            Assert.False(line.EnableExtra); // off in the sale, whatever the product's default
+        }
     }
 }

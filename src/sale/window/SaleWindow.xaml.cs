@@ -185,6 +185,32 @@ namespace ValriRa.sale.window
         }
 
         /// <summary>
+        /// 作废并重开: the voided sale's customer, read again as the void changed the balance, and
+        /// its lines go into an emptied cart to be corrected and checked out again. Lines whose
+        /// goods are no longer on sale are left out. (blocking HTTP call: from a background thread)
+        /// </summary>
+        public void ReuseSale(Sale sale, Vip vip)
+        {
+            var result = ByHttpClient.Get<Vip>("/tenant/vips/" + vip.Id);
+            Dispatcher.Invoke(() =>
+            {
+                ClearCart();
+                foreach (SaleProduct line in sale.ProductList)
+                {
+                    Product product = GetProducts((line.SupplierRole == SupplierRoleEnum.Gs.Code ? line.SupplyBatchId : line.SupplierId) ?? "")
+                        .FirstOrDefault(p => p.Id == line.ProductId);
+                    if (product == null) continue;
+                    CartProduct cartProduct = SaleCart.ToCartProduct(product, line);
+                    _model.CartModel.ObservedCartProducts.Add(cartProduct);
+                    _model.CartModel.ObservedCartProductByProductId[product.Id] = cartProduct;
+                }
+                _model.Vip = result.Code == "1" && result.Data != null ? result.Data : vip;
+                _model.CartModel.Reset();
+                Activate();
+            });
+        }
+
+        /// <summary>
         /// The supplier's products changed: its cached list is dropped so it is read again.
         /// </summary>
         public void ReloadProductAndRender(string supplierId)
@@ -722,6 +748,34 @@ namespace ValriRa.sale.window
             cartProduct.UnitPeelWeight = product.UnitPeelWeight.GetValueOrDefault();
             cartProduct.EnableExtra = product.EnableExtra == 1;
             cartProduct.ExtraPrice = product.ExtraPrice.GetValueOrDefault();
+            return cartProduct;
+        }
+
+        /// <summary>
+        /// The cart line a sale line was made from (SaleCashier.MakeSale): a return line (negative
+        /// count or weight) is a XT line again with its figures positive; the sold price and the
+        /// basket, tare and extra-charge parts whose flag is on replace the product's defaults.
+        /// </summary>
+        public static CartProduct ToCartProduct(Product product, SaleProduct line)
+        {
+            bool isReturn = line.ProductCount < 0 || line.ProductWeight < 0;
+            int sign = isReturn ? -1 : 1;
+            CartProduct cartProduct = NewCartProduct(product, isReturn ? SaleFuncMode.XT : SaleFuncMode.XS);
+            cartProduct.Count = sign * line.ProductCount.GetValueOrDefault();
+            cartProduct.Weight = sign * line.ProductWeight.GetValueOrDefault();
+            cartProduct.Price = line.ProductPrice.GetValueOrDefault();
+            cartProduct.EnableBasket = line.BasketFlag == 1;
+            cartProduct.BasketCount = sign * line.BasketCount.GetValueOrDefault();
+            cartProduct.BasketPrice = line.BasketPrice ?? cartProduct.BasketPrice;
+            cartProduct.BasketMoney = sign * line.BasketMoney.GetValueOrDefault();
+            cartProduct.EnablePeel = line.PeelFlag == 1;
+            cartProduct.PeelCount = line.PeelCount.GetValueOrDefault();
+            cartProduct.UnitPeelWeight = line.UnitPeelWeight ?? cartProduct.UnitPeelWeight;
+            cartProduct.PeelWeight = line.PeelWeight.GetValueOrDefault();
+            cartProduct.EnableExtra = line.ExtraFlag == 1;
+            cartProduct.ExtraCount = sign * line.ExtraCount.GetValueOrDefault();
+            cartProduct.ExtraPrice = line.ExtraPrice ?? cartProduct.ExtraPrice;
+            cartProduct.ExtraMoney = sign * line.ExtraMoney.GetValueOrDefault();
             return cartProduct;
         }
 

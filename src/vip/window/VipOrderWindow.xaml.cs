@@ -313,12 +313,21 @@ namespace ValriRa.vip.window
         #region IOrderPageOutInterface
 
         /// <summary>
-        /// The page voided its document. The sale's reuse choice has no cart here to go to.
+        /// The page voided its document. A sale voided for reuse (作废并重开) goes to the sale
+        /// screen's cart with this customer, and this window closes.
         /// </summary>
         public void ZfSuccess(bool reuse)
         {
             _selectedQk.Remove(IdOf(_selectedDoc) ?? "");
             ResetSelectedInfo();
+            var saleWindow = SaleWindow.Current;
+            if (reuse && saleWindow != null && _selectedDoc is Sale sale)
+            {
+                var vip = _vip;
+                Task.Run(() => saleWindow.ReuseSale(sale, vip));
+                Close();
+                return;
+            }
             Reload();
         }
 
