@@ -3,7 +3,8 @@
 // <url>/api with the client's envelope {code, message, data, sysTime, others, total}, on the in-memory store of
 // Store.cs seeded from seed.json beside it. Login checks the stored MD5 password and gives a token in the `token`
 // header; tenant calls without a known token answer code login.000000. Documents sent are stored, listed (filters,
-// paging, the Lcyg-* headers), changed and voided, moving customer/supplier balances. Start: dotnet run --project stubs/server
+// paging, the Lcyg-* headers), changed and voided, moving customer/supplier balances; a sale books its basket deposit
+// and expense documents (XSSY/XTTY, HYZC, by saleId), which change and void with it. Start: dotnet run --project stubs/server
 using System.Net;
 using System.Text.Encodings.Web;
 using System.Text.Json;

@@ -124,6 +124,8 @@ public class Store
     {
         var type = Str(d, "documentType") ?? "";
         var back = type is "XT" or "XTTY" or "TY" or "JT";
+        // a sale's basket and expense documents are paid by the sale's pay lines, which move the balance
+        if (k.Coll is "basket" or "vipsz" && Str(d, "saleId") != null) return 0;
         switch (k.Coll)
         {
             case "sale":
@@ -471,6 +473,8 @@ public class Store
         }
         Stamp(doc, s);
         if (k.Coll == "vippay") doc["payCode"] ??= Str(doc, "documentType") + DateTime.Now.ToString("yyyyMMdd") + Str(doc, "id");
+        if (k.Coll == "basket") doc["basketCode"] ??= Code(doc);
+        if (k.Coll == "vipsz") doc["szCode"] ??= Code(doc);
         SetSettled(settled, 9);
         if (k.Coll is "sale" or "pendingsale") doc["saleCode"] ??= Str(doc, "documentType") + DateTime.Now.ToString("yyyyMMdd") + Str(doc, "id");
         if (k.Coll == "supply") BuildProducts(doc, s.TenantId);
@@ -481,6 +485,7 @@ public class Store
         if (k.Coll == "inventory") TakeStock(doc, s.TenantId);
         Rows[k.Coll].Add(doc);
         Apply(k, doc, s.TenantId);
+        if (k.Coll == "sale") BookLinked(doc, s);
         return ("1", "", doc, Others(k, doc, s.TenantId));
     }
 
@@ -499,11 +504,13 @@ public class Store
         doc["modifiedEmployeeName"] = s.EmployeeName;
         if (k.Coll == "supply") BuildProducts(doc, s.TenantId);
         Apply(k, doc, s.TenantId);
+        if (k.Coll == "sale") BookLinked(doc, s);
         return ("1", "", doc, Others(k, doc, s.TenantId));
     }
 
     /// <summary>Voids one document ({id}) or several ({userPayList:[{id}]}): state 0, its void type, the rejected time,
-    /// user and reason set, and the balance move undone. A document not in the normal state answers sync.000001 + its state.</summary>
+    /// user and reason set, and the balance move undone; a sale's basket and expense documents still in the normal state
+    /// go with it. A document not in the normal state answers sync.000001 + its state.</summary>
     public (string, string, JsonObject, JsonObject) Void(Kind k, JsonObject body, Session s)
     {
         var ids = body["userPayList"] is JsonArray many ? many.Select(p => Str(p, "id")).ToList() : new List<string> { Str(body, "id") };
@@ -513,22 +520,106 @@ public class Store
         if (notNormal != null)
             return ("sync.000001", State(notNormal) == 0 ? "单据已作废！" : "单据状态已变更！", null,
                 new JsonObject { ["state"] = State(notNormal) });
-        var now = Fmt(DateTime.Now);
         foreach (var doc in docs)
         {
-            doc["state"] = 0;
-            doc["rejectedTime"] = now;
-            doc["rejectedUser"] = s.EmployeeId;
-            doc["rejectedEmployeeName"] = s.EmployeeName;
-            doc["rejectedDescription"] = Str(body, "description");
-            Reverse(k, doc, s.TenantId);
-            doc["documentType"] = VoidType(Str(doc, "documentType"));
-            if (k.Coll == "vippay") SetSettled(SettledDocs(doc, s.TenantId).Where(d => d != null).ToList(), 1);
-            if (k.Coll == "supplybalance") SetBatchState(s.TenantId, Str(doc, "supplyBatchId"), 1);
-            if (k.Coll == "supply") SetBatchState(s.TenantId, Str(doc, "supplyBatchId"), 0);
+            VoidOne(k, doc, Str(body, "description"), s);
+            if (k.Coll == "sale")
+                foreach (var (lk, linked) in Linked(doc, s.TenantId).Where(l => State(l.Doc) == 1).ToList())
+                    VoidOne(lk, linked, Str(body, "description"), s);
         }
         var last = docs[^1];
         return ("1", "", last, Others(k, last, s.TenantId));
+    }
+
+    void VoidOne(Kind k, JsonObject doc, string description, Session s)
+    {
+        doc["state"] = 0;
+        doc["rejectedTime"] = Fmt(DateTime.Now);
+        doc["rejectedUser"] = s.EmployeeId;
+        doc["rejectedEmployeeName"] = s.EmployeeName;
+        doc["rejectedDescription"] = description;
+        Reverse(k, doc, s.TenantId);
+        doc["documentType"] = VoidType(Str(doc, "documentType"));
+        if (k.Coll == "vippay") SetSettled(SettledDocs(doc, s.TenantId).Where(d => d != null).ToList(), 1);
+        if (k.Coll == "supplybalance") SetBatchState(s.TenantId, Str(doc, "supplyBatchId"), 1);
+        if (k.Coll == "supply") SetBatchState(s.TenantId, Str(doc, "supplyBatchId"), 0);
+    }
+
+    // ---- a sale's basket deposit and expense documents ----
+
+    /// <summary>The basket and expense documents booked from a sale (their saleId), with their kinds.</summary>
+    IEnumerable<(Kind, JsonObject Doc)> Linked(JsonObject sale, long tenantId) =>
+        new[] { Kinds["baskets"], Kinds["vip/szs"] }
+            .SelectMany(k => Of(k.Coll, tenantId).Where(d => Str(d, "saleId") == Str(sale, "id")).Select(d => (k, d)));
+
+    /// <summary>
+    /// A sale's baskets and expenses stand also as the customer's documents, linked by saleId: the baskets its goods
+    /// lines lend out (count above 0) as a deposit XSSY, those that come back (below 0: the goods lines of a return
+    /// and the cashier's returned baskets, basketItemList) as XTTY, and its expense lines (vipSzItemList) as HYZC.
+    /// A changed sale changes them (a kind left without lines is voided, one that gets lines is booked).
+    /// </summary>
+    void BookLinked(JsonObject sale, Session s)
+    {
+        var baskets = (sale["productList"]?.AsArray() ?? new JsonArray())
+            .Select(l => new JsonObject
+            {
+                ["productId"] = Str(l, "productId"), ["basketCount"] = l["basketCount"]?.DeepClone(),
+                ["basketPrice"] = l["basketPrice"]?.DeepClone(), ["basketMoney"] = l["basketMoney"]?.DeepClone(),
+            })
+            .Concat((sale["basketItemList"]?.AsArray() ?? new JsonArray()).Select(b => b.DeepClone().AsObject()))
+            .Where(b => Dec(b, "basketCount") != 0).ToList();
+        var szs = (sale["vipSzItemList"]?.AsArray() ?? new JsonArray()).Where(z => Dec(z, "szMoney") != 0)
+            .Select(z => z.DeepClone().AsObject()).ToList();
+        foreach (var z in szs) z["szTypeName"] ??= Str(Find("sztype", s.TenantId, Str(z, "szTypeId")), "szTypeName");
+        BookLinked(sale, Kinds["baskets"], "XSSY", "basketItemList", baskets.Where(b => Dec(b, "basketCount") > 0).ToList(), s);
+        BookLinked(sale, Kinds["baskets"], "XTTY", "basketItemList", baskets.Where(b => Dec(b, "basketCount") < 0).ToList(), s);
+        BookLinked(sale, Kinds["vip/szs"], "HYZC", "vipSzItemList", szs, s);
+    }
+
+    void BookLinked(JsonObject sale, Kind k, string type, string listName, List<JsonObject> lines, Session s)
+    {
+        var doc = Of(k.Coll, s.TenantId).FirstOrDefault(d => Str(d, "saleId") == Str(sale, "id") && Str(d, "documentType") == type && State(d) == 1);
+        if (lines.Count == 0)
+        {
+            if (doc != null) VoidOne(k, doc, null, s);
+            return;
+        }
+        var isNew = doc == null;
+        doc ??= new JsonObject { ["saleId"] = Str(sale, "id"), ["documentType"] = type, ["createdTime"] = Str(sale, "createdTime") };
+        var vip = Find("vip", s.TenantId, Str(sale, "vipId"));
+        doc["vipId"] = Str(sale, "vipId");
+        doc["vipCode"] = Str(vip, "vipCode") ?? Str(sale, "vipCode");
+        doc["vipName"] = Str(vip, "vipName") ?? Str(sale, "vipName");
+        doc["vipMobilePhone"] = Str(vip, "mobilePhone") ?? Str(sale, "vipMobilePhone");
+        doc["employeeCode"] = Str(sale, "employeeCode");
+        doc["employeeName"] = Str(sale, "employeeName");
+        doc["payModes"] = Str(sale, "payModes")
+            ?? string.Join(",", (sale["payList"]?.AsArray() ?? new JsonArray()).Select(p => Str(p, "payMode")));
+        doc[listName] = new JsonArray(lines.ToArray<JsonNode>());
+        if (type == "XSSY")
+        {
+            doc["basketCount"] = lines.Sum(b => Dec(b, "basketCount"));
+            doc["basketMoney"] = lines.Sum(b => Dec(b, "basketMoney"));
+        }
+        else if (type == "XTTY")
+        {
+            doc["basketInCount"] = lines.Sum(b => Dec(b, "basketCount"));
+            doc["basketInMoney"] = lines.Sum(b => Dec(b, "basketMoney"));
+        }
+        else
+        {
+            doc["szTypeName"] = string.Join(",", lines.Select(z => Str(z, "szTypeName")));
+            doc["szMoney"] = lines.Sum(z => Dec(z, "szMoney"));
+        }
+        if (isNew)
+        {
+            Create(k, doc, s);
+            doc["recordedTime"] = Str(sale, "recordedTime");
+            return;
+        }
+        doc["modifiedTime"] = Fmt(DateTime.Now);
+        doc["modifiedUser"] = s.EmployeeId;
+        doc["modifiedEmployeeName"] = s.EmployeeName;
     }
 
     /// <summary>A voided document takes its void type (XS to XSFJ; a basket deposit XSSY/SY to SYFJ, a basket return
