@@ -123,7 +123,7 @@ namespace ValriRa.settings.page
             {
                 SyncButton.Content = "同步中...";
                 LoadingWindow.Current.Show(this._settingsWindow);
-                var code = await Task.Run(() => SyncService.DoSync());
+                var code = await Task.Run(() => SyncService.DoSync(false));
                 LoadingWindow.Current.Hide();
                 SyncButton.Content = "同步";
                 // Code 1 means success and 2 clears data and restarts the sale window. Any other
