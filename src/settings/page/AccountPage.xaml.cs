@@ -216,8 +216,10 @@ namespace ValriRa.settings.page
                     // The login window is opened before the sale and settings windows close, so a
                     // window stays open throughout.
                     new LoginWindow().Show();
-                    SaleWindow.Current.DoLogoutAndClose();
+                    // The settings window closes first: the sale window owns it, and closing the
+                    // owner closes it too, after which a second Close would throw.
                     _settingsWindow.Close();
+                    SaleWindow.Current.DoLogoutAndClose();
                 }
             }
             finally
