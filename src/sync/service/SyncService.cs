@@ -76,12 +76,13 @@ namespace ValriRa.sync.service
 
         public static byte DoSync(Boolean raiseClear = true)
         {
+            // Re-entry guard: a timer tick arriving while a pass runs returns SyncSuccess at
+            // once, so callers cannot tell a skipped pass from a completed one. It stands before
+            // the try, so a skipped pass does not clear the running pass's guard in the finally.
+            if (_onSync) return SyncSuccess;
+            _onSync = true;
             try
             {
-                // Re-entry guard: a timer tick arriving while a pass runs returns SyncSuccess at
-                // once, so callers cannot tell a skipped pass from a completed one.
-                if (_onSync) return SyncSuccess;
-                _onSync = true;
 
                 // Pending orders are retrieved from the open sale window before the download
                 // starts.
