@@ -470,6 +470,7 @@ public class Store
             var walkIn = Of("vip", s.TenantId).FirstOrDefault(v => Str(v, "vipCode") == "0000");
             doc["vipId"] = Str(walkIn, "id");
             doc["vipName"] ??= Str(walkIn, "vipName");
+            doc["vipCode"] ??= Str(walkIn, "vipCode");
         }
         Stamp(doc, s);
         if (k.Coll == "vippay") doc["payCode"] ??= Str(doc, "documentType") + DateTime.Now.ToString("yyyyMMdd") + Str(doc, "id");

@@ -164,6 +164,26 @@ namespace ValriRa.Tests
         }
 
         [Fact]
+        public void Settle_Return_TheRoundingOffBringsTheRefundTowardZero()
+        {
+            var sale = new Sale { ProductList = new List<SaleProduct> { new SaleProduct { ProductCount = -1m, SaleMoney = -100m } } };
+            SaleCashier.Settle(sale, null, null, 3m);
+            Assert.Equal(-3m, sale.MlMoney);
+            Assert.Equal(-97m, sale.RealMoney);
+            Assert.Equal(-97m, sale.TotalRealMoney);
+        }
+
+        [Fact]
+        public void ChangedSale_ReturnedBasketRow_IsCredited()
+        {
+            // as SaleOrderPage builds it from a stored return of 3 baskets at 2 (count -3, money -6)
+            var row = new ModifiableSaleProduct(new SaleProduct { IsProduct = false, IsTy = true, ProductName = "退筐", ProductCount = 3m, ProductPrice = 2m, SaleMoney = 6m }, true);
+            Assert.Equal(-6m, row.TotalMoney);
+            row.ProductCountAsString = "4";
+            Assert.Equal(-8m, row.TotalMoney);
+        }
+
+        [Fact]
         public void PayList_HasALinePerWayOfPaying_AndARoundingOffLine()
         {
             var pays = new[]

@@ -147,14 +147,14 @@ namespace ValriRa.confirm.window
 
         private void PrintCheckBox_OnChecked(object sender, RoutedEventArgs e)
         {
-            // Saved under print_js, the key the settlement and refund windows read. The change is
-            // saved as soon as the box is ticked.
-            PrintConfig.Set(PrintConfig.PrintJs, "1");
+            // The VIP and non-VIP cases keep separate print settings. The change is saved as soon
+            // as the box is ticked.
+            PrintConfig.Set(_isVip ? "print_vip_js" : "print_supplier_js", "1");
         }
 
         private void PrintCheckBox_OnUnchecked(object sender, RoutedEventArgs e)
         {
-            PrintConfig.Set(PrintConfig.PrintJs, "0");
+            PrintConfig.Set(_isVip ? "print_vip_js" : "print_supplier_js", "0");
         }
     }
 }

@@ -418,7 +418,7 @@ namespace ValriRa.sale.model
         }
 
         /// <summary>
-        /// 退筐行为件数×单价；按重量销售为单价×净重；其他为单价×件数。费用行的金额是输入的，不在此算
+        /// 退筐行为件数×单价的负数（退还的筐钱）；按重量销售为单价×净重；其他为单价×件数。费用行的金额是输入的，不在此算
         /// </summary>
         private void ResetTotalMoney()
         {
@@ -426,6 +426,8 @@ namespace ValriRa.sale.model
                 return;
             if (SaleProduct.IsProduct && SaleProduct.SaleMode == 1)
                 TotalMoney = MathCalculateUtil.Round(ProductPrice * NetWeight, 2);
+            else if (SaleProduct.IsTy)
+                TotalMoney = -MathCalculateUtil.Round(ProductPrice * ProductCount, 2);
             else
                 TotalMoney = MathCalculateUtil.Round(ProductPrice * ProductCount, 2);
             _totalMoneyAsString = MathCalculateUtil.RoundAsStringWithDecimalExactly(TotalMoney, 2);

@@ -49,7 +49,10 @@ namespace ValriRa.sale.window
             var realMoney = _cashierModel.RealMoney;
             _isSubmitting = true;
             _postSale.PayModes = string.Join(",", pays.Select(p => p.Key.Code));
-            _postSale.RealMoney = realMoney;
+            // The totals checkout gives a sale, with no rounding-off on a change.
+            _postSale.MlMoney = 0;
+            _postSale.RealMoney = _postSale.SaleMoney;
+            _postSale.TotalSaleMoney = _postSale.TotalRealMoney = realMoney;
             _postSale.ReceivedMoney = !_cashierModel.MultiChecked && _cashierModel.PayMode == PayModeEnum.XJ
                 ? Parse(_cashierModel.PayMoney) : realMoney;
             _postSale.PayList = SaleCashier.MakePayList(pays, 0);

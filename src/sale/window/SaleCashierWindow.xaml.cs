@@ -145,6 +145,7 @@ namespace ValriRa.sale.window
             SzMoneyTextBlock.Text = MathCalculateUtil.RoundAsStringWithDecimalExactly(_sale.VipSzMoney.GetValueOrDefault(), 2);
             BasketInMoneyTextBlock.Text = MathCalculateUtil.RoundAsStringWithDecimalExactly(_sale.BasketInMoney.GetValueOrDefault(), 2);
             TotalMoneyTextBlock.Text = MathCalculateUtil.RoundAsStringWithDecimalExactly(_sale.TotalSaleMoney.GetValueOrDefault(), 2);
+            decimal oldRealMoney = _cashierModel.RealMoney;
             _cashierModel.RealMoney = _sale.TotalRealMoney.GetValueOrDefault();
             if (_cashierModel.MultiChecked)
             {
@@ -153,8 +154,9 @@ namespace ValriRa.sale.window
                     _cashierModel.MultiChecked = false;
                     ShowPayMode(false);
                 }
-                else
+                else if (oldRealMoney != _cashierModel.RealMoney)
                 {
+                    // Only a changed amount puts the split back on the first way; the parts typed stay.
                     _cashierModel.PayMoney1 = _cashierModel.RealMoneyAsString;
                 }
             }
@@ -470,7 +472,8 @@ namespace ValriRa.sale.window
         /// Fills the sale's totals from its lines: goods count, weight and money; the expense lines
         /// with money (VipSzItemList, VipSzMoney); the basket returns as negative count and money
         /// (BasketItemList, BasketInCount, BasketInMoney); the total of goods, basket deposit,
-        /// extra charges, expenses and returns; and what is to be paid after the rounding-off.
+        /// extra charges, expenses and returns; and what is to be paid after the rounding-off,
+        /// which is negative on a return.
         /// Null lines leave that part out.
         /// </summary>
         public static void Settle(Sale sale, IEnumerable<VipSzItem> vipSzItems, IEnumerable<BasketModel> basketReturns, decimal mlMoney)
@@ -495,7 +498,8 @@ namespace ValriRa.sale.window
 
             sale.TotalSaleMoney = MathCalculateUtil.Round(sale.SaleMoney.GetValueOrDefault() + sale.BasketMoney.GetValueOrDefault()
                 + sale.ExtraMoney.GetValueOrDefault() + sale.VipSzMoney.GetValueOrDefault() + sale.BasketInMoney.GetValueOrDefault(), 2);
-            sale.MlMoney = MathCalculateUtil.Round(mlMoney, 2);
+            // The rounding-off brings the amount toward zero: a return's is negative.
+            sale.MlMoney = MathCalculateUtil.Round(sale.TotalSaleMoney < 0 ? -mlMoney : mlMoney, 2);
             sale.RealMoney = sale.SaleMoney - sale.MlMoney;
             sale.TotalRealMoney = sale.TotalSaleMoney - sale.MlMoney;
         }
