@@ -141,7 +141,8 @@ public class Store
             case "supply":
                 return type == "JH" ? CreditMoney(d) : type == "JT" ? -CreditMoney(d) : 0;
             case "supplierpay":
-                return type == "GSTK" ? PaidMoney(d) : -PaidMoney(d);
+                // a settlement's discount (mlMoney) clears debt as the money paid does
+                return type == "GSTK" ? PaidMoney(d) : -(PaidMoney(d) + Math.Abs(Dec(d, "mlMoney")));
             case "supplybalance":
                 return type == "DXHS" ? Dec(d, "hsMoney") : 0;
         }

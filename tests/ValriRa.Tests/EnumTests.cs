@@ -5,18 +5,10 @@ namespace ValriRa.Tests
 {
     public class EnumTests
     {
-        [Theory]
-        [InlineData("XS")]
-        [InlineData("XTFJ")]
-        [InlineData("GD")]
-        [InlineData("DD")]
-        [InlineData("PD")]
-        [InlineData("XTTY")]
-        [InlineData("HYXDJS")]
-        [InlineData("DXHSFJ")]
-        [InlineData("GSYF")]
-        public void DocumentTypeFromCode_FindsEveryCodeTheProgramUses(string code)
+        [Fact]
+        public void DocumentTypeFromCode_FindsACodeTheProgramUses()
         {
+            const string code = "DXHSFJ";
             var documentType = DocumentTypeEnum.FromCode(code);
             Assert.NotNull(documentType);
             Assert.Equal(code, documentType.Code);

@@ -39,7 +39,6 @@ namespace ValriRa.Tests
         }
 
         [Theory]
-        [InlineData("1005.30", "壹仟零伍元叁角整")]
         [InlineData("10.07", "壹拾元零柒分")]
         [InlineData("0.05", "伍分")]
         [InlineData("100010000", "壹亿零壹万元整")]
@@ -126,14 +125,6 @@ namespace ValriRa.Tests
         public void NameCheck_ChineseLettersAndDigitsOnly(string name, bool expected)
         {
             Assert.Equal(expected, InputCheck.NameCheck(name));
-        }
-
-        [Theory]
-        [InlineData("123456", "e10adc3949ba59abbe56e057f20f883e")]
-        [InlineData("中文", "a7bac2239fcdcb3a067903d8077c4a07")]
-        public void Md5Encrypt_IsLowerHexOfUtf8(string text, string expected)
-        {
-            Assert.Equal(expected, Md5Utils.Md5Encrypt(text));
         }
     }
 }

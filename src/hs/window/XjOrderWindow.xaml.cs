@@ -13,6 +13,7 @@ using ValriRa.confirm.window;
 using ValriRa.hs.model;
 using ValriRa.main.window;
 using ValriRa.supply.model;
+using ValriRa.supply.service;
 using ValriRa.result;
 using ValriRa.print.utils;
 
@@ -147,13 +148,13 @@ namespace ValriRa.hs.window
                         // The voided slip prints only when printing is on, both print items are
                         // enabled and the server returned data. A print failure is only logged and
                         // the success message still follows.
-                        if (PrintUtils.HasEnablePrint() && ValriRa.print.model.PrintConfig.IsPrintItem("print_xj") && ValriRa.print.model.PrintConfig.IsPrintItem("print_zf") && result.Data != null)
+                        if (PrintUtils.HasEnablePrint() && ValriRa.print.model.PrintConfig.IsPrintItem(IsHs ? "print_hs" : "print_xj") && ValriRa.print.model.PrintConfig.IsPrintItem("print_zf") && result.Data != null)
                         {
                             SupplyBalance data = result.Data;
                             // The server's rejection time is preferred; without it the response's
                             // system time is parsed, and a parse failure lands in the print catch.
                             DateTime time = data?.RejectedTime ?? DateTime.Parse(result.SysTime);
-                            // Only XJ and DXXJ are mapped to their FJ types; other types print
+                            // XJ, DXXJ and DXHS are mapped to their FJ types; other types print
                             // unchanged. This edits the shown model, which is also passed to
                             // RemoveAndReload.
                             if (this._xjOrderModel.SupplyBalance.DocumentType == "XJ")
@@ -164,10 +165,14 @@ namespace ValriRa.hs.window
                             {
                                 this._xjOrderModel.SupplyBalance.DocumentType = "DXXJFJ";
                             }
+                            else if (this._xjOrderModel.SupplyBalance.DocumentType == "DXHS")
+                            {
+                                this._xjOrderModel.SupplyBalance.DocumentType = "DXHSFJ";
+                            }
                             this._xjOrderModel.SupplyBalance.RejectedDescription = postSupplyBalance.Description;
                             this._xjOrderModel.SupplyBalance.RejectedTime = time;
                             this._xjOrderModel.SupplyBalance.RejectedEmployeeName = TenantInfoCache.Employee.EmployeeName;
-                            PrintUtils.PrintSupplyXj(this._xjOrderModel.SupplyBalance, true);
+                            Print(true);
                         }
                     }
                     catch (Exception exc3)
@@ -228,7 +233,25 @@ namespace ValriRa.hs.window
                 return;
             }
             // DoZf passes true after a void; a manual print here passes false.
-            PrintUtils.PrintSupplyXj(this._xjOrderModel.SupplyBalance, false);
+            Print(false);
+        }
+
+        private bool IsHs
+        {
+            get { return _xjOrderModel.SupplyBalance.DocumentType == "DXHS" || _xjOrderModel.SupplyBalance.DocumentType == "DXHSFJ"; }
+        }
+
+        /// <summary>
+        /// A 核算单 (DXHS) prints as after 核算, with its fees and settled money and the supplier's
+        /// balance; a take-down document prints as a take-down.
+        /// </summary>
+        private void Print(bool isDirectly)
+        {
+            SupplyBalance supplyBalance = _xjOrderModel.SupplyBalance;
+            if (IsHs)
+                PrintUtils.PrintSupplyBalance(supplyBalance, SupplierService.SelectAccountBalance(supplyBalance.SupplierId), isDirectly);
+            else
+                PrintUtils.PrintSupplyXj(supplyBalance, isDirectly);
         }
     }
 }

@@ -117,8 +117,7 @@ namespace ValriRa.supply.model
         }
 
         /// <summary>
-        /// Changing the mode does not raise a change notice or recompute SupplyMoney. The
-        /// mode-dependent texts and flags stay stale until another property triggers a refresh.
+        /// Changing the mode recomputes SupplyMoney by the mode now chosen.
         /// </summary>
         public int SupplyMode
         {
@@ -127,6 +126,8 @@ namespace ValriRa.supply.model
             {
                 if (_supplyMode == value) return;
                 _supplyMode = value;
+                ResetTotalMoney();
+                OnPropertyChanged("SupplyMode");
             }
         }
 

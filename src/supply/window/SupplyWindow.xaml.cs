@@ -122,7 +122,10 @@ namespace ValriRa.supply.window
             ResetTotal();
         }
 
-        private void Row_TextChanged(object sender, TextChangedEventArgs e)
+        /// <summary>
+        /// A row's count, weight, price or supply mode changed: its money is recomputed, the totals follow.
+        /// </summary>
+        private void Row_TextChanged(object sender, RoutedEventArgs e)
         {
             ResetTotal();
         }
