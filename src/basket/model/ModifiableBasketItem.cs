@@ -1,7 +1,7 @@
 using System;
-using ValriRa.common;
 using ValriRa.common.model;
 using ValriRa.common.utils;
+using ValriRa.sale.model;
 
 namespace ValriRa.basket.model
 {
@@ -56,16 +56,7 @@ namespace ValriRa.basket.model
             {
                 if (_countAsString == value)
                     return;
-                int theValue = 0;
-                if (!String.IsNullOrWhiteSpace(value) && Int32.TryParse(value, out theValue))
-                {
-                    if (theValue > 99999)
-                    {
-                        theValue = 99999;
-                        value = Convert.ToString(theValue);
-                    }
-                }
-                _count = theValue;
+                _count = ModifiableSaleProduct.ParseCount(ref value, 99999);
                 _countAsString = value;
                 OnPropertyChanged("CountAsString");
                 ResetTotalMoney();
@@ -79,18 +70,7 @@ namespace ValriRa.basket.model
             {
                 if (_priceAsString == value)
                     return;
-                value = InputCheck.MakeDecimalValue(value);
-                decimal theValue = 0;
-                if (!String.IsNullOrWhiteSpace(value))
-                {
-                    theValue = Convert.ToDecimal(value);
-                    if (theValue > 9999.99M)
-                    {
-                        theValue = 9999.99M;
-                        value = Convert.ToString(9999.99M);
-                    }
-                }
-                _price = theValue;
+                _price = ModifiableSaleProduct.ParseUnitValue(ref value);
                 _priceAsString = value;
                 OnPropertyChanged("PriceAsString");
                 ResetTotalMoney();

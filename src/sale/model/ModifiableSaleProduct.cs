@@ -437,7 +437,7 @@ namespace ValriRa.sale.model
         /// <summary>
         /// 整数件数，超出上限时改为上限；非整数文本按0计
         /// </summary>
-        private static int ParseCount(ref string value, int max)
+        internal static int ParseCount(ref string value, int max)
         {
             int theValue = 0;
             if (!String.IsNullOrWhiteSpace(value) && Int32.TryParse(value, out theValue) && theValue > max)
@@ -451,7 +451,7 @@ namespace ValriRa.sale.model
         /// <summary>
         /// 单价或单位皮重，上限9999.99
         /// </summary>
-        private static decimal ParseUnitValue(ref string value)
+        internal static decimal ParseUnitValue(ref string value)
         {
             value = InputCheck.MakeDecimalValue(value);
             decimal theValue = 0;
