@@ -1,7 +1,6 @@
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
-using System.Windows.Input;
 using ValriRa.basket.model;
 using ValriRa.common.byenum;
 using ValriRa.print.utils;
@@ -37,7 +36,7 @@ namespace ValriRa.basket.window
 
         protected override TextBox PayMoneyBox => PayMoneyTextBox;
 
-        private async void Confirm_OnClick(object sender, RoutedEventArgs e)
+        protected override async void Confirm_OnClick(object sender, RoutedEventArgs e)
         {
             if (_isSubmitting) return;
             var pays = MakePays();
@@ -51,22 +50,6 @@ namespace ValriRa.basket.window
             await Submit("/tenant/baskets", _postBasket, "print_ytk", b => b.VipId,
                 (b, balance) => PrintUtils.PrintBasket(b, balance, false),
                 (b, zf, fresh) => _page.ResetAfterModify(b, zf, fresh, false));
-        }
-
-        private void Header_MouseDown(object sender, MouseButtonEventArgs e)
-        {
-            DragMove();
-        }
-
-        private void Close_Click(object sender, RoutedEventArgs e)
-        {
-            Close();
-        }
-
-        private void Window_OnKeyDown(object sender, KeyEventArgs e)
-        {
-            if (e.Key == Key.Escape) Close();
-            else if (e.Key == Key.Enter) Confirm_OnClick(null, null);
         }
     }
 }

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Controls;
+using System.Windows.Input;
 using ValriRa.app;
 using ValriRa.basket.model;
 using ValriRa.common;
@@ -17,8 +18,9 @@ using ValriRa.vip.service;
 namespace ValriRa.sale.window
 {
     /// <summary>
-    /// What ModifySaleCashierWindow and BasketCashierWindow share: the payment of an edited document on
-    /// a BasketCashierModel (one way or split over two), the pay checks, and sending it with PUT.
+    /// What ModifySaleCashierWindow and BasketCashierWindow share: the header, close and key handlers,
+    /// the payment of an edited document on a BasketCashierModel (one way or split over two), the pay
+    /// checks, and sending it with PUT.
     /// </summary>
     public abstract class ModifyCashierWindow : Window
     {
@@ -28,6 +30,25 @@ namespace ValriRa.sale.window
 
         /// <summary>The received-money box of the window's markup.</summary>
         protected abstract TextBox PayMoneyBox { get; }
+
+        /// <summary>Takes the payment; Enter does the same.</summary>
+        protected abstract void Confirm_OnClick(object sender, RoutedEventArgs e);
+
+        protected void Header_MouseDown(object sender, MouseButtonEventArgs e)
+        {
+            DragMove();
+        }
+
+        protected void Close_Click(object sender, RoutedEventArgs e)
+        {
+            Close();
+        }
+
+        protected void Window_OnKeyDown(object sender, KeyEventArgs e)
+        {
+            if (e.Key == Key.Escape) Close();
+            else if (e.Key == Key.Enter) Confirm_OnClick(null, null);
+        }
 
         /// <summary>
         /// After the amount due is set: offers balance (YE) and credit (SZ) only for a customer and shows it.

@@ -1,7 +1,6 @@
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
-using System.Windows.Input;
 using ValriRa.basket.model;
 using ValriRa.common.byenum;
 using ValriRa.common.utils;
@@ -41,7 +40,7 @@ namespace ValriRa.sale.window
 
         protected override TextBox PayMoneyBox => PayMoneyTextBox;
 
-        private async void Confirm_OnClick(object sender, RoutedEventArgs e)
+        protected override async void Confirm_OnClick(object sender, RoutedEventArgs e)
         {
             if (_isSubmitting) return;
             var pays = MakePays();
@@ -59,22 +58,6 @@ namespace ValriRa.sale.window
             await Submit("/tenant/sales", _postSale, "print_xs", s => s.VipId,
                 (s, balance) => PrintUtils.PrintSale(s, balance, false),
                 (s, zf, fresh) => _page.UpdateSale(s, zf, fresh, false));
-        }
-
-        private void Header_MouseDown(object sender, MouseButtonEventArgs e)
-        {
-            DragMove();
-        }
-
-        private void Close_Click(object sender, RoutedEventArgs e)
-        {
-            Close();
-        }
-
-        private void Window_OnKeyDown(object sender, KeyEventArgs e)
-        {
-            if (e.Key == Key.Escape) Close();
-            else if (e.Key == Key.Enter) Confirm_OnClick(null, null);
         }
     }
 }
