@@ -1,9 +1,5 @@
-using System.Collections.Generic;
-using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Input;
-using ValriRa.common;
-using ValriRa.common.utils;
 using ValriRa.supplier.model;
 using ValriRa.supply.model;
 
@@ -22,19 +18,12 @@ namespace ValriRa.supply.window
             Owner = owner;
             _supplierPay = supplierPay;
             Title = "核算单明细";
-            HeaderTextBlock.Text = "单号:" + supplierPay.PayCode + "  金额:"
-                                   + MathCalculateUtil.RoundAsStringWithDecimalExactly(supplierPay.PayMoney.GetValueOrDefault(), 2);
+            HeaderTextBlock.Text = PaySupplyListWindow.Header(supplierPay);
         }
 
         private async void Window_OnLoaded(object sender, RoutedEventArgs e)
         {
-            var result = await Task.Run(() => ByHttpClient.Get<List<SupplyBalance>>("/tenant/supplier/pays/" + _supplierPay.Id + "/supply-balances"));
-            if (result.Code != "1")
-            {
-                ByHttpClient.HandleErrorMessage(result, this);
-                return;
-            }
-            OrderListView.ItemsSource = result.Data;
+            await PaySupplyListWindow.Load<SupplyBalance>(this, _supplierPay, "supply-balances", OrderListView);
         }
 
         private void Window_OnKeyDown(object sender, KeyEventArgs e)
