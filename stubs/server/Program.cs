@@ -87,7 +87,7 @@ IResult Login(JsonNode b, HttpContext c, bool withEmployee)
         }
         var token = Guid.NewGuid().ToString("N");
         store.Sessions[token] = new Session
-            { Token = token, TenantId = tenantId, EmployeeId = Str(emp, "id"), EmployeeName = Str(emp, "employeeName") };
+            { TenantId = tenantId, EmployeeId = Str(emp, "id"), EmployeeName = Str(emp, "employeeName") };
         c.Response.Headers["token"] = token;
         var data = new JsonObject
         {

@@ -1,13 +1,10 @@
 // In-memory store of the stand-in server (see Program.cs): seeded from seed.json, every row a JSON object with
 // camelCase names as the client's Newtonsoft models read them. Rows carry tenantId; each change stamps the row so
 // that sync-data hands out what changed since the client's lstmp. One lock guards everything.
-using System.Security.Cryptography;
-using System.Text;
 using System.Text.Json.Nodes;
 
 public class Session
 {
-    public string Token;
     public long TenantId;
     public string EmployeeId;
     public string EmployeeName;
@@ -81,7 +78,6 @@ public class Store
     public static string Fmt(DateTime t) => t.ToString("yyyy-MM-dd HH:mm:ss");
     public static string Str(JsonNode n, string key) => n?[key] is JsonValue v ? v.ToString() : null;
     public static decimal Dec(JsonNode n, string key) => decimal.TryParse(Str(n, key), out var d) ? d : 0m;
-    public static string Md5(string s) => Convert.ToHexStringLower(MD5.HashData(Encoding.UTF8.GetBytes(s)));
     public string NextId() => (++_seq).ToString();
     public void Touch(JsonObject row) => _stamps[row] = NowMs();
     public long Stamp(JsonObject row) => _stamps.TryGetValue(row, out var s) ? s : 0;
@@ -216,7 +212,7 @@ public class Store
     void FillSupplierPay(JsonObject pay, long tenantId)
     {
         var supplier = Find("supplier", tenantId, Str(pay, "supplierId"));
-        pay["payCode"] ??= Str(pay, "documentType") + DateTime.Now.ToString("yyyyMMdd") + Str(pay, "id");
+        pay["payCode"] ??= Code(pay);
         pay["supplierCode"] = Str(supplier, "supplierCode");
         pay["supplierName"] = Str(supplier, "supplierName");
         pay["supplierMobilePhone"] = Str(supplier, "mobilePhone");
@@ -243,7 +239,7 @@ public class Store
         }
         if (supply["carNo"] != null) batch["carNo"] = Str(supply, "carNo");
         Touch(batch);
-        supply["supplyCode"] ??= Str(supply, "documentType") + DateTime.Now.ToString("yyyyMMdd") + Str(supply, "id");
+        supply["supplyCode"] ??= Code(supply);
         supply["supplyBatchCode"] = Str(batch, "batchCode");
         supply["supplyBatchState"] = State(batch);
         supply["supplierCode"] = Str(supplier, "supplierCode");
@@ -474,11 +470,11 @@ public class Store
             doc["vipCode"] ??= Str(walkIn, "vipCode");
         }
         Stamp(doc, s);
-        if (k.Coll == "vippay") doc["payCode"] ??= Str(doc, "documentType") + DateTime.Now.ToString("yyyyMMdd") + Str(doc, "id");
+        if (k.Coll == "vippay") doc["payCode"] ??= Code(doc);
         if (k.Coll == "basket") doc["basketCode"] ??= Code(doc);
         if (k.Coll == "vipsz") doc["szCode"] ??= Code(doc);
         SetSettled(settled, 9);
-        if (k.Coll is "sale" or "pendingsale") doc["saleCode"] ??= Str(doc, "documentType") + DateTime.Now.ToString("yyyyMMdd") + Str(doc, "id");
+        if (k.Coll is "sale" or "pendingsale") doc["saleCode"] ??= Code(doc);
         if (k.Coll == "supply") BuildProducts(doc, s.TenantId);
         if (k.Coll == "supplierpay") FillSupplierPay(doc, s.TenantId);
         if (k.Coll == "supplybalance" && Str(doc, "documentType") == "DXHS") SetBatchState(s.TenantId, Str(doc, "supplyBatchId"), 3);
