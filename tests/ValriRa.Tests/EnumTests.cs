@@ -13,6 +13,8 @@ namespace ValriRa.Tests
             Assert.NotNull(documentType);
             Assert.Equal(code, documentType.Code);
             Assert.False(string.IsNullOrEmpty(documentType.Name));
+            Assert.Same(DocumentTypeEnum.ZC, DocumentTypeEnum.FromCode("ZC"));
+            Assert.Equal("ZCFJ", DocumentTypeEnum.ZCFJ.ToString());
         }
 
         [Fact]
@@ -20,13 +22,6 @@ namespace ValriRa.Tests
         {
             Assert.Null(DocumentTypeEnum.FromCode("JSHX"));
             Assert.Null(DocumentTypeEnum.FromCode(null));
-        }
-
-        [Fact]
-        public void DocumentType_ComparesByInstanceAndPrintsAsCode()
-        {
-            Assert.Same(DocumentTypeEnum.ZC, DocumentTypeEnum.FromCode("ZC"));
-            Assert.Equal("ZCFJ", DocumentTypeEnum.ZCFJ.ToString());
         }
 
         [Theory]
