@@ -45,6 +45,7 @@ namespace ValriRa.vip.window
         {
             if (_loading) return;
             _loading = true;
+            var needReload = false;
             try
             {
                 if (_byPage.PageIndex < 0) _byPage.PageIndex = 0;
@@ -54,7 +55,7 @@ namespace ValriRa.vip.window
                     url += "&kw=" + _vipListModel.Keyword.Trim();
                 LoadingWindow.Current.Show(this);
                 var result = await Task.Run(() => ByHttpClient.Get<List<Vip>>(url,
-                    new Dictionary<string, string> { { "Lcyg-Query-Count", "1" } }));
+                    new Dictionary<string, string> { { Constants.QueryCount, "1" } }));
                 LoadingWindow.Current.Hide();
                 if (result.Code != "1")
                 {
@@ -65,8 +66,7 @@ namespace ValriRa.vip.window
                 if (list.Count == 0 && _byPage.PageIndex > 0)
                 {
                     _byPage.PageIndex -= 1;
-                    _loading = false;
-                    RetrieveVips();
+                    needReload = true;
                     return;
                 }
                 _byPage.Count = result.Total;
@@ -82,6 +82,8 @@ namespace ValriRa.vip.window
             {
                 LoadingWindow.Current.Hide();
                 _loading = false;
+                // The reload runs after the guard is cleared, or the guard would drop it.
+                if (needReload) RetrieveVips();
             }
         }
 

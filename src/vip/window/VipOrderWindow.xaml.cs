@@ -146,10 +146,21 @@ namespace ValriRa.vip.window
             return 0;
         }
 
+        /// <summary>
+        /// GET url as T; a failure is shown here.
+        /// </summary>
+        private async Task<Result<T>> Get<T>(string url, Dictionary<string, string> headers = null)
+        {
+            var result = await Task.Run(() => ByHttpClient.Get<T>(url, headers));
+            if (result.Code != "1") ByHttpClient.HandleErrorMessage(result, this);
+            return result;
+        }
+
         private async void RetrieveDocs()
         {
             if (_loading) return;
             _loading = true;
+            var needReload = false;
             try
             {
                 ShowDoc(null);
@@ -160,7 +171,7 @@ namespace ValriRa.vip.window
                     url += "&st=" + DateTimeUtils.GetDateStartTimestamp(StartDatePicker.SelectedDate.Value);
                 if (EndDatePicker.SelectedDate.HasValue)
                     url += "&et=" + DateTimeUtils.GetDateEndTimestamp(EndDatePicker.SelectedDate.Value);
-                var headers = new Dictionary<string, string> { { "Lcyg-Query-Count", "1" } };
+                var headers = new Dictionary<string, string> { { Constants.QueryCount, "1" } };
                 var path = _docPath;
                 LoadingWindow.Current.Show(this);
                 long total;
@@ -168,21 +179,18 @@ namespace ValriRa.vip.window
                 IEnumerable<object> docs;
                 if (path == "sales")
                 {
-                    var result = await Task.Run(() => ByHttpClient.Get<List<Sale>>(url, headers));
+                    var result = await Get<List<Sale>>(url, headers);
                     code = result.Code; total = result.Total; docs = result.Data;
-                    if (code != "1") ByHttpClient.HandleErrorMessage(result, this);
                 }
                 else if (path == "baskets")
                 {
-                    var result = await Task.Run(() => ByHttpClient.Get<List<Basket>>(url, headers));
+                    var result = await Get<List<Basket>>(url, headers);
                     code = result.Code; total = result.Total; docs = result.Data;
-                    if (code != "1") ByHttpClient.HandleErrorMessage(result, this);
                 }
                 else
                 {
-                    var result = await Task.Run(() => ByHttpClient.Get<List<VipSz>>(url, headers));
+                    var result = await Get<List<VipSz>>(url, headers);
                     code = result.Code; total = result.Total; docs = result.Data;
-                    if (code != "1") ByHttpClient.HandleErrorMessage(result, this);
                 }
                 LoadingWindow.Current.Hide();
                 if (code != "1" || path != _docPath) return;
@@ -191,8 +199,7 @@ namespace ValriRa.vip.window
                 if (list.Count == 0 && _pageInfo.PageIndex > 0)
                 {
                     _pageInfo.PageIndex -= 1;
-                    _loading = false;
-                    RetrieveDocs();
+                    needReload = true;
                     return;
                 }
                 _pageInfo.Count = total;
@@ -205,6 +212,8 @@ namespace ValriRa.vip.window
             {
                 LoadingWindow.Current.Hide();
                 _loading = false;
+                // The reload runs after the guard is cleared, or the guard would drop it.
+                if (needReload) RetrieveDocs();
             }
         }
 
@@ -223,18 +232,18 @@ namespace ValriRa.vip.window
             {
                 if (doc is Sale)
                 {
-                    var result = await Task.Run(() => ByHttpClient.Get<Sale>(url));
-                    if (result.Code == "1") full = result.Data; else ByHttpClient.HandleErrorMessage(result, this);
+                    var result = await Get<Sale>(url);
+                    if (result.Code == "1") full = result.Data;
                 }
                 else if (doc is Basket)
                 {
-                    var result = await Task.Run(() => ByHttpClient.Get<Basket>(url));
-                    if (result.Code == "1") full = result.Data; else ByHttpClient.HandleErrorMessage(result, this);
+                    var result = await Get<Basket>(url);
+                    if (result.Code == "1") full = result.Data;
                 }
                 else
                 {
-                    var result = await Task.Run(() => ByHttpClient.Get<VipSz>(url));
-                    if (result.Code == "1") full = result.Data; else ByHttpClient.HandleErrorMessage(result, this);
+                    var result = await Get<VipSz>(url);
+                    if (result.Code == "1") full = result.Data;
                 }
             }
             finally
