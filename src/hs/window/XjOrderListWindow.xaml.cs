@@ -95,7 +95,7 @@ namespace ValriRa.hs.window
             if (page.PageIndex < 0) page.PageIndex = 0;
             string url = $"{path}&pageIndex={page.PageIndex + 1}&pageSize={page.PageSize}";
             var result = await Task.Run(() => ByHttpClient.Get<List<T>>(url,
-                new Dictionary<string, string>(1) { { "Lcyg-Query-Count", "1" } }, true));
+                new Dictionary<string, string>(1) { { Constants.QueryCount, "1" } }, true));
             if (result.Code == "1")
             {
                 page.Count = result.Total;

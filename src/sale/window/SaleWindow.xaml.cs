@@ -171,7 +171,7 @@ namespace ValriRa.sale.window
                 new Dictionary<string, string>(2)
                 {
                     {"Lcyg-Query-Stat", "0"},
-                    {"Lcyg-Query-Count", "1"}
+                    {Constants.QueryCount, "1"}
                 }, true);
             if (result.Code == "1")
             {

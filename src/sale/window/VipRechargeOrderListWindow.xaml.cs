@@ -46,7 +46,7 @@ namespace ValriRa.sale.window
                 var url = $"/tenant/vip/pays?vipId={_vip.Id}&sortType=desc&pageIndex={_byPage.PageIndex + 1}&pageSize={_byPage.PageSize}";
                 LoadingWindow.Current.Show(this);
                 var result = await Task.Run(() => ByHttpClient.Get<List<VipPay>>(url,
-                    new Dictionary<string, string> { { "Lcyg-Query-Count", "1" } }));
+                    new Dictionary<string, string> { { Constants.QueryCount, "1" } }));
                 LoadingWindow.Current.Hide();
                 if (result.Code != "1")
                 {

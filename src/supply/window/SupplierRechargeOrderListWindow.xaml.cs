@@ -48,7 +48,7 @@ namespace ValriRa.supply.window
             {
                 var url = "/tenant/supplier/pays?supplierId=" + _supplier.Id + "&sortType=desc&pageIndex=" + _pageIndex + "&pageSize=" + PageSize;
                 LoadingWindow.Current.Show(this);
-                var result = await Task.Run(() => ByHttpClient.Get<List<SupplierPay>>(url, new Dictionary<string, string> { { "Lcyg-Query-Count", "1" } }));
+                var result = await Task.Run(() => ByHttpClient.Get<List<SupplierPay>>(url, new Dictionary<string, string> { { Constants.QueryCount, "1" } }));
                 LoadingWindow.Current.Hide();
                 if (result.Code != "1")
                 {
