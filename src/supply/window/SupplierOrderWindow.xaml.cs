@@ -72,6 +72,7 @@ namespace ValriRa.supply.window
         public void Reload()
         {
             _pageIndex = 1;
+            ShowBalance();
             RetrieveSupplies();
         }
 
@@ -89,7 +90,6 @@ namespace ValriRa.supply.window
             _loading = true;
             try
             {
-                ShowBalance();
                 var url = "/tenant/supplies?supplierId=" + _supplier.Id + "&sortType=desc&pageIndex=" + _pageIndex + "&pageSize=" + PageSize;
                 LoadingWindow.Current.Show(this);
                 var result = await Task.Run(() => ByHttpClient.Get<List<Supply>>(url, new Dictionary<string, string> { { Constants.QueryCount, "1" } }));
