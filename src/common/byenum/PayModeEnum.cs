@@ -1,4 +1,7 @@
+using System;
 using System.Collections.Generic;
+using ValriRa.common.utils;
+using ValriRa.pay.model;
 
 namespace ValriRa.common.byenum
 {
@@ -37,6 +40,42 @@ namespace ValriRa.common.byenum
             if (code == null) return null;
             PayModeEnum payMode;
             return ByCode.TryGetValue(code, out payMode) ? payMode : null;
+        }
+
+        /// <summary>
+        /// 支付方式 for showing and printing, by the rule of SupplierDz.ZFFS: one pay line by its name;
+        /// two by name and amount ("现金100.00+赊账50.00"), or by the other name alone beside a YH
+        /// line; without pay lines the names of the codes in payModes, YH left out.
+        /// </summary>
+        public static string Describe(List<Pay> payList, string payModes)
+        {
+            if (payList != null && payList.Count > 0)
+            {
+                PayModeEnum payMode0 = FromCode(payList[0].PayMode);
+                if (payList.Count == 1)
+                    return payMode0.Name;
+                PayModeEnum payMode1 = FromCode(payList[1].PayMode);
+                if (payMode0.Code == "YH")
+                    return payMode1.Name;
+                if (payMode1.Code == "YH")
+                    return payMode0.Name;
+                return payMode0.Name + MathCalculateUtil.RoundAsStringWithDecimalExactly(Math.Abs(payList[0].Money.GetValueOrDefault()), 2)
+                    + "+" + payMode1.Name + MathCalculateUtil.RoundAsStringWithDecimalExactly(Math.Abs(payList[1].Money.GetValueOrDefault()), 2);
+            }
+            if (String.IsNullOrWhiteSpace(payModes))
+                return "";
+            if (payModes.IndexOf(',') > 0)
+            {
+                String result = "";
+                foreach (String x in payModes.Split(','))
+                {
+                    if (x == "YH")
+                        continue;
+                    result += FromCode(x).Name + "+";
+                }
+                return result.Length > 0 ? result.Substring(0, result.Length - 1) : "";
+            }
+            return FromCode(payModes).Name;
         }
 
         public override string ToString()

@@ -117,36 +117,7 @@ namespace ValriRa.sale.model
         /// </summary>
         public string ZFFS
         {
-            get
-            {
-                if (PayList != null && PayList.Count > 0)
-                {
-                    PayModeEnum payMode0 = PayModeEnum.FromCode(PayList[0].PayMode);
-                    if (PayList.Count == 1)
-                        return payMode0.Name;
-                    PayModeEnum payMode1 = PayModeEnum.FromCode(PayList[1].PayMode);
-                    if (payMode0.Code == "YH")
-                        return payMode1.Name;
-                    if (payMode1.Code == "YH")
-                        return payMode0.Name;
-                    return payMode0.Name + MathCalculateUtil.RoundAsStringWithDecimalExactly(Math.Abs(PayList[0].Money.GetValueOrDefault()), 2)
-                        + "+" + payMode1.Name + MathCalculateUtil.RoundAsStringWithDecimalExactly(Math.Abs(PayList[1].Money.GetValueOrDefault()), 2);
-                }
-                if (String.IsNullOrWhiteSpace(PayModes))
-                    return "";
-                if (PayModes.IndexOf(',') > 0)
-                {
-                    String result = "";
-                    foreach (String x in PayModes.Split(','))
-                    {
-                        if (x == "YH")
-                            continue;
-                        result += PayModeEnum.FromCode(x).Name + "+";
-                    }
-                    return result.Length > 0 ? result.Substring(0, result.Length - 1) : "";
-                }
-                return PayModeEnum.FromCode(PayModes).Name;
-            }
+            get { return PayModeEnum.Describe(PayList, PayModes); }
         }
     }
 }
