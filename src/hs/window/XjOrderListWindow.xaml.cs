@@ -46,9 +46,11 @@ namespace ValriRa.hs.window
             RetrieveSupplyBalances();
         }
 
+        /// <summary>
+        /// After a void: the reload drops the document (the one passed is a fetched copy, not a row of the list).
+        /// </summary>
         public void RemoveAndReload(SupplyBalance supplyBalance)
         {
-            _observedSupplyBalances.Remove(supplyBalance);
             Reload();
         }
 
