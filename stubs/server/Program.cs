@@ -358,7 +358,8 @@ app.MapPut("/api/tenant/suppliers", async Task<IResult> (HttpContext c) =>
     }
 });
 
-// What a supplier payment settled: the documents named in its supplierQkList (supplies, or settlements).
+// What a supplier payment settled: the documents named in its supplierQkList (supplies, or settlements), and
+// for each supply named there its batch's 核算单 (DXHS).
 foreach (var (path, coll) in new[] { ("supplies", "supply"), ("supply-balances", "supplybalance") })
     app.MapGet("/api/tenant/supplier/pays/{id}/" + path, (HttpContext c, string id) =>
     {
@@ -367,7 +368,10 @@ foreach (var (path, coll) in new[] { ("supplies", "supply"), ("supply-balances",
             var pay = store.Find("supplierpay", S(c).TenantId, id);
             if (pay == null) return Reply("data.000002", "单据不存在！");
             var ids = (pay["supplierQkList"]?.AsArray() ?? new JsonArray()).Select(q => Str(q, "id")).ToHashSet();
-            return Ok(new JsonArray(store.Of(coll, S(c).TenantId).Where(d => ids.Contains(Str(d, "id")))
+            var batches = store.Of("supply", S(c).TenantId).Where(d => ids.Contains(Str(d, "id")))
+                .Select(d => Str(d, "supplyBatchId")).ToHashSet();
+            return Ok(new JsonArray(store.Of(coll, S(c).TenantId).Where(d => ids.Contains(Str(d, "id"))
+                    || Str(d, "documentType") == "DXHS" && batches.Contains(Str(d, "supplyBatchId")))
                 .Select(d => (JsonNode)d.DeepClone()).ToArray()));
         }
     });
