@@ -277,8 +277,11 @@ namespace ValriRa.basket.page
                         }
 
                     }
-                    catch (Exception)
+                    catch (Exception ex)
                     {
+                        App.log.Error(ex.Message);
+                        App.log.Error(ex.StackTrace);
+                        return;
                     }
                     finally
                     {
