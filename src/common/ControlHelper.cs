@@ -24,9 +24,9 @@ namespace ValriRa.common
                 {
                     childList.Add((T)child);
                 }
-                // Descendants are searched with an empty name, so the name filter applies only to
-                // direct children, while deeper T elements are always added.
-                childList.AddRange(GetChildObjects<T>(child, ""));
+                // Descendants are searched with the same name, so the name filter applies at every
+                // depth.
+                childList.AddRange(GetChildObjects<T>(child, name));
             }
             return childList;
         }
