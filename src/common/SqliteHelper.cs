@@ -844,10 +844,9 @@ namespace ValriRa.common
                                             case "System.Boolean":
                                             case "System.Nullable`1[System.Boolean]":
                                                 // Convert.ToBoolean on a string accepts only "True"
-                                                // or "False" in any case. The 0/1 stored in TINYINT
-                                                // flag columns throws here, and the failure is
-                                                // logged per property.
-                                                value =  Convert.ToBoolean(outputInfo);
+                                                // or "False" in any case, so the 0/1 stored in TINYINT
+                                                // flag columns is mapped first.
+                                                value = outputInfo == "0" || outputInfo == "1" ? outputInfo == "1" : Convert.ToBoolean(outputInfo);
                                                 break;
                                         }
                                     }
@@ -958,6 +957,7 @@ namespace ValriRa.common
                                 // order is the execution order, and each statement runs and
                                 // commits on its own.
                                 cmd.CommandText = tm.Sql;
+                                cmd.Parameters.Clear();
                                 if (tm.SqLiteParameters != null) 
                                     cmd.Parameters.AddRange(tm.SqLiteParameters);
                                 cmd.ExecuteNonQuery();
