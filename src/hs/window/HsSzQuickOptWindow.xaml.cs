@@ -273,7 +273,7 @@ namespace ValriRa.hs.window
             if (sz == null) return;
 
             _observedSummary.Count = _observedSummary.Count + 1;
-            _observedSzList.Add(sz);
+            _observedSzList?.Add(sz);
             _observedSummary.TotalMoney = MathCalculateUtil.Round(_observedSummary.TotalMoney + sz.Money, 2);
 
             Reset();
