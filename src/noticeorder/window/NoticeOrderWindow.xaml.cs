@@ -110,6 +110,10 @@ namespace ValriRa.noticeorder.window
                 // "| |" 为分隔符，在customerNoticeService里使用到
                 _noticeOrderWrapper.Description = noticeOrder.Description.Replace("| |", " ");
             }
+            else
+            {
+                _noticeOrderWrapper.Description = string.Empty;
+            }
             _noticeOrderWrapper.OrderCode = noticeOrder.OrderCode;
       }
         public void UpdateOrderCount()
