@@ -393,8 +393,9 @@ namespace ValriRa.pending.window
         private void SaleOrderListBox_OnMouseUp(object sender, MouseButtonEventArgs e)
         {
             var item = (PendingSale) SaleOrderListBox.SelectedItem;
+            if (item == null) return;
             // Clicking the order that is already selected does not reload it.
-            if (item.Id == _selectedObservedSale.Id) return;
+            if (_selectedObservedSale != null && item.Id == _selectedObservedSale.Id) return;
 
             _selectedObservedSale = item;
 
