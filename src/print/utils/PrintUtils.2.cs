@@ -448,7 +448,7 @@ namespace ValriRa.print.utils
                 }
 
                 tagStr = "";
-                var description = sale.ModifiedDescription;
+                var description = System.Security.SecurityElement.Escape(sale.ModifiedDescription);
                 if (!string.IsNullOrWhiteSpace(description))
                 {
                     tagStr += "<Paragraph BorderBrush='#666' BorderThickness='0 1 0 0' Margin='0 5 0 0' Padding='0 5 0 0' TextAlignment='Left'>备注:" + description;
@@ -466,7 +466,7 @@ namespace ValriRa.print.utils
                     {
                         tagStr += "<LineBreak/>作废:";
                     }
-                    tagStr += "(" + sale.RejectedEmployeeName + " " + sale.RejectedTime.GetValueOrDefault().ToString("MM-dd HH:mm") + ")" + sale.RejectedDescription;
+                    tagStr += "(" + System.Security.SecurityElement.Escape(sale.RejectedEmployeeName) + " " + sale.RejectedTime.GetValueOrDefault().ToString("MM-dd HH:mm") + ")" + System.Security.SecurityElement.Escape(sale.RejectedDescription);
                 }
                 if (tagStr != "")
                 {
