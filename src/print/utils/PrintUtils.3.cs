@@ -1,4 +1,5 @@
 using System;
+using System.Security;
 using System.Threading.Tasks;
 using ValriRa.common.utils;
 using ValriRa.pending.model;
@@ -41,8 +42,8 @@ namespace ValriRa.print.utils
                 //租户行展示处理 
                 rt = rt.Replace("#{TenantName}", "<Paragraph TextAlignment='Center' FontSize='#{FontSizeTitle}'>" + MakeTenantName(pendingSale.DocumentType, true) + "</Paragraph>");
                 // A missing CreatedTime prints as the DateTime default instead of failing. Names
-                // and codes are inserted into the XAML without escaping.
-                String empolyeeInfo = "<Paragraph Margin='0 5 0 0' TextAlignment='Left'>时间:" + pendingSale.CreatedTime.GetValueOrDefault().ToString("yyyy-MM-dd HH:mm:ss") + "<LineBreak/>单号:" + pendingSale.SaleCode + "<LineBreak/>职员:" + pendingSale.EmployeeName + "<LineBreak/>客户:" + pendingSale.VipName + "</Paragraph>";
+                // and codes are escaped before they are inserted into the XAML.
+                String empolyeeInfo = "<Paragraph Margin='0 5 0 0' TextAlignment='Left'>时间:" + pendingSale.CreatedTime.GetValueOrDefault().ToString("yyyy-MM-dd HH:mm:ss") + "<LineBreak/>单号:" + SecurityElement.Escape(pendingSale.SaleCode) + "<LineBreak/>职员:" + SecurityElement.Escape(pendingSale.EmployeeName) + "<LineBreak/>客户:" + SecurityElement.Escape(pendingSale.VipName) + "</Paragraph>";
                 rt = rt.Replace("#{Header}", empolyeeInfo);
 
                 //商品
@@ -77,7 +78,7 @@ namespace ValriRa.print.utils
                             {
                                 ExtraInfo += "<LineBreak/>";
                             }
-                            ExtraInfo += ExtraName + "(" + item.ProductName + "):<LineBreak/>" + PrintTemplate.WrapperByLargeFontSizeRun(Math.Abs(item.ExtraCount.GetValueOrDefault()) + "×" + MathCalculateUtil.RoundAsStringWithDecimalExactly(Math.Abs(item.ExtraPrice.GetValueOrDefault()), 2) + "=" + MathCalculateUtil.RoundAsStringWithDecimalExactly(Math.Abs(item.ExtraMoney.GetValueOrDefault()), 2));
+                            ExtraInfo += ExtraName + "(" + SecurityElement.Escape(item.ProductName) + "):<LineBreak/>" + PrintTemplate.WrapperByLargeFontSizeRun(Math.Abs(item.ExtraCount.GetValueOrDefault()) + "×" + MathCalculateUtil.RoundAsStringWithDecimalExactly(Math.Abs(item.ExtraPrice.GetValueOrDefault()), 2) + "=" + MathCalculateUtil.RoundAsStringWithDecimalExactly(Math.Abs(item.ExtraMoney.GetValueOrDefault()), 2));
                         }
                         if (item.BasketCount.GetValueOrDefault() != 0)
                         {
@@ -85,7 +86,7 @@ namespace ValriRa.print.utils
                             {
                                 BasketInfo += "<LineBreak/>";
                             }
-                            BasketInfo += "押筐(" + item.ProductName + "):<LineBreak/>" + PrintTemplate.WrapperByLargeFontSizeRun(Math.Abs(item.BasketCount.GetValueOrDefault()) + "×" + MathCalculateUtil.RoundAsStringWithDecimalExactly(Math.Abs(item.BasketPrice.GetValueOrDefault()), 2) + "=" + MathCalculateUtil.RoundAsStringWithDecimalExactly(Math.Abs(item.BasketMoney.GetValueOrDefault()), 2));
+                            BasketInfo += "押筐(" + SecurityElement.Escape(item.ProductName) + "):<LineBreak/>" + PrintTemplate.WrapperByLargeFontSizeRun(Math.Abs(item.BasketCount.GetValueOrDefault()) + "×" + MathCalculateUtil.RoundAsStringWithDecimalExactly(Math.Abs(item.BasketPrice.GetValueOrDefault()), 2) + "=" + MathCalculateUtil.RoundAsStringWithDecimalExactly(Math.Abs(item.BasketMoney.GetValueOrDefault()), 2));
                         }
                         // "***" stands in for any value whose print switch is off. If a quantity
                         // is enabled but both count and weight are zero, it also stays "***".
@@ -132,7 +133,7 @@ namespace ValriRa.print.utils
                         {
                             ProductInfo += "<Paragraph Padding='0 5 0 0' TextAlignment='Left'>";
                         }
-                        ProductInfo += item.ProductName;
+                        ProductInfo += SecurityElement.Escape(item.ProductName);
                         if (item.PeelFlag != null && item.PeelFlag.GetValueOrDefault() == 1)
                         {
                             // Gross weight is computed as tare plus net product weight, then made
@@ -164,7 +165,7 @@ namespace ValriRa.print.utils
                             {
                                 ExtraInfo += "<LineBreak/>";
                             }
-                            ExtraInfo += ExtraName + "(" + item.ProductName + "):" + (Math.Abs(item.ExtraCount.GetValueOrDefault()) + "×" + MathCalculateUtil.RoundAsStringWithDecimalExactly(Math.Abs(item.ExtraPrice.GetValueOrDefault()), 2) + "=" + MathCalculateUtil.RoundAsStringWithDecimalExactly(Math.Abs(item.ExtraMoney.GetValueOrDefault()), 2));
+                            ExtraInfo += ExtraName + "(" + SecurityElement.Escape(item.ProductName) + "):" + (Math.Abs(item.ExtraCount.GetValueOrDefault()) + "×" + MathCalculateUtil.RoundAsStringWithDecimalExactly(Math.Abs(item.ExtraPrice.GetValueOrDefault()), 2) + "=" + MathCalculateUtil.RoundAsStringWithDecimalExactly(Math.Abs(item.ExtraMoney.GetValueOrDefault()), 2));
                         }
                         if (item.BasketCount.GetValueOrDefault() != 0)
                         {
@@ -172,7 +173,7 @@ namespace ValriRa.print.utils
                             {
                                 BasketInfo += "<LineBreak/>";
                             }
-                            BasketInfo += "押筐(" + item.ProductName + "):" + (Math.Abs(item.BasketCount.GetValueOrDefault()) + "×" + MathCalculateUtil.RoundAsStringWithDecimalExactly(Math.Abs(item.BasketPrice.GetValueOrDefault()), 2) + "=" + MathCalculateUtil.RoundAsStringWithDecimalExactly(Math.Abs(item.BasketMoney.GetValueOrDefault()), 2));
+                            BasketInfo += "押筐(" + SecurityElement.Escape(item.ProductName) + "):" + (Math.Abs(item.BasketCount.GetValueOrDefault()) + "×" + MathCalculateUtil.RoundAsStringWithDecimalExactly(Math.Abs(item.BasketPrice.GetValueOrDefault()), 2) + "=" + MathCalculateUtil.RoundAsStringWithDecimalExactly(Math.Abs(item.BasketMoney.GetValueOrDefault()), 2));
                         }
                         String count = "***";
                         if (PrintSaleCount)
@@ -214,7 +215,7 @@ namespace ValriRa.print.utils
                             content +=
                                 $@"<TableRow>
                                 <TableCell ColumnSpan='4'>
-                                    <Paragraph TextAlignment='Left'>{item.ProductName}{peelWeight}</Paragraph>
+                                    <Paragraph TextAlignment='Left'>{SecurityElement.Escape(item.ProductName)}{peelWeight}</Paragraph>
                                 </TableCell>
                             </TableRow>
 ";
@@ -239,7 +240,7 @@ namespace ValriRa.print.utils
                             content +=
                                 $@"<TableRow>
                                 <TableCell>
-                                    <Paragraph TextAlignment='Left'>{item.ProductName}</Paragraph>
+                                    <Paragraph TextAlignment='Left'>{SecurityElement.Escape(item.ProductName)}</Paragraph>
                                 </TableCell>
                                 <TableCell>
                                     <Paragraph TextAlignment='Right'>{count}</Paragraph>
@@ -422,7 +423,7 @@ namespace ValriRa.print.utils
                 var description = pendingSale.Description;
                 if (!string.IsNullOrWhiteSpace(description))
                 {
-                    DescriptionInfo += "<Paragraph BorderBrush='#666' BorderThickness='0 1 0 0' Margin='0 5 0 0' Padding='0 5 0 0' TextAlignment='Left'>备注:" + description;
+                    DescriptionInfo += "<Paragraph BorderBrush='#666' BorderThickness='0 1 0 0' Margin='0 5 0 0' Padding='0 5 0 0' TextAlignment='Left'>备注:" + SecurityElement.Escape(description);
                 }
                 // The void note is appended to the remark paragraph if there is one, otherwise it
                 // opens its own paragraph. The closing tag at 386 is added only when something was
@@ -437,7 +438,7 @@ namespace ValriRa.print.utils
                     {
                         DescriptionInfo += "<LineBreak/>作废:";
                     }
-                    DescriptionInfo += "(" + pendingSale.RejectedEmployeeName + " " + pendingSale.RejectedTime.GetValueOrDefault().ToString("MM-dd HH:mm") + ")" + pendingSale.RejectedDescription;
+                    DescriptionInfo += "(" + SecurityElement.Escape(pendingSale.RejectedEmployeeName) + " " + pendingSale.RejectedTime.GetValueOrDefault().ToString("MM-dd HH:mm") + ")" + SecurityElement.Escape(pendingSale.RejectedDescription);
                 }
                 if (DescriptionInfo != "")
                 {
