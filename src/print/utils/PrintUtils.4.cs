@@ -581,6 +581,16 @@ namespace ValriRa.print.utils
                 {
                     PrintOrder((noticeorder.model.NoticeOrder)_lastPrintObject, false);
                 }
+                else if (_lastPrintObject is Basket)
+                {
+                    Basket basket = (Basket)_lastPrintObject;
+                    PrintBasket(basket, vip.service.VipService.SelectAccountBalance(basket.VipId), false);
+                }
+                else if (_lastPrintObject is vip.model.VipSz)
+                {
+                    vip.model.VipSz vipSz = (vip.model.VipSz)_lastPrintObject;
+                    PrintVipSz(vipSz, vip.service.VipService.SelectAccountBalance(vipSz.VipId), false);
+                }
             }
             catch (Exception ex)
             {
