@@ -601,7 +601,7 @@ namespace ValriRa.print.utils
                     .Replace("#{CreatedTime}", "录入:" + vipPay.RecordedTime.GetValueOrDefault().ToString("yyyy-MM-dd HH:mm:ss"));
                 // Settlement types go to the settlement layout, which also prints the rounding-off
                 // as a discount.
-                if (vipPay.DocumentType == "HYJS" || vipPay.DocumentType == "HYJSFJ" || vipPay.DocumentType == "HYXDJS" || vipPay.DocumentType == "HYXDJS")
+                if (vipPay.DocumentType == "HYJS" || vipPay.DocumentType == "HYJSFJ" || vipPay.DocumentType == "HYXDJS" || vipPay.DocumentType == "HYXDJSFJ")
                 {
                     swideTpl = PrintTemplate.MakeJsOrderContentWide(swideTpl,
                         new ZfBzInfo
