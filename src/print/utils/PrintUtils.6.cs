@@ -42,10 +42,10 @@ namespace ValriRa.print.utils
                 template = template.Replace("#{TenantName}", MakeTenantName(supply.DocumentType, true));
                 // The IsJh flag decides whether the party is labelled as a supplier or as a goods
                 // owner.
-                template = template.Replace("#{SupplierInfo}", (supply.IsJh ? "供商:" : "货主:") + supply.SupplierName)
-                    .Replace("#{BatchNo}", "批次:" + supply.SupplyBatchCode + " " + supply.CarNoOrCustom)
-                    .Replace("#{EmployeeInfo}", "职员:" + supply.EmployeeName)
-                    .Replace("#{OrderCode}", "单号:" + supply.SupplyCode)
+                template = template.Replace("#{SupplierInfo}", (supply.IsJh ? "供商:" : "货主:") + System.Security.SecurityElement.Escape(supply.SupplierName))
+                    .Replace("#{BatchNo}", "批次:" + System.Security.SecurityElement.Escape(supply.SupplyBatchCode + " " + supply.CarNoOrCustom))
+                    .Replace("#{EmployeeInfo}", "职员:" + System.Security.SecurityElement.Escape(supply.EmployeeName))
+                    .Replace("#{OrderCode}", "单号:" + System.Security.SecurityElement.Escape(supply.SupplyCode))
                     .Replace("#{PrintTime}", "打印:" + MakePrintTime(isDirectly, supply.RecordedTime.GetValueOrDefault(), IsZf(supply.DocumentType), supply.RejectedTime.GetValueOrDefault()))
                     .Replace("#{CreatedTime}", "录入:" + supply.RecordedTime.GetValueOrDefault().ToString("yyyy-MM-dd HH:mm:ss"));
 
