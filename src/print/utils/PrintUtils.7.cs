@@ -89,7 +89,7 @@ namespace ValriRa.print.utils
 
                 // 备注
                 string description = "";
-                string remark = vipPay.Description;
+                string remark = System.Security.SecurityElement.Escape(vipPay.Description);
                 // A voided slip gets the remarks paragraph even when the remark is blank, so that
                 // the void line has somewhere to go.
                 bool isZf = IsZf(vipPay.DocumentType);
@@ -110,7 +110,7 @@ namespace ValriRa.print.utils
                         }
                         // The void stamp uses a short month-day time format. A missing
                         // RejectedTime prints as the default DateTime.
-                        description += "作废:(" + vipPay.RejectedEmployeeName + " " + vipPay.RejectedTime.GetValueOrDefault().ToString("MM-dd HH:mm") + ")" + vipPay.RejectedDescription;
+                        description += "作废:(" + System.Security.SecurityElement.Escape(vipPay.RejectedEmployeeName) + " " + vipPay.RejectedTime.GetValueOrDefault().ToString("MM-dd HH:mm") + ")" + System.Security.SecurityElement.Escape(vipPay.RejectedDescription);
                     }
                     description += "</Paragraph>";
                 }
