@@ -1,4 +1,5 @@
 using System;
+using System.Security;
 using System.Text;
 using System.Windows.Controls;
 using ValriRa.app;
@@ -87,7 +88,7 @@ namespace ValriRa.print.utils
                     "<Paragraph Margin='0 5 0 0' TextAlignment='Left'>时间:" + supplyBalance.RecordedTime.GetValueOrDefault().ToString("yyyy-MM-dd HH:mm:ss") +
                     "<LineBreak/>单号:" + supplyBalance.BalanceCode +
                     "<LineBreak/>职员:" + supplyBalance.EmployeeName +
-                    "<LineBreak/>货主:" + supplyBalance.SupplierName +
+                    "<LineBreak/>货主:" + SecurityElement.Escape(supplyBalance.SupplierName) +
                     "<LineBreak/>" + supplyBalance.SupplyBatchCodeWithCarNo +
                     "</Paragraph>";
                 //替换头部
@@ -175,7 +176,7 @@ namespace ValriRa.print.utils
                     StringBuilder description = new StringBuilder();
                     if (!string.IsNullOrWhiteSpace(supplyBalance.Description))
                     {
-                        description.Append("<Paragraph BorderBrush='#666' BorderThickness='0 1 0 0' Margin='0 5 0 0' Padding='0 5 0 0' TextAlignment='Left'>备注:").Append(supplyBalance.Description);
+                        description.Append("<Paragraph BorderBrush='#666' BorderThickness='0 1 0 0' Margin='0 5 0 0' Padding='0 5 0 0' TextAlignment='Left'>备注:").Append(SecurityElement.Escape(supplyBalance.Description));
                     }
                     // A voided document always gets a description paragraph. If there is no
                     // remark, the void line opens its own borderless paragraph; otherwise it
@@ -190,7 +191,7 @@ namespace ValriRa.print.utils
                         {
                             description.Append("<LineBreak />");
                         }
-                        description.Append("作废:(").Append(supplyBalance.RejectedEmployeeName).Append(" ").Append(supplyBalance.RejectedTime.GetValueOrDefault().ToString("MM-dd HH:mm")).Append(")").Append(supplyBalance.RejectedDescription);
+                        description.Append("作废:(").Append(SecurityElement.Escape(supplyBalance.RejectedEmployeeName)).Append(" ").Append(supplyBalance.RejectedTime.GetValueOrDefault().ToString("MM-dd HH:mm")).Append(")").Append(SecurityElement.Escape(supplyBalance.RejectedDescription));
                     }
                     // The closing tag is added only when something was opened, so an empty
                     // description substitutes nothing.
@@ -472,7 +473,7 @@ namespace ValriRa.print.utils
                             lmoney += p.InventoryMoney.GetValueOrDefault();
                         }
                         //行拼接
-                        productRow = productRow + p.ProductName +
+                        productRow = productRow + SecurityElement.Escape(p.ProductName) +
                             "<LineBreak/>原库存:" + (p.InventoryBefore.GetValueOrDefault()) + p.Unit +
                             "<LineBreak/>现库存:" + (p.InventoryAfter.GetValueOrDefault()) + p.Unit +
                             "<LineBreak/>正负差:<Run FontSize='#{LargeFontSize}'>" + prefix + (p.ChangedCount.GetValueOrDefault()) + "</Run>" + p.Unit;
@@ -525,7 +526,7 @@ namespace ValriRa.print.utils
                         // widths are written once however many items there are.
                         rows = rows + @"<TableRow>
                                 <TableCell>
-                                    <Paragraph TextAlignment='Left'>" + p.ProductName + @"</Paragraph>
+                                    <Paragraph TextAlignment='Left'>" + SecurityElement.Escape(p.ProductName) + @"</Paragraph>
                                 </TableCell>
                                 <TableCell>
                                     <Paragraph TextAlignment='Right'>" + Convert.ToString(p.InventoryBefore.GetValueOrDefault()) + p.Unit + @"</Paragraph>
@@ -633,7 +634,7 @@ namespace ValriRa.print.utils
                 var description = inventory.Description;
                 if (!string.IsNullOrWhiteSpace(description))
                 {
-                    summaryRow = summaryRow + "<Paragraph BorderBrush='#666' BorderThickness='0 1 0 0' Margin='0 5 0 0' Padding='0 5 0 0' TextAlignment='Left'>备注:" + description + "</Paragraph>";
+                    summaryRow = summaryRow + "<Paragraph BorderBrush='#666' BorderThickness='0 1 0 0' Margin='0 5 0 0' Padding='0 5 0 0' TextAlignment='Left'>备注:" + SecurityElement.Escape(description) + "</Paragraph>";
                 }
                 //追加文本
                 template = template.Replace("#{Description}", summaryRow);
