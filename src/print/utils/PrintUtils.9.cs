@@ -45,7 +45,7 @@ namespace ValriRa.print.utils
                     jsdTemplate = jsdTemplate.Replace("#{TenantName}", 
                         "<Paragraph TextAlignment='Center' FontSize='#{FontSizeTitle}'>" + MakeTenantName(szOrder.DocumentType, true) + "</Paragraph>");
                 string header = "<Paragraph Margin='0 5 0 0' TextAlignment='Left'>时间:"+ szOrder.RecordedTime.GetValueOrDefault().ToString("yyyy-MM-dd HH:mm:ss")+
-                    "<LineBreak/>单号:"+ szOrder.SzCode+"<LineBreak/>职员:"+ szOrder.EmployeeName+"</Paragraph>";
+                    "<LineBreak/>单号:"+ szOrder.SzCode+"<LineBreak/>职员:"+ System.Security.SecurityElement.Escape(szOrder.EmployeeName)+"</Paragraph>";
 
                     jsdTemplate = jsdTemplate.Replace("#{Header}", header);
 
@@ -67,7 +67,7 @@ namespace ValriRa.print.utils
                     // time.
                     jsInfo = "";
                     bool isZf = IsZf(szOrder.DocumentType);
-                    string description = szOrder.Description;
+                    string description = System.Security.SecurityElement.Escape(szOrder.Description);
 
                     // The remarks paragraph is written only when there is a non-blank description
                     // or the slip is voided. Otherwise #{Description} becomes an empty string and
@@ -90,7 +90,7 @@ namespace ValriRa.print.utils
                             }
                             // A missing void time prints as the default DateTime, giving "01-01
                             // 00:00" rather than failing.
-                            jsInfo = jsInfo + "作废:(" + szOrder.RejectedEmployeeName + " " + szOrder.RejectedTime.GetValueOrDefault().ToString("MM-dd HH:mm") + @")" + szOrder.RejectedDescription;
+                            jsInfo = jsInfo + "作废:(" + System.Security.SecurityElement.Escape(szOrder.RejectedEmployeeName) + " " + szOrder.RejectedTime.GetValueOrDefault().ToString("MM-dd HH:mm") + @")" + System.Security.SecurityElement.Escape(szOrder.RejectedDescription);
                         }
                         jsInfo += "</Paragraph>";
                     }
@@ -135,7 +135,7 @@ namespace ValriRa.print.utils
                         "<Paragraph TextAlignment='Center' FontSize='#{FontSizeTitle}'>" + MakeTenantName(vipSz.DocumentType, true) + "</Paragraph>");
 
                     string header = "<Paragraph Margin='0 5 0 0' TextAlignment='Left'>时间:" + vipSz.RecordedTime.GetValueOrDefault().ToString("yyyy-MM-dd HH:mm:ss") +
-                    "<LineBreak/>单号:" + vipSz.SzCode + "<LineBreak/>职员:" + vipSz.EmployeeName + "<LineBreak/>客户:" + vipSz.VipName+"</Paragraph>";
+                    "<LineBreak/>单号:" + vipSz.SzCode + "<LineBreak/>职员:" + System.Security.SecurityElement.Escape(vipSz.EmployeeName) + "<LineBreak/>客户:" + System.Security.SecurityElement.Escape(vipSz.VipName)+"</Paragraph>";
 
                     jsdTemplate = jsdTemplate.Replace("#{Header}", header);
 
@@ -157,7 +157,7 @@ namespace ValriRa.print.utils
 
                     jsInfo = "";
                     bool isZf = IsZf(vipSz.DocumentType);
-                    string description = vipSz.Description;
+                    string description = System.Security.SecurityElement.Escape(vipSz.Description);
 
                     if (!string.IsNullOrWhiteSpace(description) || isZf)
                     {
@@ -172,7 +172,7 @@ namespace ValriRa.print.utils
                             {
                                 jsInfo += "<LineBreak />";
                             }
-                            jsInfo = jsInfo + "作废:(" + vipSz.RejectedEmployeeName + " " + vipSz.RejectedTime.GetValueOrDefault().ToString("MM-dd HH:mm") + @")" + vipSz.RejectedDescription;
+                            jsInfo = jsInfo + "作废:(" + System.Security.SecurityElement.Escape(vipSz.RejectedEmployeeName) + " " + vipSz.RejectedTime.GetValueOrDefault().ToString("MM-dd HH:mm") + @")" + System.Security.SecurityElement.Escape(vipSz.RejectedDescription);
                         }
                         jsInfo += "</Paragraph>";
                     }
