@@ -627,9 +627,9 @@ namespace ValriRa.print.utils
             double x;
             foreach (SupplierDz<SupplyBalanceProduct> s in supplyBalanceList)
             {
-                // Unlike the narrow layout, the wide layouts compare raw document codes, so DXHSFJ
-                // batches are left out of the wide tables and their height estimates.
-                if (s.DocumentType == "DXHS")
+                // The wide layouts compare raw document codes; as in the narrow layout, both DXHS
+                // and DXHSFJ batches are listed and counted in the height estimates.
+                if (s.DocumentType == "DXHS" || s.DocumentType == "DXHSFJ")
                 {
                     // An empty djlx gives the batch rows only the seven base cells, which matches
                     // the seven columns declared above.
@@ -750,7 +750,7 @@ namespace ValriRa.print.utils
             double x;
             foreach (SupplierDz<SupplyBalanceProduct> s in supplyBalanceList)
             {
-                if (s.DocumentType == "DXHS")
+                if (s.DocumentType == "DXHS" || s.DocumentType == "DXHSFJ")
                 {
                     thead += MakeSupplyProductWide(s, Qbzd, out x);
                     docHeight2 += x;
@@ -864,7 +864,7 @@ namespace ValriRa.print.utils
             double x;
             foreach (SupplierDz<SupplyBalanceProduct> s in supplyBalanceList)
             {
-                if (s.DocumentType == "DXHS")
+                if (s.DocumentType == "DXHS" || s.DocumentType == "DXHSFJ")
                 {
                     thead += MakeSupplyProductWide(s, Sqzd, out x);
                     docHeight2 += x;
@@ -908,7 +908,7 @@ namespace ValriRa.print.utils
                                     <Paragraph TextAlignment='Center'>" + documentName + @"</Paragraph>
                                 </TableCell>
                                 <TableCell Style='{StaticResource BorderedCell}'>
-                                    <Paragraph TextAlignment='Center' FontSize='#{FontSize}'>" + supplyBalance.SupplyBatchCode + @"<LineBreak/>"+ supplyBalance.CarNo+@"</Paragraph>
+                                    <Paragraph TextAlignment='Center' FontSize='#{FontSize}'>" + System.Security.SecurityElement.Escape(supplyBalance.SupplyBatchCode) + @"<LineBreak/>"+ System.Security.SecurityElement.Escape(supplyBalance.CarNo)+@"</Paragraph>
                                 </TableCell>
                                 <TableCell Style='{StaticResource BorderedCell}'>
                                     <Paragraph TextAlignment='Right'>" +
