@@ -492,7 +492,12 @@ namespace ValriRa.sale.window
 
         private void Confirm_OnKeyDown(object sender, KeyEventArgs e)
         {
+            if (e.Key != Key.Return)
+            {
+                return;
+            }
             Confirm_OnClick(null, null);
+            e.Handled = true;
         }
 
         private void ProductCountTextBox_OnTextChanged(object sender, TextChangedEventArgs e)
