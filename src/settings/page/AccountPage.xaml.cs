@@ -30,6 +30,8 @@ namespace ValriRa.settings.page
         private volatile bool _onProcess;
         
         private volatile bool _isOnClear = false;
+
+        private bool _isResettingAutoStart;
         
 
         public AccountPage(SettingsWindow settingsWindow)
@@ -82,19 +84,24 @@ namespace ValriRa.settings.page
         private void AutoStart_OnChecked(object sender, RoutedEventArgs e)
         {
             // Checked and Unchecked both call this handler. When SetMeStart fails the box is set
-            // back, which calls this handler again with the opposite state.
+            // back, which calls this handler again with the opposite state; that call returns at once.
+            if (_isResettingAutoStart) return;
             if (AutoStartCheckBox.IsChecked??false)
             {
                 if (!AutoStartUtils.SetMeStart(true))
                 {
+                    _isResettingAutoStart = true;
                     AutoStartCheckBox.IsChecked = false;
+                    _isResettingAutoStart = false;
                 }
             }
             else
             {
                 if (!AutoStartUtils.SetMeStart(false))
                 {
+                    _isResettingAutoStart = true;
                     AutoStartCheckBox.IsChecked = true;
+                    _isResettingAutoStart = false;
                 }
             }
         }
