@@ -63,6 +63,10 @@ namespace ValriRa.Tests
             Assert.Equal("1000.00", js.PayMoneyAsString);
             Assert.Equal("", js.StateAsString);
             Assert.Equal("", js.PayOrderStateAsString);
+
+            // a pay-mode code the client doesn't know shows as stored
+            js.PayList = new List<pay.model.Pay> { new pay.model.Pay { PayMode = "QT", Money = 5m }, new pay.model.Pay { PayMode = "XJ", Money = -3m } };
+            Assert.Equal("QT5.00+现金3.00", js.ZFFS);
         }
     }
 }

@@ -43,6 +43,15 @@ namespace ValriRa.common.byenum
         }
 
         /// <summary>
+        /// The name of a code, or the code as stored where it is unknown.
+        /// </summary>
+        public static string NameOf(string code)
+        {
+            PayModeEnum payMode = FromCode(code);
+            return payMode == null ? code : payMode.Name;
+        }
+
+        /// <summary>
         /// 支付方式 for showing and printing, by the rule of SupplierDz.ZFFS: one pay line by its name;
         /// two by name and amount ("现金100.00+赊账50.00"), or by the other name alone beside a YH
         /// line; without pay lines the names of the codes in payModes, YH left out.

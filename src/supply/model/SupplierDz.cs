@@ -280,7 +280,7 @@ namespace ValriRa.supply.model
                 {
                     if(this.PayList.Count==1)
                     {
-                        return PayModeEnum.FromCode(this.PayList[0].PayMode).Name;
+                        return PayModeEnum.NameOf(this.PayList[0].PayMode);
                     }
                     else
                     {
@@ -289,17 +289,17 @@ namespace ValriRa.supply.model
                         // When one of two payments is YH, only the other method is named;
                         // otherwise both are shown with their absolute amounts, e.g.
                         // "A100.00+B50.00".
-                        if(pme00.Code=="YH")
+                        if(pme00 != null && pme00.Code=="YH")
                         {
-                            return pme11.Name;
+                            return PayModeEnum.NameOf(this.PayList[1].PayMode);
                         }
-                        else if(pme11.Code=="YH")
+                        else if(pme11 != null && pme11.Code=="YH")
                         {
-                            return pme00.Name;
+                            return PayModeEnum.NameOf(this.PayList[0].PayMode);
                         }
                         else
-                            return pme00.Name + MathCalculateUtil.RoundAsStringWithDecimalExactly(Math.Abs(this.PayList[0].Money.GetValueOrDefault()), 2) 
-                                + "+" + pme11.Name + MathCalculateUtil.RoundAsStringWithDecimalExactly(Math.Abs(this.PayList[1].Money.GetValueOrDefault()), 2);
+                            return PayModeEnum.NameOf(this.PayList[0].PayMode) + MathCalculateUtil.RoundAsStringWithDecimalExactly(Math.Abs(this.PayList[0].Money.GetValueOrDefault()), 2) 
+                                + "+" + PayModeEnum.NameOf(this.PayList[1].PayMode) + MathCalculateUtil.RoundAsStringWithDecimalExactly(Math.Abs(this.PayList[1].Money.GetValueOrDefault()), 2);
                     }
                 }
                 else
@@ -319,7 +319,7 @@ namespace ValriRa.supply.model
                                 // the result is an empty string.
                                 if (item == "YH")
                                     continue;
-                                string_tmp = string_tmp + PayModeEnum.FromCode(item).Name+"+";
+                                string_tmp = string_tmp + PayModeEnum.NameOf(item)+"+";
                                 
                             }
                             if(string_tmp.Length>0)
@@ -331,7 +331,7 @@ namespace ValriRa.supply.model
                         }
                         else
                         {
-                            return PayModeEnum.FromCode(str).Name;
+                            return PayModeEnum.NameOf(str);
                         }
                     }
                     return "";
