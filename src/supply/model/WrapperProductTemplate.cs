@@ -165,7 +165,7 @@ namespace ValriRa.supply.model
                     // MakeDecimalValue cleans the raw text before parsing. The text written back
                     // is the cleaned form, not what was typed.
                     value = InputCheck.MakeDecimalValue(value);
-                    decimal newValue = System.Convert.ToDecimal(value);
+                    decimal newValue = string.IsNullOrWhiteSpace(value) ? 0 : System.Convert.ToDecimal(value);
                     // Weights above 999999 are capped, and the shown text is replaced so the input
                     // matches the stored value.
                     if (newValue > 999999)
@@ -236,7 +236,7 @@ namespace ValriRa.supply.model
                 else
                 {
                     value = InputCheck.MakeDecimalValue(value);
-                    decimal newValue = System.Convert.ToDecimal(value); 
+                    decimal newValue = string.IsNullOrWhiteSpace(value) ? 0 : System.Convert.ToDecimal(value); 
                     if (newValue > 999999)
                     {
                         newValue = 999999;
