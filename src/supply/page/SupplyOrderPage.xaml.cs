@@ -789,6 +789,8 @@ namespace ValriRa.supply.page
             // Edit rows are always dropped, even when entering modify mode, because the caller
             // refills them afterwards.
             _observedWrapperProductTemplates.Clear();
+            _xgSupplyProductWindow?.DoClose();
+            _xgSupplyProductWindow = null;
             if (isModify)
             {
                 GsNormalDockPanel.Visibility = Visibility.Collapsed;
