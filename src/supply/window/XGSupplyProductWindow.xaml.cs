@@ -287,24 +287,26 @@ namespace ValriRa.supply.window
         private void AllSelectCheckBox_Click(object sender, RoutedEventArgs e)
         {
             // If the list is empty, allSelected stays true and the un-tick branch does nothing.
+            // Items without a valid listing mode can't be ticked, so they don't count.
             bool allSelected = true;
             foreach (WrapperProductTemplate wrapperProductTemplate in this._observedProducts)
             {
-                if (!wrapperProductTemplate.Selected)
+                if (!wrapperProductTemplate.Selected && IsSupplyModeValid(wrapperProductTemplate.SupplyMode))
                 {
                     allSelected = false;
                     break;
                 }
             }
 
-            // If any shown item is un-ticked, all shown items get ticked. Otherwise all are
-            // un-ticked except those with sale orders. Each change is reported through
-            // _productSelect.
+            // If any shown item with a valid listing mode is un-ticked, all such items get ticked.
+            // Otherwise all are un-ticked except those with sale orders. Each change is reported
+            // through _productSelect.
             if (!allSelected)
             {
                 foreach (WrapperProductTemplate rapperProductTemplate in this._observedProducts)
                 {
                     if (rapperProductTemplate.Selected) continue;
+                    if (!IsSupplyModeValid(rapperProductTemplate.SupplyMode)) continue;
                     rapperProductTemplate.Selected = true;
                     this._productSelect?.Invoke(rapperProductTemplate);
                 }
