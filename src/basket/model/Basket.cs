@@ -161,7 +161,7 @@ namespace ValriRa.basket.model
                     if (PayList.Count == 1)
                     {
                         // A single entry is shown by name even when it is YH.
-                        String result = PayModeEnum.FromCode(PayList[0].PayMode).Name;
+                        String result = PayModeEnum.NameOf(PayList[0].PayMode);
                         _zffs = result;
                         return result;
                     }
@@ -170,22 +170,22 @@ namespace ValriRa.basket.model
                     PayModeEnum payMode1 = PayModeEnum.FromCode(PayList[1].PayMode);
                     // When one of the two is YH, only the other mode's name is shown, with no
                     // amount.
-                    if (payMode0.Code == "YH")
+                    if (payMode0 != null && payMode0.Code == "YH")
                     {
-                        String result = payMode1.Name;
+                        String result = PayModeEnum.NameOf(PayList[1].PayMode);
                         _zffs = result;
                         return result;
                     }
-                    if (payMode1.Code == "YH")
+                    if (payMode1 != null && payMode1.Code == "YH")
                     {
-                        String result = payMode0.Name;
+                        String result = PayModeEnum.NameOf(PayList[0].PayMode);
                         _zffs = result;
                         return result;
                     }
                     // Absolute values are used, so signed amounts show without a minus sign. For
                     // example, modes A at 30 and B at -20.5 give "A30.00+B20.50" when rounded to
                     // two places.
-                    return _zffs = payMode0.Name + MathCalculateUtil.RoundAsStringWithDecimalExactly(Math.Abs(PayList[0].Money.GetValueOrDefault()), 2) + "+" + payMode1.Name + MathCalculateUtil.RoundAsStringWithDecimalExactly(Math.Abs(PayList[1].Money.GetValueOrDefault()), 2);
+                    return _zffs = PayModeEnum.NameOf(PayList[0].PayMode) + MathCalculateUtil.RoundAsStringWithDecimalExactly(Math.Abs(PayList[0].Money.GetValueOrDefault()), 2) + "+" + PayModeEnum.NameOf(PayList[1].PayMode) + MathCalculateUtil.RoundAsStringWithDecimalExactly(Math.Abs(PayList[1].Money.GetValueOrDefault()), 2);
                 }
                 else
                 {
@@ -206,7 +206,7 @@ namespace ValriRa.basket.model
                                 {
                                     continue;
                                 }
-                                result += PayModeEnum.FromCode(x).Name + "+";
+                                result += PayModeEnum.NameOf(x) + "+";
                             }
                             // If every code was YH, result stays empty and the getter returns ""
                             // without caching it.
@@ -221,7 +221,7 @@ namespace ValriRa.basket.model
                         }
                         else
                         {
-                            String result = PayModeEnum.FromCode(modes).Name;
+                            String result = PayModeEnum.NameOf(modes);
                             _zffs = result;
                             return result;
                         }
@@ -247,26 +247,26 @@ namespace ValriRa.basket.model
                 {
                     if (PayList.Count == 1)
                     {
-                        String result = PayModeEnum.FromCode(PayList[0].PayMode).Name;
+                        String result = PayModeEnum.NameOf(PayList[0].PayMode);
                         _zffsWithoutMoney = result;
                         return result;
                     }
 
                     PayModeEnum payMode0 = PayModeEnum.FromCode(PayList[0].PayMode);
                     PayModeEnum payMode1 = PayModeEnum.FromCode(PayList[1].PayMode);
-                    if (payMode0.Code == "YH")
+                    if (payMode0 != null && payMode0.Code == "YH")
                     {
-                        String result = payMode1.Name;
+                        String result = PayModeEnum.NameOf(PayList[1].PayMode);
                         _zffsWithoutMoney = result;
                         return result;
                     }
-                    if (payMode1.Code == "YH")
+                    if (payMode1 != null && payMode1.Code == "YH")
                     {
-                        String result = payMode0.Name;
+                        String result = PayModeEnum.NameOf(PayList[0].PayMode);
                         _zffsWithoutMoney = result;
                         return result;
                     }
-                    return _zffsWithoutMoney = payMode0.Name + "+" + payMode1.Name;
+                    return _zffsWithoutMoney = PayModeEnum.NameOf(PayList[0].PayMode) + "+" + PayModeEnum.NameOf(PayList[1].PayMode);
                 }
                 else
                 {
@@ -283,7 +283,7 @@ namespace ValriRa.basket.model
                                 {
                                     continue;
                                 }
-                                result += PayModeEnum.FromCode(x).Name + "+";
+                                result += PayModeEnum.NameOf(x) + "+";
                             }
                             if (result.Length > 0)
                             {
@@ -294,7 +294,7 @@ namespace ValriRa.basket.model
                         }
                         else
                         {
-                            String result = PayModeEnum.FromCode(modes).Name;
+                            String result = PayModeEnum.NameOf(modes);
                             _zffsWithoutMoney = result;
                             return result;
                         }

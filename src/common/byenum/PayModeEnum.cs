@@ -62,14 +62,14 @@ namespace ValriRa.common.byenum
             {
                 PayModeEnum payMode0 = FromCode(payList[0].PayMode);
                 if (payList.Count == 1)
-                    return payMode0.Name;
+                    return NameOf(payList[0].PayMode);
                 PayModeEnum payMode1 = FromCode(payList[1].PayMode);
-                if (payMode0.Code == "YH")
-                    return payMode1.Name;
-                if (payMode1.Code == "YH")
-                    return payMode0.Name;
-                return payMode0.Name + MathCalculateUtil.RoundAsStringWithDecimalExactly(Math.Abs(payList[0].Money.GetValueOrDefault()), 2)
-                    + "+" + payMode1.Name + MathCalculateUtil.RoundAsStringWithDecimalExactly(Math.Abs(payList[1].Money.GetValueOrDefault()), 2);
+                if (payMode0 != null && payMode0.Code == "YH")
+                    return NameOf(payList[1].PayMode);
+                if (payMode1 != null && payMode1.Code == "YH")
+                    return NameOf(payList[0].PayMode);
+                return NameOf(payList[0].PayMode) + MathCalculateUtil.RoundAsStringWithDecimalExactly(Math.Abs(payList[0].Money.GetValueOrDefault()), 2)
+                    + "+" + NameOf(payList[1].PayMode) + MathCalculateUtil.RoundAsStringWithDecimalExactly(Math.Abs(payList[1].Money.GetValueOrDefault()), 2);
             }
             if (String.IsNullOrWhiteSpace(payModes))
                 return "";
@@ -80,11 +80,11 @@ namespace ValriRa.common.byenum
                 {
                     if (x == "YH")
                         continue;
-                    result += FromCode(x).Name + "+";
+                    result += NameOf(x) + "+";
                 }
                 return result.Length > 0 ? result.Substring(0, result.Length - 1) : "";
             }
-            return FromCode(payModes).Name;
+            return NameOf(payModes);
         }
 
         public override string ToString()

@@ -536,7 +536,7 @@ namespace ValriRa.print.utils
                 // printMoney is true.
                 if (payList.Count == 1)
                 {
-                    result = PayModeEnum.FromCode(payList[0].PayMode).Name;
+                    result = PayModeEnum.NameOf(payList[0].PayMode);
                 }
                 else
                 {
@@ -544,13 +544,13 @@ namespace ValriRa.print.utils
                     var pay2 = PayModeEnum.FromCode(payList[1].PayMode);
                     // When one of the first two payments has the YH code, only the other mode's
                     // name is printed. Payments after the second are never shown.
-                    if (pay1.Code == "YH")
+                    if (pay1 != null && pay1.Code == "YH")
                     {
-                        result = pay2.Name;
+                        result = PayModeEnum.NameOf(payList[1].PayMode);
                     }
-                    else if (pay2.Code == "YH")
+                    else if (pay2 != null && pay2.Code == "YH")
                     {
-                        result = pay1.Name;
+                        result = PayModeEnum.NameOf(payList[0].PayMode);
                     }
                     else
                     {
@@ -558,12 +558,12 @@ namespace ValriRa.print.utils
                         {
                             // Amounts are printed as absolute values with 2 decimals, so refunds
                             // show without a minus sign.
-                            result = pay1.Name + MathCalculateUtil.RoundAsStringWithDecimalExactly(Math.Abs(payList[0].Money.GetValueOrDefault()), 2) + "+" + pay2.Name + MathCalculateUtil.RoundAsStringWithDecimalExactly(Math.Abs(payList[1].Money.GetValueOrDefault()), 2);
+                            result = PayModeEnum.NameOf(payList[0].PayMode) + MathCalculateUtil.RoundAsStringWithDecimalExactly(Math.Abs(payList[0].Money.GetValueOrDefault()), 2) + "+" + PayModeEnum.NameOf(payList[1].PayMode) + MathCalculateUtil.RoundAsStringWithDecimalExactly(Math.Abs(payList[1].Money.GetValueOrDefault()), 2);
                         }
                         else
                         {
                             // Without printMoney the amounts are masked as "***".
-                            result = pay1.Name + "***+" + pay2.Name + "***";
+                            result = PayModeEnum.NameOf(payList[0].PayMode) + "***+" + PayModeEnum.NameOf(payList[1].PayMode) + "***";
                         }
                     }
                 }

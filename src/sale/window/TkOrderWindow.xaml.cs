@@ -51,7 +51,7 @@ namespace ValriRa.sale.window
             Money.Text = "￥" + rs;
             Money2.Text = Dx.MoneyToUpper(rs);
 
-            PayMode.Text = PayModeEnum.FromCode(_vipPay.PayModes).Name;
+            PayMode.Text = PayModeEnum.NameOf(_vipPay.PayModes);
             Description.Text = "备注:" + _vipPay.Description;
 
             Height = fontSize * 20.5;
