@@ -370,8 +370,11 @@ namespace ValriRa.sale.page
                         return;
                     }
                 }
-                catch (Exception)
+                catch (Exception ex)
                 {
+                    App.log.Error(ex.Message);
+                    App.log.Error(ex.StackTrace);
+                    return;
                 }
                 finally
                 {

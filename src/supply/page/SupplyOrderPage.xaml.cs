@@ -302,8 +302,11 @@ namespace ValriRa.supply.page
                         return;
                     }
                 }
-                catch (Exception)
+                catch (Exception ex)
                 {
+                    App.log.Error(ex.Message);
+                    App.log.Error(ex.StackTrace);
+                    return;
                 }
                 finally
                 {
