@@ -229,7 +229,7 @@ namespace ValriRa.pending.window
 
                     _observedPendingSales.Remove(_selectedObservedSale);
                     _observedPendingSales.Insert(index, newSale);
-                    _selectedObservedSale = _selectedObservedSale = newSale;
+                    _selectedObservedSale = newSale;
                     SaleOrderListBox.SelectedItem = newSale;
                     InitSale(_selectedObservedSale);
                 }
