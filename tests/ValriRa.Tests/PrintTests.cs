@@ -30,6 +30,10 @@ namespace ValriRa.Tests
             Assert.Contains("￥1005.30", text);
             Assert.Contains("壹仟零伍元叁角整", text);
             Assert.EndsWith("|备注:急 作废:(张三 03-05 14:05)错单", text);
+
+            // markup characters in a remark print as text instead of breaking the slip's markup
+            text = PrintTemplate.MakeCzOrderContentWide("#{DescriptionRow}", new ZfBzInfo { Bz = "A&B<1>" }, 0);
+            Assert.Equal("备注:A&amp;B&lt;1&gt;", text);
         }
 
         [Theory]

@@ -14,8 +14,8 @@ namespace ValriRa.print.utils
     /// Static helpers that turn the XAML templates below into printable FlowDocument markup by
     /// plain string substitution of #{Name} placeholders. String.Replace swaps every occurrence, so
     /// a placeholder that appears twice is filled in both places. A placeholder nobody replaces is
-    /// left in the markup as literal text. Values are spliced in as text, so a value that contains
-    /// markup becomes part of the document.
+    /// left in the markup as literal text. Data values are escaped before they are spliced in, so
+    /// markup characters in them print as text.
     /// </summary>
     public static class PrintTemplate
     {
@@ -63,10 +63,10 @@ namespace ValriRa.print.utils
         /// </summary>
         public static string MakeTenantInfoWide(string template, double width)
         {
-            // The values come straight from TenantInfoCache and are not escaped. A null Address
+            // The values come straight from TenantInfoCache and are escaped. A null Address
             // makes Replace remove the placeholder, leaving only "地址:".
-            template = template.Replace("#{TenantAddress}", TenantInfoCache.TenantInfo.Address);
-            template = template.Replace("#{TenantPhone}", TenantInfoCache.TenantInfo.TelPhone);
+            template = template.Replace("#{TenantAddress}", SecurityElement.Escape(TenantInfoCache.TenantInfo.Address));
+            template = template.Replace("#{TenantPhone}", SecurityElement.Escape(TenantInfoCache.TenantInfo.TelPhone));
             return template;
         }
 
@@ -115,10 +115,10 @@ namespace ValriRa.print.utils
             {
                 productListRow += @"<TableRow>
                                 <TableCell Style='{StaticResource BorderedCell}'>
-                                    <Paragraph TextAlignment='Center'>" + product.ProductCode + @"</Paragraph>
+                                    <Paragraph TextAlignment='Center'>" + SecurityElement.Escape(product.ProductCode) + @"</Paragraph>
                                 </TableCell>
                                 <TableCell Style='{StaticResource BorderedCell}'>
-                                    <Paragraph TextAlignment='Center'>" + product.ProductName + @"</Paragraph>
+                                    <Paragraph TextAlignment='Center'>" + SecurityElement.Escape(product.ProductName) + @"</Paragraph>
                                 </TableCell>
                                 <TableCell Style='{StaticResource BorderedCell}'>
                                     <Paragraph TextAlignment='Right'>" + product.ProductCount + @"</Paragraph>
@@ -184,10 +184,10 @@ namespace ValriRa.print.utils
 
                 productListRow += @"<TableRow>
                                 <TableCell Style='{StaticResource BorderedCell}'>
-                                    <Paragraph TextAlignment='Center'>" + product.ProductCode + @"</Paragraph>
+                                    <Paragraph TextAlignment='Center'>" + SecurityElement.Escape(product.ProductCode) + @"</Paragraph>
                                 </TableCell>
                                 <TableCell Style='{StaticResource BorderedCell}'>
-                                    <Paragraph TextAlignment='Center'>" + product.ProductName + @"</Paragraph>
+                                    <Paragraph TextAlignment='Center'>" + SecurityElement.Escape(product.ProductName) + @"</Paragraph>
                                 </TableCell>
                                 <TableCell Style='{StaticResource BorderedCell}'>
                                     <Paragraph TextAlignment='Right'>" + product.ProductCount + @"</Paragraph>
@@ -228,10 +228,10 @@ namespace ValriRa.print.utils
                 {
                     productListRow += @"<TableRow>
                                 <TableCell Style='{StaticResource BorderedCell}'>
-                                    <Paragraph TextAlignment='Center'>" + product.ProductCode + @"</Paragraph>
+                                    <Paragraph TextAlignment='Center'>" + SecurityElement.Escape(product.ProductCode) + @"</Paragraph>
                                 </TableCell>
                                 <TableCell Style='{StaticResource BorderedCell}'>
-                                    <Paragraph TextAlignment='Center'>" + product.ProductName + @"</Paragraph>
+                                    <Paragraph TextAlignment='Center'>" + SecurityElement.Escape(product.ProductName) + @"</Paragraph>
                                 </TableCell>
                                 <TableCell Style='{StaticResource BorderedCell}'>
                                     <Paragraph TextAlignment='Right'>" + product.ProductCount + @"</Paragraph>
@@ -257,10 +257,10 @@ namespace ValriRa.print.utils
                 {
                     productListRow += @"<TableRow>
                                 <TableCell Style='{StaticResource BorderedCell}'>
-                                    <Paragraph TextAlignment='Center'>" + product.ProductCode + @"</Paragraph>
+                                    <Paragraph TextAlignment='Center'>" + SecurityElement.Escape(product.ProductCode) + @"</Paragraph>
                                 </TableCell>
                                 <TableCell Style='{StaticResource BorderedCell}'>
-                                    <Paragraph TextAlignment='Center'>" + product.ProductName + @"</Paragraph>
+                                    <Paragraph TextAlignment='Center'>" + SecurityElement.Escape(product.ProductName) + @"</Paragraph>
                                 </TableCell>
                                 <TableCell Style='{StaticResource BorderedCell}'>
                                     <Paragraph TextAlignment='Right'>" + product.ProductCount + @"</Paragraph>
@@ -286,10 +286,10 @@ namespace ValriRa.print.utils
                 {
                     productListRow += @"<TableRow>
                                 <TableCell Style='{StaticResource BorderedCell}'>
-                                    <Paragraph TextAlignment='Center'>" + product.ProductCode + @"</Paragraph>
+                                    <Paragraph TextAlignment='Center'>" + SecurityElement.Escape(product.ProductCode) + @"</Paragraph>
                                 </TableCell>
                                 <TableCell Style='{StaticResource BorderedCell}'>
-                                    <Paragraph TextAlignment='Center'>" + product.ProductName + @"</Paragraph>
+                                    <Paragraph TextAlignment='Center'>" + SecurityElement.Escape(product.ProductName) + @"</Paragraph>
                                 </TableCell>
                                 <TableCell Style='{StaticResource BorderedCell}'>
                                     <Paragraph TextAlignment='Right'>" + product.ProductCount + @"</Paragraph>
@@ -317,10 +317,10 @@ namespace ValriRa.print.utils
                 {
                     productListRow += @"<TableRow>
                                 <TableCell Style='{StaticResource BorderedCell}'>
-                                    <Paragraph TextAlignment='Center'>" + product.ProductCode + @"</Paragraph>
+                                    <Paragraph TextAlignment='Center'>" + SecurityElement.Escape(product.ProductCode) + @"</Paragraph>
                                 </TableCell>
                                 <TableCell Style='{StaticResource BorderedCell}'>
-                                    <Paragraph TextAlignment='Center'>" + product.ProductName + @"</Paragraph>
+                                    <Paragraph TextAlignment='Center'>" + SecurityElement.Escape(product.ProductName) + @"</Paragraph>
                                 </TableCell>
                                 <TableCell Style='{StaticResource BorderedCell}'>
                                     <Paragraph TextAlignment='Right'></Paragraph>
@@ -406,7 +406,7 @@ namespace ValriRa.print.utils
             {
                 bz = bz + " 作废:" + zfbz;
             }
-            template = template.Replace("#{DescriptionRow}", "备注:" + bz);
+            template = template.Replace("#{DescriptionRow}", "备注:" + SecurityElement.Escape(bz));
             return template;
         }
 
@@ -496,12 +496,12 @@ namespace ValriRa.print.utils
         /// </summary>
         public static string MakeVipSzTitle(string template, VipSz szOrder, bool isDirectly)
         {
-            template = template.Replace("#{EmployeeInfo}", "职员:" + szOrder.EmployeeName);
-            template = template.Replace("#{SupplyBatchCode}", "手机:" + szOrder.VipMobilePhone);
-            template = template.Replace("#{SupplierNameWithCode}", "客户:" + szOrder.VipName);
+            template = template.Replace("#{EmployeeInfo}", "职员:" + SecurityElement.Escape(szOrder.EmployeeName));
+            template = template.Replace("#{SupplyBatchCode}", "手机:" + SecurityElement.Escape(szOrder.VipMobilePhone));
+            template = template.Replace("#{SupplierNameWithCode}", "客户:" + SecurityElement.Escape(szOrder.VipName));
             // A missing RecordedTime prints as the DateTime default value, not as an empty field.
             template = template.Replace("#{CreatedTime}", "录入:" + szOrder.RecordedTime.GetValueOrDefault().ToString("yyyy-MM-dd HH:mm:ss"));
-            template = template.Replace("#{OrderCode}", "单号:" + szOrder.SzCode);
+            template = template.Replace("#{OrderCode}", "单号:" + SecurityElement.Escape(szOrder.SzCode));
             // For a voided document, PrintUtils.MakePrintTime also receives the rejection time.
             // The choice between recorded time and current time is made inside that call.
             template = template.Replace("#{PrintTime}", "打印:"
@@ -523,7 +523,7 @@ namespace ValriRa.print.utils
                                     <Paragraph TextAlignment='Center'>支出名称</Paragraph>
                                 </TableCell>
                                 <TableCell Style='{StaticResource BorderedCell}' ColumnSpan='2'>
-                                    <Paragraph TextAlignment='Center'>" + szOrder.SzTypeName + @"</Paragraph>
+                                    <Paragraph TextAlignment='Center'>" + SecurityElement.Escape(szOrder.SzTypeName) + @"</Paragraph>
                                 </TableCell>
                             </TableRow>
 <TableRow>
@@ -574,7 +574,7 @@ namespace ValriRa.print.utils
                                     <Paragraph TextAlignment='Center'>" + (((szOrder.DocumentType == "SR" || szOrder.DocumentType == "SRFJ")) ? "收入名称" : "支出名称") + @"</Paragraph>
                                 </TableCell>
                                 <TableCell Style='{StaticResource BorderedCell}' ColumnSpan='2'>
-                                    <Paragraph TextAlignment='Center'>" + szOrder.SzTypeName + @"</Paragraph>
+                                    <Paragraph TextAlignment='Center'>" + SecurityElement.Escape(szOrder.SzTypeName) + @"</Paragraph>
                                 </TableCell>
                             </TableRow>
 <TableRow>
@@ -631,7 +631,7 @@ namespace ValriRa.print.utils
             // The employee shown is the logged-in employee from TenantInfoCache, not one stored on
             // the order.
             return template.Replace("#{VipName}", vipName)
-                   .Replace("#{EmployeeName}", "职员:" + TenantInfoCache.Employee.EmployeeName)
+                   .Replace("#{EmployeeName}", "职员:" + SecurityElement.Escape(TenantInfoCache.Employee.EmployeeName))
                     .Replace("#{VipMobilePhone}", "手机:" + SecurityElement.Escape(noticeOrder.VipMobilePhone))
                     .Replace("#{OrderCode}", "单号:" + SecurityElement.Escape(noticeOrder.OrderCode))
                     .Replace("#{CreatedTime}", "接收:" + noticeOrder.CreatedTime.GetValueOrDefault().ToString("yyyy-MM-dd HH:mm:ss"))
@@ -683,11 +683,11 @@ namespace ValriRa.print.utils
         /// </summary>
         public static string MakeInventoryTitle(string template, ValriRa.inventory.model.Inventory inventory, bool isDirectly)
         {
-            return template.Replace("#{EmployeeInfo}", "职员:" + inventory.EmployeeName)
+            return template.Replace("#{EmployeeInfo}", "职员:" + SecurityElement.Escape(inventory.EmployeeName))
                  .Replace("#{CreatedTime}", "录入:" + inventory.CreatedTime.GetValueOrDefault().ToString("yyyy-MM-dd HH:mm:ss"))
-                  .Replace("#{OrderCode}", "单号:" + inventory.InventoryCode)
-                  .Replace("#{SupplierNameWithCode}", "货主:" + inventory.SupplierName)
-                  .Replace("#{SupplierMobilePhone}", "手机:" + inventory.SupplierMobilePhone)
+                  .Replace("#{OrderCode}", "单号:" + SecurityElement.Escape(inventory.InventoryCode))
+                  .Replace("#{SupplierNameWithCode}", "货主:" + SecurityElement.Escape(inventory.SupplierName))
+                  .Replace("#{SupplierMobilePhone}", "手机:" + SecurityElement.Escape(inventory.SupplierMobilePhone))
                   .Replace("#{PrintTime}", "打印:" + (isDirectly ? inventory.CreatedTime.GetValueOrDefault().ToString("yyyy-MM-dd HH:mm:ss") : TimeInterval.GetInstance().CurrentTime().ToString("yyyy-MM-dd HH:mm:ss")));
         }
 
@@ -755,10 +755,10 @@ namespace ValriRa.print.utils
 
                 productListRow += @"<TableRow>
                                 <TableCell Style='{StaticResource BorderedCell}'>
-                                    <Paragraph TextAlignment='Center'>" + item.SupplyBatchCode + @"</Paragraph>
+                                    <Paragraph TextAlignment='Center'>" + SecurityElement.Escape(item.SupplyBatchCode) + @"</Paragraph>
                                 </TableCell>
                                 <TableCell Style='{StaticResource BorderedCell}'>
-                                    <Paragraph TextAlignment='Center'>" + item.ProductName + @"</Paragraph>
+                                    <Paragraph TextAlignment='Center'>" + SecurityElement.Escape(item.ProductName) + @"</Paragraph>
                                 </TableCell>
                                 <TableCell Style='{StaticResource BorderedCell}'>
                                     <Paragraph TextAlignment='Right'>" + Convert.ToString(item.InventoryBefore) + item.Unit + @"</Paragraph>
@@ -1012,17 +1012,17 @@ namespace ValriRa.print.utils
                 {
                     // Each line ends with a LineBreak even when it is the last line, so a trailing
                     // break can remain when the address is switched off.
-                    tenantInfoRow += @"手机:" + tenantInfo.MobilePhone + @"<LineBreak/>";
+                    tenantInfoRow += @"手机:" + SecurityElement.Escape(tenantInfo.MobilePhone) + @"<LineBreak/>";
                 }
 
                 if (printTelPhone)
                 {
-                    tenantInfoRow += @"电话:" + tenantInfo.TelPhone + @"<LineBreak/>";
+                    tenantInfoRow += @"电话:" + SecurityElement.Escape(tenantInfo.TelPhone) + @"<LineBreak/>";
                 }
 
                 if (printAddress)
                 {
-                    tenantInfoRow += @"地址:" + tenantInfo.Address;
+                    tenantInfoRow += @"地址:" + SecurityElement.Escape(tenantInfo.Address);
                 }
                 tenantInfoRow += "</Paragraph>";
                 if (wmImageSource != null)
@@ -1074,7 +1074,7 @@ namespace ValriRa.print.utils
     </Table>
 ";
 
-            tenantInfoRow = tenantInfoRow.Replace("#{TenantAddress}", tenantInfo.Address).Replace("#{TenantPhone}", tenantInfo.TelPhone);
+            tenantInfoRow = tenantInfoRow.Replace("#{TenantAddress}", SecurityElement.Escape(tenantInfo.Address)).Replace("#{TenantPhone}", SecurityElement.Escape(tenantInfo.TelPhone));
 
             return template.Replace("#{TenantInfoRow}", tenantInfoRow);
         }
@@ -1108,7 +1108,7 @@ namespace ValriRa.print.utils
                 if (printMobilePhone)
                 {
                     hasPre = true;
-                    tenantInfoRow.Append(@"手机:").Append(tenantInfo.MobilePhone);
+                    tenantInfoRow.Append(@"手机:").Append(SecurityElement.Escape(tenantInfo.MobilePhone));
                     docHeight += 22.11;
                 }
 
@@ -1119,7 +1119,7 @@ namespace ValriRa.print.utils
                         tenantInfoRow.Append(@"<LineBreak/>");
                     }
                     hasPre2 = true;
-                    tenantInfoRow.Append(@"电话:").Append(tenantInfo.TelPhone);
+                    tenantInfoRow.Append(@"电话:").Append(SecurityElement.Escape(tenantInfo.TelPhone));
                     docHeight += 22.11;
                 }
 
@@ -1129,7 +1129,7 @@ namespace ValriRa.print.utils
                     {
                         tenantInfoRow.Append(@"<LineBreak/>");
                     }
-                    tenantInfoRow.Append(@"地址:").Append(tenantInfo.Address);
+                    tenantInfoRow.Append(@"地址:").Append(SecurityElement.Escape(tenantInfo.Address));
                     docHeight += 22.11;
                 }
                 tenantInfoRow.Append("</Paragraph>");
@@ -1425,7 +1425,7 @@ namespace ValriRa.print.utils
         /// </summary>
         public static string MakeHsProduct(ValriRa.supply.model.SupplyBalanceProduct supplyBalanceProduct)
         {
-            string hsProduct = @"商品:" + supplyBalanceProduct.ProductName + @"<LineBreak/>上架:"
+            string hsProduct = @"商品:" + SecurityElement.Escape(supplyBalanceProduct.ProductName) + @"<LineBreak/>上架:"
                    + supplyBalanceProduct.SupplyCountOrWeight + supplyBalanceProduct.Unit
                    + @" 销差:" + supplyBalanceProduct.Gap + supplyBalanceProduct.Unit;
 

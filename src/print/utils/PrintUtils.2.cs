@@ -40,7 +40,7 @@ namespace ValriRa.print.utils
                 // "0000" is the customer code treated as no customer. The outstanding balance
                 // section is shown only for any other code.
                 var hasVip = sale.VipCode != "0000";
-                var headerString = "<Paragraph Margin='0 5 0 0' TextAlignment='Left'>时间:" + sale.RecordedTime.GetValueOrDefault().ToString("yyyy-MM-dd HH:mm:ss") + "<LineBreak/>单号:" + sale.SaleCode + "<LineBreak/>职员:" + sale.EmployeeName + "<LineBreak/>客户:" + sale.VipName + "</Paragraph>";
+                var headerString = "<Paragraph Margin='0 5 0 0' TextAlignment='Left'>时间:" + sale.RecordedTime.GetValueOrDefault().ToString("yyyy-MM-dd HH:mm:ss") + "<LineBreak/>单号:" + System.Security.SecurityElement.Escape(sale.SaleCode) + "<LineBreak/>职员:" + System.Security.SecurityElement.Escape(sale.EmployeeName) + "<LineBreak/>客户:" + System.Security.SecurityElement.Escape(sale.VipName) + "</Paragraph>";
                 templateString = templateString.Replace("#{Header}", headerString);
 
                 var pWeightUnitName = TenantConfig.GetProductWeightUnit();
@@ -81,7 +81,7 @@ namespace ValriRa.print.utils
                             {
                                 extraInfo += "<LineBreak/>";
                             }
-                            extraInfo += extraName + "(" + product.ProductName + "):<LineBreak/>" + PrintTemplate.WrapperByLargeFontSizeRun(Math.Abs(product.ExtraCount.GetValueOrDefault()) + "×" + MathCalculateUtil.RoundAsStringWithDecimalExactly(Math.Abs(product.ExtraPrice.GetValueOrDefault()), 2) + "=" + MathCalculateUtil.RoundAsStringWithDecimalExactly(Math.Abs(product.ExtraMoney.GetValueOrDefault()), 2));
+                            extraInfo += extraName + "(" + System.Security.SecurityElement.Escape(product.ProductName) + "):<LineBreak/>" + PrintTemplate.WrapperByLargeFontSizeRun(Math.Abs(product.ExtraCount.GetValueOrDefault()) + "×" + MathCalculateUtil.RoundAsStringWithDecimalExactly(Math.Abs(product.ExtraPrice.GetValueOrDefault()), 2) + "=" + MathCalculateUtil.RoundAsStringWithDecimalExactly(Math.Abs(product.ExtraMoney.GetValueOrDefault()), 2));
                         }
 
                         if (product.BasketCount.GetValueOrDefault() != 0)
@@ -90,7 +90,7 @@ namespace ValriRa.print.utils
                             {
                                 basketInfo += "<LineBreak/>";
                             }
-                            basketInfo += basketName + "(" + product.ProductName + "):<LineBreak/>" + PrintTemplate.WrapperByLargeFontSizeRun(Math.Abs(product.BasketCount.GetValueOrDefault()) + "×" + MathCalculateUtil.RoundAsStringWithDecimalExactly(Math.Abs(product.BasketPrice.GetValueOrDefault()), 2) + "=" + MathCalculateUtil.RoundAsStringWithDecimalExactly(Math.Abs(product.BasketMoney.GetValueOrDefault()), 2));
+                            basketInfo += basketName + "(" + System.Security.SecurityElement.Escape(product.ProductName) + "):<LineBreak/>" + PrintTemplate.WrapperByLargeFontSizeRun(Math.Abs(product.BasketCount.GetValueOrDefault()) + "×" + MathCalculateUtil.RoundAsStringWithDecimalExactly(Math.Abs(product.BasketPrice.GetValueOrDefault()), 2) + "=" + MathCalculateUtil.RoundAsStringWithDecimalExactly(Math.Abs(product.BasketMoney.GetValueOrDefault()), 2));
                         }
                         #endregion
 
@@ -138,7 +138,7 @@ namespace ValriRa.print.utils
                             ? "<Run FontSize='#{LargeFontSize}'>" + MathCalculateUtil.RoundAsStringWithDecimalExactly(Math.Abs(product.SaleMoney.GetValueOrDefault()), 2) + "</Run>"
                             : "***";
 
-                        var productInfoString = product.ProductName;
+                        var productInfoString = System.Security.SecurityElement.Escape(product.ProductName);
                         if (product.PeelCount.GetValueOrDefault() != 0)
                         {
                             // Gross weight is net plus tare. For example, a net weight of 20 with
@@ -173,7 +173,7 @@ namespace ValriRa.print.utils
                             {
                                 extraInfo += "<LineBreak/>";
                             }
-                            extraInfo += extraName + "(" + product.ProductName + "):" + Math.Abs(product.ExtraCount.GetValueOrDefault()) + "×" + MathCalculateUtil.RoundAsStringWithDecimalExactly(Math.Abs(product.ExtraPrice.GetValueOrDefault()), 2) + "=" + MathCalculateUtil.RoundAsStringWithDecimalExactly(Math.Abs(product.ExtraMoney.GetValueOrDefault()), 2);
+                            extraInfo += extraName + "(" + System.Security.SecurityElement.Escape(product.ProductName) + "):" + Math.Abs(product.ExtraCount.GetValueOrDefault()) + "×" + MathCalculateUtil.RoundAsStringWithDecimalExactly(Math.Abs(product.ExtraPrice.GetValueOrDefault()), 2) + "=" + MathCalculateUtil.RoundAsStringWithDecimalExactly(Math.Abs(product.ExtraMoney.GetValueOrDefault()), 2);
                         }
 
                         if (product.BasketCount.GetValueOrDefault() != 0)
@@ -182,7 +182,7 @@ namespace ValriRa.print.utils
                             {
                                 basketInfo += "<LineBreak/>";
                             }
-                            basketInfo += basketName + "(" + product.ProductName + "):" + Math.Abs(product.BasketCount.GetValueOrDefault()) + "×" + MathCalculateUtil.RoundAsStringWithDecimalExactly(Math.Abs(product.BasketPrice.GetValueOrDefault()), 2) + "=" + MathCalculateUtil.RoundAsStringWithDecimalExactly(Math.Abs(product.BasketMoney.GetValueOrDefault()), 2);
+                            basketInfo += basketName + "(" + System.Security.SecurityElement.Escape(product.ProductName) + "):" + Math.Abs(product.BasketCount.GetValueOrDefault()) + "×" + MathCalculateUtil.RoundAsStringWithDecimalExactly(Math.Abs(product.BasketPrice.GetValueOrDefault()), 2) + "=" + MathCalculateUtil.RoundAsStringWithDecimalExactly(Math.Abs(product.BasketMoney.GetValueOrDefault()), 2);
                         }
                         #endregion
 
@@ -225,14 +225,14 @@ namespace ValriRa.print.utils
                         {
                             var peelInfo = " 毛重:" + (printSaleCount ? MathCalculateUtil.ToString(Math.Abs(product.PeelWeight.GetValueOrDefault() + product.ProductWeight.GetValueOrDefault()), "0.####") : "***") + " 皮重:" + (printSaleCount ? MathCalculateUtil.ToString(Math.Abs(product.PeelWeight.GetValueOrDefault()), "0.####") : "***");
                             productTableInnerString +=
-                                "<TableRow>\n                                <TableCell ColumnSpan='4'>\n                                    <Paragraph TextAlignment='Left'>" + product.ProductName + peelInfo + "</Paragraph>\n                                </TableCell>\n                            </TableRow>\n";
+                                "<TableRow>\n                                <TableCell ColumnSpan='4'>\n                                    <Paragraph TextAlignment='Left'>" + System.Security.SecurityElement.Escape(product.ProductName) + peelInfo + "</Paragraph>\n                                </TableCell>\n                            </TableRow>\n";
                             productTableInnerString +=
                                 "<TableRow>\n                                <TableCell ColumnSpan='2'>\n                                    <Paragraph TextAlignment='Right'>" + productCountString + "</Paragraph>\n                                </TableCell>\n                                <TableCell >\n                                    <Paragraph TextAlignment='Right'>" + productPriceString + "</Paragraph>\n                                </TableCell>\n                                <TableCell >\n                                    <Paragraph TextAlignment='Right'>" + productMoneyString + "</Paragraph>\n                                </TableCell>\n                            </TableRow>\n";
                         }
                         else
                         {
                             productTableInnerString +=
-                                "<TableRow>\n                                <TableCell>\n                                    <Paragraph TextAlignment='Left'>" + product.ProductName + "</Paragraph>\n                                </TableCell>\n                                <TableCell>\n                                    <Paragraph TextAlignment='Right'>" + productCountString + "</Paragraph>\n                                </TableCell>\n                                <TableCell >\n                                    <Paragraph TextAlignment='Right'>" + productPriceString + "</Paragraph>\n                                </TableCell>\n                                <TableCell >\n                                    <Paragraph TextAlignment='Right'>" + productMoneyString + "</Paragraph>\n                                </TableCell>\n                            </TableRow>\n";
+                                "<TableRow>\n                                <TableCell>\n                                    <Paragraph TextAlignment='Left'>" + System.Security.SecurityElement.Escape(product.ProductName) + "</Paragraph>\n                                </TableCell>\n                                <TableCell>\n                                    <Paragraph TextAlignment='Right'>" + productCountString + "</Paragraph>\n                                </TableCell>\n                                <TableCell >\n                                    <Paragraph TextAlignment='Right'>" + productPriceString + "</Paragraph>\n                                </TableCell>\n                                <TableCell >\n                                    <Paragraph TextAlignment='Right'>" + productMoneyString + "</Paragraph>\n                                </TableCell>\n                            </TableRow>\n";
                         }
                     }
 
@@ -285,7 +285,7 @@ namespace ValriRa.print.utils
                         {
                             vipSzInfo += "<LineBreak/>";
                         }
-                        vipSzInfo += vipSzItem.SzTypeName + ":" + MathCalculateUtil.RoundAsStringWithDecimalExactly(Math.Abs(vipSzItem.SzMoney.GetValueOrDefault()), 2);
+                        vipSzInfo += System.Security.SecurityElement.Escape(vipSzItem.SzTypeName) + ":" + MathCalculateUtil.RoundAsStringWithDecimalExactly(Math.Abs(vipSzItem.SzMoney.GetValueOrDefault()), 2);
                     }
                 }
                 if (!string.IsNullOrWhiteSpace(vipSzInfo))

@@ -513,11 +513,11 @@ namespace ValriRa.print.utils
                 SaveLastPrint(supplyBalance);
                 String rt = PrintTemplate.SupplyBalanceTemplateWide;
                 rt = rt.Replace("#{TenantName}", MakeTenantName(supplyBalance.DocumentType, true));
-                rt = rt.Replace("#{SupplierInfo}", supplyBalance.SupplierName)
-                    .Replace("#{SupplyBatchCode}", supplyBalance.SupplyBatchCodeWithCarNo)
+                rt = rt.Replace("#{SupplierInfo}", SecurityElement.Escape(supplyBalance.SupplierName))
+                    .Replace("#{SupplyBatchCode}", SecurityElement.Escape(supplyBalance.SupplyBatchCodeWithCarNo))
                     .Replace("#{CreatedTime}", supplyBalance.RecordedTime.GetValueOrDefault().ToString("yyyy-MM-dd HH:mm:ss"))
-                    .Replace("#{EmployeeInfo}", supplyBalance.EmployeeName)
-                    .Replace("#{OrderCode}", supplyBalance.BalanceCode)
+                    .Replace("#{EmployeeInfo}", SecurityElement.Escape(supplyBalance.EmployeeName))
+                    .Replace("#{OrderCode}", SecurityElement.Escape(supplyBalance.BalanceCode))
                     .Replace("#{PrintTime}", MakePrintTime(isDirectly, supplyBalance.RecordedTime.GetValueOrDefault(), IsZf(supplyBalance.DocumentType), supplyBalance.RejectedTime.GetValueOrDefault()));
 
 
@@ -528,7 +528,7 @@ namespace ValriRa.print.utils
                 {
                     c += "<TableRow>\n" +
                         "    <TableCell Style='{StaticResource BorderedCell}'>\n" +
-                        "       <Paragraph TextAlignment='Center'>" + item.ProductName + "</Paragraph>\n" +
+                        "       <Paragraph TextAlignment='Center'>" + SecurityElement.Escape(item.ProductName) + "</Paragraph>\n" +
                         "    </TableCell>\n" +
                         "    <TableCell Style='{StaticResource BorderedCell}'>\n" +
                         "       <Paragraph TextAlignment='Right'>" + item.SupplyCountWithWeightAsString + "</Paragraph>\n" +
@@ -568,7 +568,7 @@ namespace ValriRa.print.utils
                 {
                     foreach (var VARIABLE in supplyBalance.ProductList)
                     {
-                        DxInfo += "<Paragraph TextAlignment='Left' Margin='0 0 0 3'>" + VARIABLE.ProductName + ":" +
+                        DxInfo += "<Paragraph TextAlignment='Left' Margin='0 0 0 3'>" + SecurityElement.Escape(VARIABLE.ProductName) + ":" +
                               MathCalculateUtil.RoundAsStringWithDecimalExactly(VARIABLE.DxMoney.GetValueOrDefault(), 2) +
                               "</Paragraph>";
                         printHeightMm += 20.11;
@@ -585,7 +585,7 @@ namespace ValriRa.print.utils
                 {
                     foreach (var item in supplyBalance.SzList)
                     {
-                        Zc += "<Paragraph TextAlignment='Left' Margin='0 0 0 3'>" + item.SzTypeName + ":" +
+                        Zc += "<Paragraph TextAlignment='Left' Margin='0 0 0 3'>" + SecurityElement.Escape(item.SzTypeName) + ":" +
                               MathCalculateUtil.RoundAsStringWithDecimalExactly(item.PayMoney.GetValueOrDefault(), 2) +
                               "</Paragraph>";
                         printHeightMm += 20.11;
@@ -602,10 +602,10 @@ namespace ValriRa.print.utils
 
                 // The remark label is always printed, even when Description is empty. The void
                 // details follow on the same line.
-                var description = "备注:" + supplyBalance.Description;
+                var description = "备注:" + SecurityElement.Escape(supplyBalance.Description);
                 if (IsZf(supplyBalance.DocumentType))
                 {
-                    description += " 作废:(" + supplyBalance.RejectedEmployeeName + " " + supplyBalance.RejectedTime.GetValueOrDefault().ToString("MM-dd HH:mm") + ")" + supplyBalance.RejectedDescription;
+                    description += " 作废:(" + SecurityElement.Escape(supplyBalance.RejectedEmployeeName) + " " + supplyBalance.RejectedTime.GetValueOrDefault().ToString("MM-dd HH:mm") + ")" + SecurityElement.Escape(supplyBalance.RejectedDescription);
                 }
 
                 rt = rt.Replace("#{Description}", description);

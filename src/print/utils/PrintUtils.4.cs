@@ -1,4 +1,5 @@
 using System;
+using System.Security;
 using System.Threading.Tasks;
 using System.Windows.Controls;
 using ValriRa.app;
@@ -94,9 +95,9 @@ namespace ValriRa.print.utils
                 var hasVip = basket.VipCode != "0000";
                 //头部
                 var header = "<Paragraph Margin='0 5 0 0' TextAlignment='Left'>时间:" + basket.RecordedTime.GetValueOrDefault().ToString("yyyy-MM-dd HH:mm:ss")
-                             + "<LineBreak/>单号:" + basket.BasketCode
-                             + "<LineBreak/>职员:" + basket.EmployeeName
-                             + "<LineBreak/>客户:" + basket.VipName
+                             + "<LineBreak/>单号:" + SecurityElement.Escape(basket.BasketCode)
+                             + "<LineBreak/>职员:" + SecurityElement.Escape(basket.EmployeeName)
+                             + "<LineBreak/>客户:" + SecurityElement.Escape(basket.VipName)
                              + "</Paragraph>";
                 tempOrderContent = tempOrderContent.Replace("#{Header}", header);
 
@@ -164,7 +165,7 @@ namespace ValriRa.print.utils
                 var modifiedDescription = basket.ModifiedDescription;
                 if (!string.IsNullOrWhiteSpace(modifiedDescription))
                 {
-                    description += lineParagraph + "备注:" + modifiedDescription;
+                    description += lineParagraph + "备注:" + SecurityElement.Escape(modifiedDescription);
                 }
                 // The paragraph opening is written only once. If a remark already opened it, the
                 // void note continues inside it after a line break.
@@ -172,7 +173,7 @@ namespace ValriRa.print.utils
                 {
                     // The paragraph opens here only if no remark opened it first.
                     description += description == "" ? lineParagraph + "作废:" : "<LineBreak/>作废:";
-                    description += MakeZfBz(basket.RejectedEmployeeName, basket.RejectedTime.GetValueOrDefault(), basket.RejectedDescription);
+                    description += SecurityElement.Escape(MakeZfBz(basket.RejectedEmployeeName, basket.RejectedTime.GetValueOrDefault(), basket.RejectedDescription));
                 }
                 // The paragraph is closed only if something opened it, so the markup stays
                 // balanced.
@@ -211,11 +212,11 @@ namespace ValriRa.print.utils
                 //普通打印模板
                 var tempOrderContent = PrintTemplate.SupplyXjTemplateWide;
                 tempOrderContent = tempOrderContent.Replace("#{TenantName}", MakeTenantName(supplyBalance.DocumentType, true));
-                tempOrderContent = tempOrderContent.Replace("#{SupplierInfo}", (supplyBalance.IsHz ? "货主:" : "供商:") + supplyBalance.SupplierName)
-                  .Replace("#{SupplyBatchCode}", supplyBalance.SupplyBatchCodeWithCarNo)
+                tempOrderContent = tempOrderContent.Replace("#{SupplierInfo}", (supplyBalance.IsHz ? "货主:" : "供商:") + SecurityElement.Escape(supplyBalance.SupplierName))
+                  .Replace("#{SupplyBatchCode}", SecurityElement.Escape(supplyBalance.SupplyBatchCodeWithCarNo))
                   .Replace("#{CreatedTime}", supplyBalance.RecordedTime.GetValueOrDefault().ToString("yyyy-MM-dd HH:mm:ss"))
-                  .Replace("#{EmployeeInfo}", supplyBalance.EmployeeName)
-                  .Replace("#{OrderCode}", supplyBalance.BalanceCode)
+                  .Replace("#{EmployeeInfo}", SecurityElement.Escape(supplyBalance.EmployeeName))
+                  .Replace("#{OrderCode}", SecurityElement.Escape(supplyBalance.BalanceCode))
                   .Replace("#{PrintTime}", MakePrintTime(isDirectly, supplyBalance.RecordedTime.GetValueOrDefault(), IsZf(supplyBalance.DocumentType), supplyBalance.RejectedTime.GetValueOrDefault()))
                   ;
 
@@ -227,7 +228,7 @@ namespace ValriRa.print.utils
                 {
                     product += "<TableRow>\n" +
                     "    <TableCell Style='{StaticResource BorderedCell}'>\n" +
-                    "       <Paragraph TextAlignment='Center'>" + supplyBalanceProduct.ProductName + "</Paragraph>\n" +
+                    "       <Paragraph TextAlignment='Center'>" + SecurityElement.Escape(supplyBalanceProduct.ProductName) + "</Paragraph>\n" +
                     "    </TableCell>\n" +
                     "    <TableCell Style='{StaticResource BorderedCell}'>\n" +
                     "       <Paragraph TextAlignment='Right'>" + supplyBalanceProduct.SupplyCountWithWeightAsString + "</Paragraph>\n" +
@@ -256,7 +257,7 @@ namespace ValriRa.print.utils
                 {
                     foreach (var sz in supplyBalance.SzList)
                     {
-                        zc += "<Paragraph TextAlignment='Left' Margin='0 0 0 3'>" + sz.SzTypeName + ":" + MathCalculateUtil.RoundAsStringWithDecimalExactly(sz.PayMoney.GetValueOrDefault(), 2) + "</Paragraph>";
+                        zc += "<Paragraph TextAlignment='Left' Margin='0 0 0 3'>" + SecurityElement.Escape(sz.SzTypeName) + ":" + MathCalculateUtil.RoundAsStringWithDecimalExactly(sz.PayMoney.GetValueOrDefault(), 2) + "</Paragraph>";
                         // Each expense line adds 20.11 to the page height.
                         pageHeight += 20.11;
                     }
@@ -266,12 +267,12 @@ namespace ValriRa.print.utils
                 tempOrderContent = tempOrderContent.Replace("#{Zc}", zc);
 
                 // The "备注:" label is always printed, even when Description is empty.
-                string description = "备注:" + supplyBalance.Description;
+                string description = "备注:" + SecurityElement.Escape(supplyBalance.Description);
                 if (IsZf(supplyBalance.DocumentType))
                 {
                     // A void note is appended on the same line, formatted as "(name MM-dd HH:mm)"
                     // followed by the reason.
-                    description = description + " 作废:(" + supplyBalance.RejectedEmployeeName + " " + supplyBalance.RejectedTime.GetValueOrDefault().ToString("MM-dd HH:mm") + ")" + supplyBalance.RejectedDescription;
+                    description = description + " 作废:(" + SecurityElement.Escape(supplyBalance.RejectedEmployeeName) + " " + supplyBalance.RejectedTime.GetValueOrDefault().ToString("MM-dd HH:mm") + ")" + SecurityElement.Escape(supplyBalance.RejectedDescription);
                 }
                 tempOrderContent = tempOrderContent.Replace("#{Description}", description);
 
@@ -298,11 +299,11 @@ namespace ValriRa.print.utils
                 var tempOrderContent = PrintTemplate.BasketTemplateWide;
                 tempOrderContent = tempOrderContent.Replace("#{TenantName}", MakeTenantName(basket.DocumentType, true));
 
-                tempOrderContent = tempOrderContent.Replace("#{VipInfo}", "客户:" + basket.VipName)
-                     .Replace("#{VipMobilePhone}", "手机:" + basket.VipMobilePhone)
+                tempOrderContent = tempOrderContent.Replace("#{VipInfo}", "客户:" + SecurityElement.Escape(basket.VipName))
+                     .Replace("#{VipMobilePhone}", "手机:" + SecurityElement.Escape(basket.VipMobilePhone))
                      .Replace("#{CreatedTime}", "录入:" + basket.RecordedTime.GetValueOrDefault().ToString("yyyy-MM-dd HH:mm:ss"))
-                     .Replace("#{EmployeeInfo}", "职员:" + basket.EmployeeName)
-                     .Replace("#{OrderCode}", "单号:" + basket.BasketCode)
+                     .Replace("#{EmployeeInfo}", "职员:" + SecurityElement.Escape(basket.EmployeeName))
+                     .Replace("#{OrderCode}", "单号:" + SecurityElement.Escape(basket.BasketCode))
                      .Replace("#{PrintTime}", "打印:" + MakePrintTime(isDirectly, basket.RecordedTime.GetValueOrDefault(), IsZf(basket.DocumentType), basket.RejectedTime.GetValueOrDefault()))
                      ;
                 //总数
@@ -415,9 +416,9 @@ namespace ValriRa.print.utils
                 tempOrderContent = tempOrderContent.Replace("#{TenantName}", "样例商行(销售单)");
                 ////头部
                 tempOrderContent = tempOrderContent.Replace("#{SupplierInfo}", "货主:张三")
-                  .Replace("#{VipInfo}", "客户:" + sale.VipName)
-                  .Replace("#{EmployeeInfo}", "职员:" + sale.EmployeeName)
-                  .Replace("#{OrderCode}", "单号:" + sale.SaleCode)
+                  .Replace("#{VipInfo}", "客户:" + SecurityElement.Escape(sale.VipName))
+                  .Replace("#{EmployeeInfo}", "职员:" + SecurityElement.Escape(sale.EmployeeName))
+                  .Replace("#{OrderCode}", "单号:" + SecurityElement.Escape(sale.SaleCode))
                   .Replace("#{PrintTime}", "打印:" + sale.CreatedTime.GetValueOrDefault().ToString("yyyy-MM-dd HH:mm:ss"))
                   .Replace("#{CreatedTime}", "录入:" + sale.CreatedTime.GetValueOrDefault().ToString("yyyy-MM-dd HH:mm:ss"))
                   ;
@@ -647,7 +648,7 @@ namespace ValriRa.print.utils
         {
             // A blank shop name is replaced with a visible placeholder so the title line is never
             // empty.
-            var tenantName = string.IsNullOrWhiteSpace(TenantInfoCache.TenantInfo.TenantName) ? "未设置店铺名称" : TenantInfoCache.TenantInfo.TenantName;
+            var tenantName = string.IsNullOrWhiteSpace(TenantInfoCache.TenantInfo.TenantName) ? "未设置店铺名称" : SecurityElement.Escape(TenantInfoCache.TenantInfo.TenantName);
             if (isWide)
             {
                 // Settlement types HYXDJS and GSXDJS are titled "结算单" instead of their own type

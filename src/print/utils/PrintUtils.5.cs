@@ -1,4 +1,5 @@
 using System;
+using System.Security;
 using System.Windows.Controls;
 using ValriRa.app;
 using ValriRa.basket.model;
@@ -30,11 +31,11 @@ namespace ValriRa.print.utils
                 string swideTpl = PrintTemplate.SaleTemplateWide;
 
                 swideTpl = swideTpl.Replace("#{TenantName}", MakeTenantName(sale.DocumentType, true));
-                swideTpl = swideTpl.Replace("#{VipInfo}", "客户:" + sale.VipName)
-                    .Replace("#{VipMobilePhone}", "手机:" + sale.VipMobilePhone)
+                swideTpl = swideTpl.Replace("#{VipInfo}", "客户:" + SecurityElement.Escape(sale.VipName))
+                    .Replace("#{VipMobilePhone}", "手机:" + SecurityElement.Escape(sale.VipMobilePhone))
                     .Replace("#{CreatedTime}", "录入:" + sale.RecordedTime.GetValueOrDefault().ToString("yyyy-MM-dd HH:mm:ss"))
-                    .Replace("#{EmployeeInfo}", "职员:" + sale.EmployeeName)
-                    .Replace("#{OrderCode}", "单号:" + sale.SaleCode)
+                    .Replace("#{EmployeeInfo}", "职员:" + SecurityElement.Escape(sale.EmployeeName))
+                    .Replace("#{OrderCode}", "单号:" + SecurityElement.Escape(sale.SaleCode))
                     .Replace("#{PrintTime}", "打印:" + MakePrintTime(isDirectly, sale.RecordedTime.GetValueOrDefault(), IsZf(sale.DocumentType), sale.RejectedTime.GetValueOrDefault()));
 
                 string extraName = "押筐";
@@ -369,10 +370,10 @@ namespace ValriRa.print.utils
                 string swideTpl = PrintTemplate.SaleTemplateWide;
 
                 swideTpl = swideTpl.Replace("#{TenantName}", MakeTenantName(sale.DocumentType, true));
-                swideTpl = swideTpl.Replace("#{VipMobilePhone}", "手机:" + sale.VipMobilePhone)
-                    .Replace("#{VipInfo}", "客户:" + sale.VipName)
-                    .Replace("#{EmployeeInfo}", "职员:" + sale.EmployeeName)
-                    .Replace("#{OrderCode}", "单号:" + sale.SaleCode)
+                swideTpl = swideTpl.Replace("#{VipMobilePhone}", "手机:" + SecurityElement.Escape(sale.VipMobilePhone))
+                    .Replace("#{VipInfo}", "客户:" + SecurityElement.Escape(sale.VipName))
+                    .Replace("#{EmployeeInfo}", "职员:" + SecurityElement.Escape(sale.EmployeeName))
+                    .Replace("#{OrderCode}", "单号:" + SecurityElement.Escape(sale.SaleCode))
                     .Replace("#{PrintTime}", "打印:" + MakePrintTime(isDirectly, sale.CreatedTime.GetValueOrDefault(), IsZf(sale.DocumentType), sale.RejectedTime.GetValueOrDefault()))
                     .Replace("#{CreatedTime}", "录入:" + sale.CreatedTime.GetValueOrDefault().ToString("yyyy-MM-dd HH:mm:ss"));
 
@@ -593,10 +594,10 @@ namespace ValriRa.print.utils
                 string swideTpl = PrintTemplate.JsTemplateWide;
 
                 swideTpl = swideTpl.Replace("#{TenantName}", MakeTenantName(vipPay.DocumentType, true));
-                swideTpl = swideTpl.Replace("#{VipOrSupplierInfo}", "客户:" + vipPay.VipName)
-                    .Replace("#{VipOrSupplierMobilePhone}", "手机:" + vipPay.VipMobilePhone)
-                    .Replace("#{EmployeeInfo}", "职员:" + vipPay.EmployeeName)
-                    .Replace("#{OrderCode}", "单号:" + vipPay.PayCode)
+                swideTpl = swideTpl.Replace("#{VipOrSupplierInfo}", "客户:" + SecurityElement.Escape(vipPay.VipName))
+                    .Replace("#{VipOrSupplierMobilePhone}", "手机:" + SecurityElement.Escape(vipPay.VipMobilePhone))
+                    .Replace("#{EmployeeInfo}", "职员:" + SecurityElement.Escape(vipPay.EmployeeName))
+                    .Replace("#{OrderCode}", "单号:" + SecurityElement.Escape(vipPay.PayCode))
                     .Replace("#{PrintTime}", "打印:" + MakePrintTime(isDirectly, vipPay.RecordedTime.GetValueOrDefault(), IsZf(vipPay.DocumentType), vipPay.RejectedTime.GetValueOrDefault()))
                     .Replace("#{CreatedTime}", "录入:" + vipPay.RecordedTime.GetValueOrDefault().ToString("yyyy-MM-dd HH:mm:ss"));
                 // Settlement types go to the settlement layout, which also prints the rounding-off

@@ -143,10 +143,10 @@ namespace ValriRa.print.utils
                 string template = PrintTemplate.JsTemplateWide;
                 template = template.Replace("#{TenantName}", MakeTenantName(supplierPay.DocumentType, true));
                 // Role 2 is labelled as a supplier; every other role is labelled as a goods owner.
-                template = template.Replace("#{VipOrSupplierInfo}", (supplierPay.SupplierRole == 2 ? "供商:" : "货主:") + supplierPay.SupplierName)
-                    .Replace("#{VipOrSupplierMobilePhone}", "手机:" + supplierPay.SupplierMobilePhone)
-                    .Replace("#{EmployeeInfo}", "职员:" + supplierPay.EmployeeName)
-                    .Replace("#{OrderCode}", "单号:" + supplierPay.PayCode)
+                template = template.Replace("#{VipOrSupplierInfo}", (supplierPay.SupplierRole == 2 ? "供商:" : "货主:") + System.Security.SecurityElement.Escape(supplierPay.SupplierName))
+                    .Replace("#{VipOrSupplierMobilePhone}", "手机:" + System.Security.SecurityElement.Escape(supplierPay.SupplierMobilePhone))
+                    .Replace("#{EmployeeInfo}", "职员:" + System.Security.SecurityElement.Escape(supplierPay.EmployeeName))
+                    .Replace("#{OrderCode}", "单号:" + System.Security.SecurityElement.Escape(supplierPay.PayCode))
                     .Replace("#{PrintTime}", "打印:" + MakePrintTime(isDirectly, supplierPay.RecordedTime.GetValueOrDefault(), IsZf(supplierPay.DocumentType), supplierPay.RejectedTime.GetValueOrDefault()))
                     .Replace("#{CreatedTime}", "录入:" + supplierPay.RecordedTime.GetValueOrDefault().ToString("yyyy-MM-dd HH:mm:ss"));
                 
@@ -211,9 +211,9 @@ namespace ValriRa.print.utils
                 string template = PrintTemplate.SzTemplateWide;
                 template = template.Replace("#{TenantName}", MakeTenantName(szOrder.DocumentType, true));
                 template = template
-                    .Replace("#{EmployeeInfo}", "职员:" + szOrder.EmployeeName)
+                    .Replace("#{EmployeeInfo}", "职员:" + System.Security.SecurityElement.Escape(szOrder.EmployeeName))
                     .Replace("#{CreatedTime}", "录入:" + szOrder.RecordedTime.GetValueOrDefault().ToString("yyyy-MM-dd HH:mm:ss"))
-                    .Replace("#{OrderCode}", "单号:" + szOrder.SzCode)
+                    .Replace("#{OrderCode}", "单号:" + System.Security.SecurityElement.Escape(szOrder.SzCode))
                     .Replace("#{PrintTime}", "打印:" + MakePrintTime(isDirectly, szOrder.RecordedTime.GetValueOrDefault(), IsZf(szOrder.DocumentType), szOrder.RejectedTime.GetValueOrDefault()));
                 template = PrintTemplate.MakeSzOrderContentWide(template, szOrder, 0);
                 template = PrintTemplate.MakeTenantInfoWide(template, 0);

@@ -49,9 +49,9 @@ namespace ValriRa.print.utils
                 // 单头
                 string headerText = "<Paragraph Margin='0 5 0 0' TextAlignment='Left'>" +
                     "时间:" + vipPay.RecordedTime.GetValueOrDefault().ToString("yyyy-MM-dd HH:mm:ss") + "<LineBreak/>" +
-                    "单号:" + vipPay.PayCode + "<LineBreak/>" +
-                    "职员:" + vipPay.EmployeeName + "<LineBreak/>" +
-                    "客户:" + vipPay.VipName + 
+                    "单号:" + System.Security.SecurityElement.Escape(vipPay.PayCode) + "<LineBreak/>" +
+                    "职员:" + System.Security.SecurityElement.Escape(vipPay.EmployeeName) + "<LineBreak/>" +
+                    "客户:" + System.Security.SecurityElement.Escape(vipPay.VipName) + 
                     "</Paragraph>";
                 flowDocumentAsXaml = flowDocumentAsXaml.Replace("#{Header}", headerText);
 
@@ -156,9 +156,9 @@ namespace ValriRa.print.utils
                 // 单头
                 string headerText = "<Paragraph Margin='0 5 0 0' TextAlignment='Left'>" +
                     "时间:" + supplierPay.RecordedTime.GetValueOrDefault().ToString("yyyy-MM-dd HH:mm:ss") + "<LineBreak/>" +
-                    "单号:" + supplierPay.PayCode + "<LineBreak/>" +
-                    "职员:" + supplierPay.EmployeeName + "<LineBreak/>" +
-                    (supplierPay.SupplierRole == 2 ? "供商:" : "货主:") + supplierPay.SupplierName +
+                    "单号:" + System.Security.SecurityElement.Escape(supplierPay.PayCode) + "<LineBreak/>" +
+                    "职员:" + System.Security.SecurityElement.Escape(supplierPay.EmployeeName) + "<LineBreak/>" +
+                    (supplierPay.SupplierRole == 2 ? "供商:" : "货主:") + System.Security.SecurityElement.Escape(supplierPay.SupplierName) +
                     "</Paragraph>";
                 flowDocumentAsXaml = flowDocumentAsXaml.Replace("#{Header}", headerText);
 
@@ -195,7 +195,7 @@ namespace ValriRa.print.utils
 
                 // 备注
                 string description = "";
-                string remark = supplierPay.Description;
+                string remark = System.Security.SecurityElement.Escape(supplierPay.Description);
                 bool isZf = IsZf(supplierPay.DocumentType);
                 if (!string.IsNullOrWhiteSpace(remark) || isZf)
                 {
@@ -212,7 +212,7 @@ namespace ValriRa.print.utils
                         }
                         // The void line is built the same way as on the member slip: the employee
                         // and the short time in brackets, then the reason.
-                        description += "作废:(" + supplierPay.RejectedEmployeeName + " " + supplierPay.RejectedTime.GetValueOrDefault().ToString("MM-dd HH:mm") + ")" + supplierPay.RejectedDescription;
+                        description += "作废:(" + System.Security.SecurityElement.Escape(supplierPay.RejectedEmployeeName) + " " + supplierPay.RejectedTime.GetValueOrDefault().ToString("MM-dd HH:mm") + ")" + System.Security.SecurityElement.Escape(supplierPay.RejectedDescription);
                     }
                     description += "</Paragraph>";
                 }
@@ -260,10 +260,10 @@ namespace ValriRa.print.utils
                 // 单头
                 string headerText = "<Paragraph Margin='0 5 0 0' TextAlignment='Left'>" +
                     "时间:" + supply.RecordedTime.GetValueOrDefault().ToString("yyyy-MM-dd HH:mm:ss") + "<LineBreak/>" +
-                    "单号:" + supply.SupplyCode + "<LineBreak/>" +
-                    "职员:" + supply.EmployeeName + "<LineBreak/>" +
-                    (supply.IsJh ? "供商:" : "货主:") + supply.SupplierName + "<LineBreak/>" +
-                    "批次:" + supply.SupplyBatchCode + " " + supply.CarNoOrCustom +
+                    "单号:" + System.Security.SecurityElement.Escape(supply.SupplyCode) + "<LineBreak/>" +
+                    "职员:" + System.Security.SecurityElement.Escape(supply.EmployeeName) + "<LineBreak/>" +
+                    (supply.IsJh ? "供商:" : "货主:") + System.Security.SecurityElement.Escape(supply.SupplierName) + "<LineBreak/>" +
+                    "批次:" + System.Security.SecurityElement.Escape(supply.SupplyBatchCode + " " + supply.CarNoOrCustom) +
                     "</Paragraph>";
                 flowDocumentAsXaml = flowDocumentAsXaml.Replace("#{Header}", headerText);
 
@@ -291,7 +291,7 @@ namespace ValriRa.print.utils
                             productText += "<Paragraph BorderBrush='#888' Padding='0 5 0 0' TextAlignment='Left'>";
                         }
 
-                        productText += supplyItem.ProductName;
+                        productText += System.Security.SecurityElement.Escape(supplyItem.ProductName);
                         productText += "<LineBreak/>数量:";
 
                         // Mode 2 items are counted in pieces. Every other mode is shown by weight
@@ -337,7 +337,7 @@ namespace ValriRa.print.utils
 
                         tr += "<TableRow>\n" +
                                 "                                <TableCell>\n" +
-                                "                                    <Paragraph TextAlignment='Left'>" + supplyItem.ProductName + "</Paragraph>\n" +
+                                "                                    <Paragraph TextAlignment='Left'>" + System.Security.SecurityElement.Escape(supplyItem.ProductName) + "</Paragraph>\n" +
                                 "                                </TableCell>\n" +
                                 "                                <TableCell>\n" +
                                 "                                    <Paragraph TextAlignment='Right'>" + qty + "</Paragraph>\n" +
@@ -438,7 +438,7 @@ namespace ValriRa.print.utils
                 {
                     // This paragraph is left open so the void line can join it. It is closed
                     // further down.
-                    descriptionText += "<Paragraph BorderBrush='#666' BorderThickness='0 1 0 0' Margin='0 5 0 0' Padding='0 5 0 0' TextAlignment='Left'>备注:" + desStr;
+                    descriptionText += "<Paragraph BorderBrush='#666' BorderThickness='0 1 0 0' Margin='0 5 0 0' Padding='0 5 0 0' TextAlignment='Left'>备注:" + System.Security.SecurityElement.Escape(desStr);
                 }
 
                 if (IsZf(supply.DocumentType))
@@ -453,7 +453,7 @@ namespace ValriRa.print.utils
                     {
                         descriptionText += "<LineBreak/>作废:";
                     }
-                    descriptionText += "(" + supply.RejectedEmployeeName + " " + supply.RejectedTime.GetValueOrDefault().ToString("MM-dd HH:mm") + ")" + supply.RejectedDescription;
+                    descriptionText += "(" + System.Security.SecurityElement.Escape(supply.RejectedEmployeeName) + " " + supply.RejectedTime.GetValueOrDefault().ToString("MM-dd HH:mm") + ")" + System.Security.SecurityElement.Escape(supply.RejectedDescription);
                 }
                 // The closing tag is added only when a paragraph was opened. A slip with no remark
                 // and no void gets an empty section.

@@ -86,10 +86,10 @@ namespace ValriRa.print.utils
                 template = template.Replace("#{Title2}", "<Paragraph TextAlignment='Center' FontSize='#{FontSizeTitle}'>" + MakeTenantName(supplyBalance.DocumentType, true) + "</Paragraph>");
                 var header =
                     "<Paragraph Margin='0 5 0 0' TextAlignment='Left'>时间:" + supplyBalance.RecordedTime.GetValueOrDefault().ToString("yyyy-MM-dd HH:mm:ss") +
-                    "<LineBreak/>单号:" + supplyBalance.BalanceCode +
-                    "<LineBreak/>职员:" + supplyBalance.EmployeeName +
+                    "<LineBreak/>单号:" + SecurityElement.Escape(supplyBalance.BalanceCode) +
+                    "<LineBreak/>职员:" + SecurityElement.Escape(supplyBalance.EmployeeName) +
                     "<LineBreak/>货主:" + SecurityElement.Escape(supplyBalance.SupplierName) +
-                    "<LineBreak/>" + supplyBalance.SupplyBatchCodeWithCarNo +
+                    "<LineBreak/>" + SecurityElement.Escape(supplyBalance.SupplyBatchCodeWithCarNo) +
                     "</Paragraph>";
                 //替换头部
                 template = template.Replace("#{Header2}", header);
@@ -117,11 +117,11 @@ namespace ValriRa.print.utils
                     {
                         if (handlProductCount == 0)
                         {
-                            dxFee += p.ProductName + ":" + MathCalculateUtil.RoundAsStringWithDecimalExactly(p.DxMoney.GetValueOrDefault(), 2);
+                            dxFee += SecurityElement.Escape(p.ProductName) + ":" + MathCalculateUtil.RoundAsStringWithDecimalExactly(p.DxMoney.GetValueOrDefault(), 2);
                         }
                         else
                         {
-                            dxFee += "<LineBreak/>" + p.ProductName + ":" + MathCalculateUtil.RoundAsStringWithDecimalExactly(p.DxMoney.GetValueOrDefault(), 2);
+                            dxFee += "<LineBreak/>" + SecurityElement.Escape(p.ProductName) + ":" + MathCalculateUtil.RoundAsStringWithDecimalExactly(p.DxMoney.GetValueOrDefault(), 2);
                         }
 
                         handlProductCount++;
@@ -148,11 +148,11 @@ namespace ValriRa.print.utils
                         {
                             if (handlProductCount == 0)
                             {
-                                szs += sz.SzTypeName + ":" + MathCalculateUtil.RoundAsStringWithDecimalExactly(sz.PayMoney.GetValueOrDefault(), 2);
+                                szs += SecurityElement.Escape(sz.SzTypeName) + ":" + MathCalculateUtil.RoundAsStringWithDecimalExactly(sz.PayMoney.GetValueOrDefault(), 2);
                             }
                             else
                             {
-                                szs += "<LineBreak/>" + sz.SzTypeName + ":" + MathCalculateUtil.RoundAsStringWithDecimalExactly(sz.PayMoney.GetValueOrDefault(), 2);
+                                szs += "<LineBreak/>" + SecurityElement.Escape(sz.SzTypeName) + ":" + MathCalculateUtil.RoundAsStringWithDecimalExactly(sz.PayMoney.GetValueOrDefault(), 2);
                             }
 
                             handlProductCount++;
@@ -277,10 +277,10 @@ namespace ValriRa.print.utils
                 template = template.Replace("#{Title2}", "<Paragraph TextAlignment='Center' FontSize='#{FontSizeTitle}'>" + MakeTenantName(supplyBalance.DocumentType, true) + "</Paragraph>");
                 var header =
                     "<Paragraph Margin='0 5 0 0' TextAlignment='Left'>时间:" + supplyBalance.RecordedTime.GetValueOrDefault().ToString("yyyy-MM-dd HH:mm:ss") +
-                    "<LineBreak/>单号:" + supplyBalance.BalanceCode +
-                    "<LineBreak/>职员:" + supplyBalance.EmployeeName +
-                    "<LineBreak/>" + (supplyBalance.IsHz ? "货主:" : "供商:") + supplyBalance.SupplierName +
-                    "<LineBreak/>" + supplyBalance.SupplyBatchCodeWithCarNo +
+                    "<LineBreak/>单号:" + SecurityElement.Escape(supplyBalance.BalanceCode) +
+                    "<LineBreak/>职员:" + SecurityElement.Escape(supplyBalance.EmployeeName) +
+                    "<LineBreak/>" + (supplyBalance.IsHz ? "货主:" : "供商:") + SecurityElement.Escape(supplyBalance.SupplierName) +
+                    "<LineBreak/>" + SecurityElement.Escape(supplyBalance.SupplyBatchCodeWithCarNo) +
                     "</Paragraph>";
                 //替换头部
                 template = template.Replace("#{Header2}", header);
@@ -300,11 +300,11 @@ namespace ValriRa.print.utils
                         {
                             if (handlProductCount == 0)
                             {
-                                szs += sz.SzTypeName + ":" + MathCalculateUtil.RoundAsStringWithDecimalExactly(sz.PayMoney.GetValueOrDefault(), 2);
+                                szs += SecurityElement.Escape(sz.SzTypeName) + ":" + MathCalculateUtil.RoundAsStringWithDecimalExactly(sz.PayMoney.GetValueOrDefault(), 2);
                             }
                             else
                             {
-                                szs += "<LineBreak/>" + sz.SzTypeName + ":" + MathCalculateUtil.RoundAsStringWithDecimalExactly(sz.PayMoney.GetValueOrDefault(), 2);
+                                szs += "<LineBreak/>" + SecurityElement.Escape(sz.SzTypeName) + ":" + MathCalculateUtil.RoundAsStringWithDecimalExactly(sz.PayMoney.GetValueOrDefault(), 2);
                             }
 
                             handlProductCount++;
@@ -323,7 +323,7 @@ namespace ValriRa.print.utils
                     StringBuilder description = new StringBuilder();
                     if (!string.IsNullOrWhiteSpace(supplyBalance.Description))
                     {
-                        description.Append("<Paragraph BorderBrush='#666' BorderThickness='0 1 0 0' Margin='0 5 0 0' Padding='0 5 0 0' TextAlignment='Left'>备注:").Append(supplyBalance.Description);
+                        description.Append("<Paragraph BorderBrush='#666' BorderThickness='0 1 0 0' Margin='0 5 0 0' Padding='0 5 0 0' TextAlignment='Left'>备注:").Append(SecurityElement.Escape(supplyBalance.Description));
                     }
                     if (IsZf(supplyBalance.DocumentType))
                     {
@@ -335,7 +335,7 @@ namespace ValriRa.print.utils
                         {
                             description.Append("<LineBreak />");
                         }
-                        description.Append("作废:(").Append(supplyBalance.RejectedEmployeeName).Append(" ").Append(supplyBalance.RejectedTime.GetValueOrDefault().ToString("MM-dd HH:mm")).Append(")").Append(supplyBalance.RejectedDescription);
+                        description.Append("作废:(").Append(SecurityElement.Escape(supplyBalance.RejectedEmployeeName)).Append(" ").Append(supplyBalance.RejectedTime.GetValueOrDefault().ToString("MM-dd HH:mm")).Append(")").Append(SecurityElement.Escape(supplyBalance.RejectedDescription));
                     }
                     if (description.Length > 0)
                     {
@@ -395,9 +395,9 @@ namespace ValriRa.print.utils
 
                 var header =
                     "<Paragraph Margin='0 5 0 0' TextAlignment='Left'>时间:" + inventory.CreatedTime.GetValueOrDefault().ToString("yyyy-MM-dd HH:mm:ss") +
-                    "<LineBreak/>单号:" + inventory.InventoryCode +
-                    "<LineBreak/>职员:" + inventory.EmployeeName +
-                    "<LineBreak/>货主:" + inventory.SupplierName +
+                    "<LineBreak/>单号:" + SecurityElement.Escape(inventory.InventoryCode) +
+                    "<LineBreak/>职员:" + SecurityElement.Escape(inventory.EmployeeName) +
+                    "<LineBreak/>货主:" + SecurityElement.Escape(inventory.SupplierName) +
                     "</Paragraph>";
                 //替换头部
                 template = template.Replace("#{Header}", header);

@@ -45,7 +45,7 @@ namespace ValriRa.print.utils
                     jsdTemplate = jsdTemplate.Replace("#{TenantName}", 
                         "<Paragraph TextAlignment='Center' FontSize='#{FontSizeTitle}'>" + MakeTenantName(szOrder.DocumentType, true) + "</Paragraph>");
                 string header = "<Paragraph Margin='0 5 0 0' TextAlignment='Left'>时间:"+ szOrder.RecordedTime.GetValueOrDefault().ToString("yyyy-MM-dd HH:mm:ss")+
-                    "<LineBreak/>单号:"+ szOrder.SzCode+"<LineBreak/>职员:"+ System.Security.SecurityElement.Escape(szOrder.EmployeeName)+"</Paragraph>";
+                    "<LineBreak/>单号:"+ System.Security.SecurityElement.Escape(szOrder.SzCode)+"<LineBreak/>职员:"+ System.Security.SecurityElement.Escape(szOrder.EmployeeName)+"</Paragraph>";
 
                     jsdTemplate = jsdTemplate.Replace("#{Header}", header);
 
@@ -54,7 +54,7 @@ namespace ValriRa.print.utils
                     bool isZc = (szOrder.DocumentType == DocumentTypeEnum.ZC.Code) || (szOrder.DocumentType == DocumentTypeEnum.ZCFJ.Code);
 
                     string jsInfo = "<Paragraph BorderBrush='#666' BorderThickness='0 1 0 0' Margin='0 5 0 0' Padding='0 5 0 0' TextAlignment='Left'>" +
-                            (isZc ? "支出名称:" : "收入名称:") + szOrder.SzTypeName + "<LineBreak/>" +
+                            (isZc ? "支出名称:" : "收入名称:") + System.Security.SecurityElement.Escape(szOrder.SzTypeName) + "<LineBreak/>" +
                             (isZc ? "支出金额:" : "收入金额:") + PrintTemplate.WrapperByLargeFontSizeRun(szOrder.PayMoneyAsString) + "<LineBreak/>支付方式:"+ szOrder.ZFFS+"</Paragraph>";
 
                     jsdTemplate = jsdTemplate.Replace("#{JsInfo}", jsInfo);
@@ -135,14 +135,14 @@ namespace ValriRa.print.utils
                         "<Paragraph TextAlignment='Center' FontSize='#{FontSizeTitle}'>" + MakeTenantName(vipSz.DocumentType, true) + "</Paragraph>");
 
                     string header = "<Paragraph Margin='0 5 0 0' TextAlignment='Left'>时间:" + vipSz.RecordedTime.GetValueOrDefault().ToString("yyyy-MM-dd HH:mm:ss") +
-                    "<LineBreak/>单号:" + vipSz.SzCode + "<LineBreak/>职员:" + System.Security.SecurityElement.Escape(vipSz.EmployeeName) + "<LineBreak/>客户:" + System.Security.SecurityElement.Escape(vipSz.VipName)+"</Paragraph>";
+                    "<LineBreak/>单号:" + System.Security.SecurityElement.Escape(vipSz.SzCode) + "<LineBreak/>职员:" + System.Security.SecurityElement.Escape(vipSz.EmployeeName) + "<LineBreak/>客户:" + System.Security.SecurityElement.Escape(vipSz.VipName)+"</Paragraph>";
 
                     jsdTemplate = jsdTemplate.Replace("#{Header}", header);
 
                     // The amount is rounded to exactly two decimals, so 12.5 prints as "12.50". A
                     // missing SzMoney prints as "0.00". The #{LargeFontSize} placeholder is left
                     // in the Run for a later substitution.
-                    string jsInfo = "<Paragraph BorderBrush='#666' BorderThickness='0 1 0 0' Margin='0 5 0 0' Padding='0 5 0 0' TextAlignment='Left'>支出名称:"+ vipSz.SzTypeName+ "<LineBreak/>支出金额:<Run FontSize='#{LargeFontSize}'>" + 
+                    string jsInfo = "<Paragraph BorderBrush='#666' BorderThickness='0 1 0 0' Margin='0 5 0 0' Padding='0 5 0 0' TextAlignment='Left'>支出名称:"+ System.Security.SecurityElement.Escape(vipSz.SzTypeName)+ "<LineBreak/>支出金额:<Run FontSize='#{LargeFontSize}'>" + 
                         MathCalculateUtil.RoundAsStringWithDecimalExactly(vipSz.SzMoney.GetValueOrDefault(), 2) + "</Run><LineBreak/>支付方式:" + vipSz.PayModeAsString+"</Paragraph>";
 
                     jsdTemplate = jsdTemplate.Replace("#{ZcInfo}", jsInfo);

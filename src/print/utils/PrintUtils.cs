@@ -2,6 +2,7 @@ using System.Windows;
 using System.Windows.Controls;
 using ValriRa.sale.model;
 using System;
+using System.Security;
 using System.Threading.Tasks;
 using ValriRa.noticeorder.model;
 using ValriRa.confirm.window;
@@ -130,10 +131,10 @@ namespace ValriRa.print.utils
                 // on the wide slip.
                 var employeeName = TenantInfoCache.Employee.EmployeeName;
                 var description = noticeOrder.Description;
-                header += $"时间:{time}<LineBreak/>单号:{orderCode}<LineBreak/>职员:{employeeName}<LineBreak/>";
+                header += $"时间:{time}<LineBreak/>单号:{SecurityElement.Escape(orderCode)}<LineBreak/>职员:{SecurityElement.Escape(employeeName)}<LineBreak/>";
                 if (!String.IsNullOrWhiteSpace(description))
                 {
-                    header += $"备注:{description}<LineBreak/>";
+                    header += $"备注:{SecurityElement.Escape(description)}<LineBreak/>";
                 }
                 header += "</Paragraph>";
                 xaml = xaml.Replace("#{Header}", header);
@@ -159,11 +160,11 @@ namespace ValriRa.print.utils
                     {
                         if (i == int.Parse(tenproductName))
                         {
-                            productName += "<LineBreak/>" + item.ProductName.Substring(i * 10);
+                            productName += "<LineBreak/>" + SecurityElement.Escape(item.ProductName.Substring(i * 10));
                         }
                         else
                         {
-                            productName += "<LineBreak/>" + item.ProductName.Substring(i * 10, 10);
+                            productName += "<LineBreak/>" + SecurityElement.Escape(item.ProductName.Substring(i * 10, 10));
                         }
                     }
 
@@ -185,8 +186,8 @@ namespace ValriRa.print.utils
                     // value. Owner, batch and price are the columns of the wide slip
                     // (MakeNoticeOrderContentWide).
                     product +=
-                        $"货主:{item.SupplierName}" +
-                        $"<LineBreak/>批次:{item.SupplyBatchCode}" +
+                        $"货主:{SecurityElement.Escape(item.SupplierName)}" +
+                        $"<LineBreak/>批次:{SecurityElement.Escape(item.SupplyBatchCode)}" +
                         $"<LineBreak/>货名:{productName}" +
                         $"<LineBreak/>单价:{item.ProductPriceAsString}" +
                         $"<LineBreak/>采购:{count}";
@@ -230,10 +231,10 @@ namespace ValriRa.print.utils
                 string header =
                     $"<Paragraph Margin='0 5 0 0' TextAlignment='Left'>" +
                     $"时间:{sale.CreatedTime.GetValueOrDefault().ToString("yyyy-MM-dd HH:mm:ss")}" +
-                    $"<LineBreak/>单号:{sale.SaleCode}" +
-                    $"<LineBreak/>职员:{sale.EmployeeName}" +
+                    $"<LineBreak/>单号:{SecurityElement.Escape(sale.SaleCode)}" +
+                    $"<LineBreak/>职员:{SecurityElement.Escape(sale.EmployeeName)}" +
                     $"<LineBreak/>货主:张三" +
-                    $"{(isShowVip ? $"<LineBreak/>客户:{sale.VipName}" : "")}" +
+                    $"{(isShowVip ? $"<LineBreak/>客户:{SecurityElement.Escape(sale.VipName)}" : "")}" +
                     $"</Paragraph>";
                 xaml = xaml.Replace("#{Header}", header);
 
@@ -298,7 +299,7 @@ namespace ValriRa.print.utils
                             "***";
 
                         product +=
-                            $"{saleProduct.ProductName}" +
+                            $"{SecurityElement.Escape(saleProduct.ProductName)}" +
                             $"<LineBreak/>数量:{productCount}" +
                             $"<LineBreak/>单价:{productPrice}" +
                             $"<LineBreak/>金额:{productSaleMoney}";
@@ -385,7 +386,7 @@ namespace ValriRa.print.utils
                         tableXaml +=
                     $@"<TableRow>
                                 <TableCell>
-                                    <Paragraph TextAlignment='Left'>{saleProduct.ProductName}</Paragraph>
+                                    <Paragraph TextAlignment='Left'>{SecurityElement.Escape(saleProduct.ProductName)}</Paragraph>
                                 </TableCell>
                                 <TableCell>
                                     <Paragraph TextAlignment='Right'>{productCount}</Paragraph>
@@ -465,7 +466,7 @@ namespace ValriRa.print.utils
                 {
                     header +=
                         $"<Paragraph BorderBrush='#666' BorderThickness='0 1 0 0' Margin='0 5 0 0' Padding='0 5 0 0' TextAlignment='Left'>" +
-                        $"备注:{description}";
+                        $"备注:{SecurityElement.Escape(description)}";
                 }
 
                 // The void note joins the description paragraph when one was opened. Otherwise it
@@ -483,7 +484,7 @@ namespace ValriRa.print.utils
                         header += $"<LineBreak/>作废:";
                     }
 
-                    header += $"({sale.RejectedEmployeeName} {sale.RejectedTime.GetValueOrDefault().ToString("MM-dd HH:mm")}){sale.RejectedDescription}";
+                    header += $"({SecurityElement.Escape(sale.RejectedEmployeeName)} {sale.RejectedTime.GetValueOrDefault().ToString("MM-dd HH:mm")}){SecurityElement.Escape(sale.RejectedDescription)}";
                 }
                 // The paragraph is closed only if something opened it. When there is neither a
                 // description nor a void note, the placeholder becomes empty.

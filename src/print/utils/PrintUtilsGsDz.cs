@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Security;
 using ValriRa.common.byenum;
 using ValriRa.common.cache;
 using ValriRa.common.model;
@@ -82,15 +83,15 @@ namespace ValriRa.print.utils
 
             // ReSharper disable once UseStringInterpolation
             template = template.Replace("#{TenantName}",
-                "<Paragraph TextAlignment='Center' FontSize='#{FontSizeTitle}'>" + tenantName +
+                "<Paragraph TextAlignment='Center' FontSize='#{FontSizeTitle}'>" + SecurityElement.Escape(tenantName) +
                 "(结算-上架单明细)</Paragraph>");
 
             var content = $@"<Paragraph Margin='0 5 0 0' TextAlignment='Left'>时间:{
                     supply.RecordedTime.GetValueOrDefault().ToString("yyyy-MM-dd HH:mm:ss")
                 }<LineBreak/>结算单号:{
-                    supply.PayCode
+                    SecurityElement.Escape(supply.PayCode)
                 }<LineBreak/>供商:{
-                    supply.SupplierName
+                    SecurityElement.Escape(supply.SupplierName)
                 }</Paragraph>";
             template = template.Replace("#{Header}", content);
 
@@ -132,10 +133,10 @@ namespace ValriRa.print.utils
 
             // ReSharper disable once UseStringInterpolation
             template = template.Replace("#{TenantName}",
-                "<Paragraph TextAlignment='Center' FontSize='#{FontSizeTitle}'>" + tenantName + "(全部账单)</Paragraph>");
+                "<Paragraph TextAlignment='Center' FontSize='#{FontSizeTitle}'>" + SecurityElement.Escape(tenantName) + "(全部账单)</Paragraph>");
 
             var content =
-                $@"<Paragraph Margin='0 5 0 0' TextAlignment='Left'>供商:{supplier.SupplierName
+                $@"<Paragraph Margin='0 5 0 0' TextAlignment='Left'>供商:{SecurityElement.Escape(supplier.SupplierName)
                     }<LineBreak/>开始时间:{
                         supplierDzList[0].CreatedTime.GetValueOrDefault().ToString("yyyy-MM-dd HH:mm:ss")
                     }<LineBreak/>结束时间:{
@@ -170,11 +171,11 @@ namespace ValriRa.print.utils
 
             // ReSharper disable once UseStringInterpolation
             template = template.Replace("#{TenantName}",
-                "<Paragraph TextAlignment='Center' FontSize='#{FontSizeTitle}'>" + tenantName +
+                "<Paragraph TextAlignment='Center' FontSize='#{FontSizeTitle}'>" + SecurityElement.Escape(tenantName) +
                 "(赊欠账单)</Paragraph>");
             
             var content =
-                $@"<Paragraph Margin='0 5 0 0' TextAlignment='Left'>供商:{supplier.SupplierName
+                $@"<Paragraph Margin='0 5 0 0' TextAlignment='Left'>供商:{SecurityElement.Escape(supplier.SupplierName)
                     }<LineBreak/>开始时间:{
                         supplierDzList[0].CreatedTime.GetValueOrDefault().ToString("yyyy-MM-dd HH:mm:ss")
                     }<LineBreak/>结束时间:{
@@ -396,7 +397,7 @@ namespace ValriRa.print.utils
             
                        var pstr = @"<TableRow>
                                 <TableCell>
-                                    <Paragraph TextAlignment='Left'>" + (product.ProductName) + @"</Paragraph>
+                                    <Paragraph TextAlignment='Left'>" + SecurityElement.Escape(product.ProductName) + @"</Paragraph>
                                 </TableCell>
                                 <TableCell>
                                     <Paragraph TextAlignment='Right'>" + (cw) + @"</Paragraph>
@@ -457,8 +458,8 @@ namespace ValriRa.print.utils
                 col6Width = "75";
             }
 
-            template = template.Replace("#{TenantName}", tenantName + "(结算-上架单明细)")
-                .Replace("#{SupplierName}", "结算编号:" + supplyPay.PayCode + "   供商:" + supplyPay.SupplierName)
+            template = template.Replace("#{TenantName}", SecurityElement.Escape(tenantName) + "(结算-上架单明细)")
+                .Replace("#{SupplierName}", "结算编号:" + SecurityElement.Escape(supplyPay.PayCode) + "   供商:" + SecurityElement.Escape(supplyPay.SupplierName))
                 .Replace("#{StartTime}",
                     "开始时间:" + supplierDzList[0].CreatedTime.GetValueOrDefault().ToString("yyyy-MM-dd HH:mm:ss"))
                 .Replace("#{EndTime}",
@@ -580,8 +581,8 @@ namespace ValriRa.print.utils
                 col8Width = "55";
             }
 
-            template = template.Replace("#{TenantName}", tenantName + "(全部账单)")
-                .Replace("#{SupplierName}", "供商:" + supplier.SupplierName)
+            template = template.Replace("#{TenantName}", SecurityElement.Escape(tenantName) + "(全部账单)")
+                .Replace("#{SupplierName}", "供商:" + SecurityElement.Escape(supplier.SupplierName))
                 .Replace("#{StartTime}",
                     "开始时间:" + supplierDzList[0].CreatedTime.GetValueOrDefault().ToString("yyyy-MM-dd HH:mm:ss"))
                 .Replace("#{EndTime}",
@@ -709,8 +710,8 @@ namespace ValriRa.print.utils
                 col7Width = "60";
             }
 
-            template = template.Replace("#{TenantName}", tenantName + "(赊欠账单)")
-                .Replace("#{SupplierName}", "供商:" + supplier.SupplierName)
+            template = template.Replace("#{TenantName}", SecurityElement.Escape(tenantName) + "(赊欠账单)")
+                .Replace("#{SupplierName}", "供商:" + SecurityElement.Escape(supplier.SupplierName))
                 .Replace("#{StartTime}",
                     "开始时间:" + supplierDzList[0].CreatedTime.GetValueOrDefault().ToString("yyyy-MM-dd HH:mm:ss"))
                 .Replace("#{EndTime}",
@@ -863,7 +864,7 @@ namespace ValriRa.print.utils
                                     <Paragraph TextAlignment='Center'>" + item.DocumentType + @"</Paragraph>
                                 </TableCell>
                                 <TableCell Style='{StaticResource BorderedCell}'>
-                                    <Paragraph TextAlignment='Center'>" + item.ProductName + @"</Paragraph>
+                                    <Paragraph TextAlignment='Center'>" + SecurityElement.Escape(item.ProductName) + @"</Paragraph>
                                 </TableCell>
                                 <TableCell Style='{StaticResource BorderedCell}'>
                                     <Paragraph TextAlignment='Right'>" + item.ProductCount + @"</Paragraph>

@@ -23,8 +23,8 @@ namespace ValriRa.print.utils
         public static double WideRowWrapHeight = 17 + 0.1;
 
         /// <summary>
-        /// Narrow receipt template. Its #{...} placeholders are filled by string Replace, so the
-        /// inserted values are not XML-escaped.
+        /// Narrow receipt template. Its #{...} placeholders are filled by string Replace; the data
+        /// values are XML-escaped before they are inserted.
         /// </summary>
         private static String Template = @"<FlowDocument xmlns='http://schemas.microsoft.com/winfx/2006/xaml/presentation'
               FontFamily='宋体' FontSize='#{FontSize}' ColumnWidth='#{ColumnWidth}'
@@ -135,14 +135,14 @@ namespace ValriRa.print.utils
             var xaml = Template;
             var tenantName = string.IsNullOrWhiteSpace(ValriRa.common.cache.TenantInfoCache.TenantInfo.TenantName) ? "未设置店铺名称" : ValriRa.common.cache.TenantInfoCache.TenantInfo.TenantName;
             xaml = xaml.Replace("#{TenantName}",
-                "<Paragraph TextAlignment='Center' FontSize='#{FontSizeTitle}'>" + tenantName + "(结算-批次单明细)</Paragraph>");
+                "<Paragraph TextAlignment='Center' FontSize='#{FontSizeTitle}'>" + System.Security.SecurityElement.Escape(tenantName) + "(结算-批次单明细)</Paragraph>");
             var Header =
                 "<Paragraph Margin='0 5 0 0' TextAlignment='Left'>时间:" +
                 supplyBalance.RecordedTime.GetValueOrDefault().ToString("yyyy-MM-dd HH:mm:ss")
                 + "<LineBreak/>结算单号:" +
-                supplyBalance.PayCode
+                System.Security.SecurityElement.Escape(supplyBalance.PayCode)
                 + "<LineBreak/>货主:" +
-                supplyBalance.SupplierName + "</Paragraph>";
+                System.Security.SecurityElement.Escape(supplyBalance.SupplierName) + "</Paragraph>";
 
             xaml = xaml.Replace("#{Header}",
                 Header);
@@ -172,10 +172,10 @@ namespace ValriRa.print.utils
             var xaml = Template;
             var tenantName = string.IsNullOrWhiteSpace(ValriRa.common.cache.TenantInfoCache.TenantInfo.TenantName) ? "未设置店铺名称" : ValriRa.common.cache.TenantInfoCache.TenantInfo.TenantName;
             xaml = xaml.Replace("#{TenantName}",
-                "<Paragraph TextAlignment='Center' FontSize='#{FontSizeTitle}'>" + tenantName + "(全部账单)</Paragraph>");
+                "<Paragraph TextAlignment='Center' FontSize='#{FontSizeTitle}'>" + System.Security.SecurityElement.Escape(tenantName) + "(全部账单)</Paragraph>");
             var Header =
                 "<Paragraph Margin='0 5 0 0' TextAlignment='Left'>货主:" +
-                supplier.SupplierName
+                System.Security.SecurityElement.Escape(supplier.SupplierName)
                 + "<LineBreak/>开始时间:" +
                 supplyBalanceList[0].CreatedTime.GetValueOrDefault().ToString("yyyy-MM-dd HH:mm:ss")
                 + "<LineBreak/>结束时间:" +
@@ -199,10 +199,10 @@ namespace ValriRa.print.utils
             var xaml = Template;
             var tenantName = string.IsNullOrWhiteSpace(ValriRa.common.cache.TenantInfoCache.TenantInfo.TenantName) ? "未设置店铺名称" : ValriRa.common.cache.TenantInfoCache.TenantInfo.TenantName;
             xaml = xaml.Replace("#{TenantName}",
-                "<Paragraph TextAlignment='Center' FontSize='#{FontSizeTitle}'>" + tenantName + "(货主账单)</Paragraph>");
+                "<Paragraph TextAlignment='Center' FontSize='#{FontSizeTitle}'>" + System.Security.SecurityElement.Escape(tenantName) + "(货主账单)</Paragraph>");
             var Header =
                 "<Paragraph Margin='0 5 0 0' TextAlignment='Left'>货主:" +
-                supplier.SupplierName
+                System.Security.SecurityElement.Escape(supplier.SupplierName)
                 + "<LineBreak/>开始时间:" +
                 supplyBalanceList[0].CreatedTime.GetValueOrDefault().ToString("yyyy-MM-dd HH:mm:ss")
                 + "<LineBreak/>结束时间:" +
@@ -338,7 +338,7 @@ namespace ValriRa.print.utils
                             </TableRow>
                             <TableRow>
                                 <TableCell ColumnSpan='8'>
-                                    <Paragraph TextAlignment='Left' >批次:" + supplyBalance.SupplyBatchCode + " 车号:" + mesCard + @"</Paragraph>
+                                    <Paragraph TextAlignment='Left' >批次:" + System.Security.SecurityElement.Escape(supplyBalance.SupplyBatchCode) + " 车号:" + System.Security.SecurityElement.Escape(mesCard) + @"</Paragraph>
                                 </TableCell>
                             </TableRow>
 ";
@@ -426,11 +426,11 @@ namespace ValriRa.print.utils
                     foreach (SupplyBalanceProduct p in supplyBalance.ProductList)
                     {
                         if (0 == i)
-                            productStr += p.ProductName + ":" +
+                            productStr += System.Security.SecurityElement.Escape(p.ProductName) + ":" +
                                           common.utils.MathCalculateUtil.RoundAsStringWithDecimalExactly(
                                               p.SaleRealMoney.GetValueOrDefault(), 2);
                         else
-                            productStr += "<LineBreak/>" + p.ProductName + ":" +
+                            productStr += "<LineBreak/>" + System.Security.SecurityElement.Escape(p.ProductName) + ":" +
                                           common.utils.MathCalculateUtil.RoundAsStringWithDecimalExactly(
                                               p.SaleRealMoney.GetValueOrDefault(), 2);
 
@@ -478,11 +478,11 @@ namespace ValriRa.print.utils
                     foreach (SupplyBalanceProduct p in supplyBalance.ProductList)
                     {
                         if (0 == i)
-                            productStr += p.ProductName + ":" +
+                            productStr += System.Security.SecurityElement.Escape(p.ProductName) + ":" +
                                           common.utils.MathCalculateUtil.RoundAsStringWithDecimalExactly(
                                               p.DxMoney.GetValueOrDefault(), 2);
                         else
-                            productStr += "<LineBreak/>" + p.ProductName + ":" +
+                            productStr += "<LineBreak/>" + System.Security.SecurityElement.Escape(p.ProductName) + ":" +
                                           common.utils.MathCalculateUtil.RoundAsStringWithDecimalExactly(
                                               p.DxMoney.GetValueOrDefault(), 2);
 
@@ -525,11 +525,11 @@ namespace ValriRa.print.utils
                     foreach (SupplyBalanceSz p in supplyBalance.SzList)
                     {
                         if (0 == i)
-                            productStr += p.SzTypeName + ":" +
+                            productStr += System.Security.SecurityElement.Escape(p.SzTypeName) + ":" +
                                           common.utils.MathCalculateUtil.RoundAsStringWithDecimalExactly(
                                               p.PayMoney.GetValueOrDefault(), 2);
                         else
-                            productStr += "<LineBreak/>" + p.SzTypeName + ":" +
+                            productStr += "<LineBreak/>" + System.Security.SecurityElement.Escape(p.SzTypeName) + ":" +
                                           common.utils.MathCalculateUtil.RoundAsStringWithDecimalExactly(
                                               p.PayMoney.GetValueOrDefault(), 2);
 
@@ -573,9 +573,9 @@ namespace ValriRa.print.utils
                 col6Width = "70";
             }
             xaml = xaml.Replace("#{TenantName}",
-                    tenantName + "(结算-批次单明细)")
+                    System.Security.SecurityElement.Escape(tenantName) + "(结算-批次单明细)")
                 .Replace("#{SupplierName}",
-                    "结算编号:" + supplyPay.PayCode + "   货主:" + supplyPay.SupplierName)
+                    "结算编号:" + System.Security.SecurityElement.Escape(supplyPay.PayCode) + "   货主:" + System.Security.SecurityElement.Escape(supplyPay.SupplierName))
                 .Replace("#{StartTime}",
                     "开始时间:" +
                     supplyBalanceList[0].CreatedTime.GetValueOrDefault().ToString("yyyy-MM-dd HH:mm:ss"))
@@ -688,9 +688,9 @@ namespace ValriRa.print.utils
             }
 
             xaml = xaml.Replace("#{TenantName}",
-                    tenantName + "(全部账单)")
+                    System.Security.SecurityElement.Escape(tenantName) + "(全部账单)")
                 .Replace("#{SupplierName}",
-                    "货主:" + supplier.SupplierName)
+                    "货主:" + System.Security.SecurityElement.Escape(supplier.SupplierName))
                 .Replace("#{StartTime}",
                     "开始时间:" +
                     supplyBalanceList[0].CreatedTime.GetValueOrDefault().ToString("yyyy-MM-dd HH:mm:ss"))
@@ -805,9 +805,9 @@ namespace ValriRa.print.utils
             }
 
             xaml = xaml.Replace("#{TenantName}",
-                    tenantName + "(货主账单)")
+                    System.Security.SecurityElement.Escape(tenantName) + "(货主账单)")
                 .Replace("#{SupplierName}",
-                    "货主:" + supplier.SupplierName)
+                    "货主:" + System.Security.SecurityElement.Escape(supplier.SupplierName))
                 .Replace("#{StartTime}",
                     "开始时间:" +
                     supplyBalanceList[0].CreatedTime.GetValueOrDefault().ToString("yyyy-MM-dd HH:mm:ss"))
@@ -988,7 +988,7 @@ namespace ValriRa.print.utils
                                     <Paragraph TextAlignment='Center'>" + @"</Paragraph>
                                 </TableCell>
                                 <TableCell Style='{StaticResource BorderedCell}'>
-                                    <Paragraph TextAlignment='Center'>" + product.ProductName + @"</Paragraph>
+                                    <Paragraph TextAlignment='Center'>" + System.Security.SecurityElement.Escape(product.ProductName) + @"</Paragraph>
                                 </TableCell>
                                 <TableCell Style='{StaticResource BorderedCell}'>
                                     <Paragraph TextAlignment='Right'>" +

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Security;
 using ValriRa.basket.model;
 using ValriRa.common;
 using ValriRa.common.byenum;
@@ -31,10 +32,10 @@ namespace ValriRa.print.utils {
             var template = Template;
             var gsName = string.IsNullOrWhiteSpace(TenantInfoCache.TenantInfo.TenantName) ? "未设置店铺名称" : TenantInfoCache.TenantInfo.TenantName;
             template = template.Replace("#{TenantName}",
-                "<Paragraph TextAlignment='Center' FontSize='#{FontSizeTitle}'>" + gsName + "(结算-销售单明细)</Paragraph>");
+                "<Paragraph TextAlignment='Center' FontSize='#{FontSizeTitle}'>" + SecurityElement.Escape(gsName) + "(结算-销售单明细)</Paragraph>");
             var paragraph = "<Paragraph Margin='0 5 0 0' TextAlignment='Left'>时间:" + vipPay.RecordedTime.GetValueOrDefault().ToString("yyyy-MM-dd HH:mm:ss") +
-                            "<LineBreak/>结算单号:" + vipPay.PayCode +
-                            "<LineBreak/>客户:" + vipPay.VipName + "</Paragraph>";
+                            "<LineBreak/>结算单号:" + SecurityElement.Escape(vipPay.PayCode) +
+                            "<LineBreak/>客户:" + SecurityElement.Escape(vipPay.VipName) + "</Paragraph>";
 
             template = template.Replace("#{Header}", paragraph);
 
@@ -64,8 +65,8 @@ namespace ValriRa.print.utils {
             var template = Template;
             var gsName = string.IsNullOrWhiteSpace(TenantInfoCache.TenantInfo.TenantName) ? "未设置店铺名称" : TenantInfoCache.TenantInfo.TenantName;
             template = template.Replace("#{TenantName}",
-                "<Paragraph TextAlignment='Center' FontSize='#{FontSizeTitle}'>" + gsName + "(全部账单)</Paragraph>");
-            var paragraph = "<Paragraph Margin='0 5 0 0' TextAlignment='Left'>客户:" + vip.VipName +
+                "<Paragraph TextAlignment='Center' FontSize='#{FontSizeTitle}'>" + SecurityElement.Escape(gsName) + "(全部账单)</Paragraph>");
+            var paragraph = "<Paragraph Margin='0 5 0 0' TextAlignment='Left'>客户:" + SecurityElement.Escape(vip.VipName) +
                             "<LineBreak/>开始时间:" +
                             vipDzList[0].CreatedTime.GetValueOrDefault().ToString("yyyy-MM-dd HH:mm:ss") +
                             "<LineBreak/>结束时间:" +
@@ -87,8 +88,8 @@ namespace ValriRa.print.utils {
             var template = Template;
             var gsName = string.IsNullOrWhiteSpace(TenantInfoCache.TenantInfo.TenantName) ? "未设置店铺名称" : TenantInfoCache.TenantInfo.TenantName;
             template = template.Replace("#{TenantName}",
-                "<Paragraph TextAlignment='Center' FontSize='#{FontSizeTitle}'>" + gsName + "(赊欠账单)</Paragraph>");
-            var paragraph = "<Paragraph Margin='0 5 0 0' TextAlignment='Left'>客户:" + vip.VipName + "<LineBreak/>开始时间:" +
+                "<Paragraph TextAlignment='Center' FontSize='#{FontSizeTitle}'>" + SecurityElement.Escape(gsName) + "(赊欠账单)</Paragraph>");
+            var paragraph = "<Paragraph Margin='0 5 0 0' TextAlignment='Left'>客户:" + SecurityElement.Escape(vip.VipName) + "<LineBreak/>开始时间:" +
                             vipDzList[0].CreatedTime.GetValueOrDefault().ToString("yyyy-MM-dd HH:mm:ss") + "<LineBreak/>结束时间:" +
                             vipDzList[vipDzList.Count - 1].CreatedTime.GetValueOrDefault().ToString("yyyy-MM-dd HH:mm:ss") +
                             "<LineBreak/>打印时间:" + TimeInterval.GetInstance().CurrentTime().ToString("yyyy-MM-dd HH:mm:ss") + "</Paragraph>";
@@ -200,7 +201,7 @@ namespace ValriRa.print.utils {
                     foreach (var vipSzItem in vipDz.VipSzItemList) {
                         p = p + @"<TableRow>
                                 <TableCell>
-                                    <Paragraph TextAlignment='Left'>" + vipSzItem.SzTypeName +
+                                    <Paragraph TextAlignment='Left'>" + SecurityElement.Escape(vipSzItem.SzTypeName) +
                             @"</Paragraph>
                                 </TableCell>
                                 <TableCell ColumnSpan='3'>
@@ -367,7 +368,7 @@ namespace ValriRa.print.utils {
             if (vipDz.VipSzItemList != null && vipDz.VipSzItemList.Count > 0) {
                 foreach (var vipSzItem in vipDz.VipSzItemList) {
                     // The amount is printed unsigned; the item name carries the meaning.
-                    var tailZc = vipSzItem.SzTypeName + ":" + MathCalculateUtil.RoundAsStringWithDecimalExactly(Math.Abs(vipSzItem.SzMoney.GetValueOrDefault()), 2);
+                    var tailZc = SecurityElement.Escape(vipSzItem.SzTypeName) + ":" + MathCalculateUtil.RoundAsStringWithDecimalExactly(Math.Abs(vipSzItem.SzMoney.GetValueOrDefault()), 2);
                     zcString = zcString + @"<TableRow>
                                 <TableCell ColumnSpan='4'>
                                     <Paragraph TextAlignment='Left'>" + tailZc + @"</Paragraph>
@@ -444,7 +445,7 @@ namespace ValriRa.print.utils {
                              " 皮重:" + (isPrintCount ? MathCalculateUtil.ToString(Math.Abs(saleProduct.PeelWeight.GetValueOrDefault()), "0.####") : "***");
                 t = t + @"<TableRow>
                                 <TableCell ColumnSpan='4'>
-                                    <Paragraph TextAlignment='Left'>" + saleProduct.ProductName + weight + @"</Paragraph>
+                                    <Paragraph TextAlignment='Left'>" + SecurityElement.Escape(saleProduct.ProductName) + weight + @"</Paragraph>
                                 </TableCell>
                             </TableRow>
 ";
@@ -465,7 +466,7 @@ namespace ValriRa.print.utils {
             else {
                 t = t + @"<TableRow>
                                 <TableCell>
-                                    <Paragraph TextAlignment='Left'>" + saleProduct.ProductName + @"</Paragraph>
+                                    <Paragraph TextAlignment='Left'>" + SecurityElement.Escape(saleProduct.ProductName) + @"</Paragraph>
                                 </TableCell>
                                 <TableCell>
                                     <Paragraph TextAlignment='Right'>" + saleCount + @"</Paragraph>
@@ -671,8 +672,8 @@ namespace ValriRa.print.utils {
             if (PrintConfig.Get("print_wide_size") == "17") {
                 c1 = "55"; c2 = "65"; c3 = "100"; c4 = "70"; c5 = "75"; c6 = "55";
             }
-            template = template.Replace("#{TenantName}", title + "(结算-销售单明细)");
-            template = template.Replace("#{VipName}", "结算编号:" + vipPay.PayCode + "   客户:" + vipPay.VipName);
+            template = template.Replace("#{TenantName}", SecurityElement.Escape(title) + "(结算-销售单明细)");
+            template = template.Replace("#{VipName}", "结算编号:" + SecurityElement.Escape(vipPay.PayCode) + "   客户:" + SecurityElement.Escape(vipPay.VipName));
             template = template.Replace("#{StartTime}", "开始时间:" + vipDzList[0].CreatedTime.GetValueOrDefault().ToString("yyyy-MM-dd HH:mm:ss"));
             template = template.Replace("#{EndTime}", "结束时间:" + vipDzList[vipDzList.Count - 1].CreatedTime.GetValueOrDefault().ToString("yyyy-MM-dd HH:mm:ss"));
             template = template.Replace("#{PrintTime}", "打印时间:" + TimeInterval.GetInstance().CurrentTime().ToString("yyyy-MM-dd HH:mm:ss"));
@@ -759,8 +760,8 @@ namespace ValriRa.print.utils {
             if (PrintConfig.Get("print_wide_size") == "17") {
                 c1 = "50"; c2 = "60"; c3 = "90"; c4 = "45"; c5 = "50"; c6 = "45"; c7 = "55"; c8 = "55";
             }
-            template = template.Replace("#{TenantName}", title + "(全部账单)");
-            template = template.Replace("#{VipName}", "客户:" + vip.VipName);
+            template = template.Replace("#{TenantName}", SecurityElement.Escape(title) + "(全部账单)");
+            template = template.Replace("#{VipName}", "客户:" + SecurityElement.Escape(vip.VipName));
             template = template.Replace("#{StartTime}", "开始时间:" + vipDzList[0].CreatedTime.GetValueOrDefault().ToString("yyyy-MM-dd HH:mm:ss"));
             template = template.Replace("#{EndTime}", "结束时间:" + vipDzList[vipDzList.Count - 1].CreatedTime.GetValueOrDefault().ToString("yyyy-MM-dd HH:mm:ss"));
             template = template.Replace("#{PrintTime}", "打印时间:" + TimeInterval.GetInstance().CurrentTime().ToString("yyyy-MM-dd HH:mm:ss"));
@@ -848,8 +849,8 @@ namespace ValriRa.print.utils {
             if (PrintConfig.Get("print_wide_size") == "17") {
                 c1 = "55"; c2 = "65"; c3 = "100"; c4 = "50"; c5 = "55"; c6 = "55"; c7 = "60";
             }
-            template = template.Replace("#{TenantName}", title + "(赊欠账单)");
-            template = template.Replace("#{VipName}", "客户:" + vip.VipName);
+            template = template.Replace("#{TenantName}", SecurityElement.Escape(title) + "(赊欠账单)");
+            template = template.Replace("#{VipName}", "客户:" + SecurityElement.Escape(vip.VipName));
             template = template.Replace("#{StartTime}", "开始时间:" + vipDzList[0].CreatedTime.GetValueOrDefault().ToString("yyyy-MM-dd HH:mm:ss"));
             template = template.Replace("#{EndTime}", "结束时间:" + vipDzList[vipDzList.Count - 1].CreatedTime.GetValueOrDefault().ToString("yyyy-MM-dd HH:mm:ss"));
             template = template.Replace("#{PrintTime}", "打印时间:" + TimeInterval.GetInstance().CurrentTime().ToString("yyyy-MM-dd HH:mm:ss"));
@@ -1081,7 +1082,7 @@ namespace ValriRa.print.utils {
                                     <Paragraph TextAlignment='Center'>" + wi.DocumentType + @"</Paragraph>
                                 </TableCell>
                                 <TableCell Style='{StaticResource BorderedCell}'>
-                                    <Paragraph TextAlignment='Center'>" + wi.ProductName + @"</Paragraph>
+                                    <Paragraph TextAlignment='Center'>" + SecurityElement.Escape(wi.ProductName) + @"</Paragraph>
                                 </TableCell>
                                 <TableCell Style='{StaticResource BorderedCell}'>
                                     <Paragraph TextAlignment='Right'>" + wi.ProductCount + @"</Paragraph>
@@ -1238,7 +1239,7 @@ namespace ValriRa.print.utils {
                                     <Paragraph TextAlignment='Center'>" + docName + @"</Paragraph>
                                 </TableCell>
                                 <TableCell Style='{StaticResource BorderedCell}'>
-                                    <Paragraph TextAlignment='Center'>" + vipSzItem.SzTypeName + @"</Paragraph>
+                                    <Paragraph TextAlignment='Center'>" + SecurityElement.Escape(vipSzItem.SzTypeName) + @"</Paragraph>
                                 </TableCell>
                                 <TableCell Style='{StaticResource BorderedCell}'>
                                     <Paragraph TextAlignment='Right'></Paragraph>
