@@ -32,9 +32,9 @@ namespace ValriRa.common
         public const string VALID = "1";
 
         //通用名称
-        public const decimal MaxPayMoney = (decimal)9999999.99;//最大交易金额
-        public const decimal MaxSaleWeight = (decimal)99999.9;//二磅秤最大称重数量
-        public const decimal MaxPrice = (decimal)9999.99;//最大单价
+        public const decimal MaxPayMoney = 9999999.99m;//最大交易金额
+        public const decimal MaxSaleWeight = 99999.9m;//二磅秤最大称重数量
+        public const decimal MaxPrice = 9999.99m;//最大单价
         public const string MONEY_SYMBOL = "￥";
         /// <summary>
         /// A brush cannot be const, so this is one shared static instance, and changing it changes

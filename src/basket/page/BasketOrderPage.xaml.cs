@@ -394,9 +394,9 @@ namespace ValriRa.basket.page
             // The total is read back from the summary text rather than summed again, so the money
             // sent to checkout is the rounded figure the user saw.
             var totalMoney = Convert.ToDecimal(ModifyTotalMoney.Text);
-            // The limit is 999999999 with a scale of 2, i.e. 9,999,999.99. The check uses the
-            // displayed total, so the value compared is the one rounded to two places.
-            if (totalMoney > new decimal(999999999, 0, 0, false, 2))//9999999.99
+            // The limit is 9,999,999.99. The check uses the displayed total, so the value compared
+            // is the one rounded to two places.
+            if (totalMoney > Constants.MaxPayMoney)
             {
                 new MessageWindow("金额过大  请分步操作！", false, false, _ownerWindow, MessageType.Info).ShowDialog(false, true, 0);
                 return;

@@ -1115,7 +1115,7 @@ namespace ValriRa.sale.page
             var allTotalMoney = Convert.ToDecimal(ModifyTotalMoney.Text);
             // This is the upper limit on the revised order's grand total: 9999999.99 passes,
             // 10000000.00 is refused.
-            if (allTotalMoney > 9999999.99m)
+            if (allTotalMoney > Constants.MaxPayMoney)
             {
                 new MessageWindow("金额过大  请分步操作！", false, false, _ownerWindow, MessageType.Info).ShowDialog(false, true, 0);
                 return;

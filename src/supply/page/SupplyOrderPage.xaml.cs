@@ -521,7 +521,7 @@ namespace ValriRa.supply.page
                 }
                 // The check uses greater-than, so exactly 9,999,999.99 is still accepted. Anything
                 // above is refused before a request is built.
-                if (supplyMoney > 9999999.99m)
+                if (supplyMoney > Constants.MaxPayMoney)
                 {
                     new MessageWindow("总金额过大  请分步操作！", false, false, _ownerWindow, MessageType.Info).ShowDialog();
                     _isOnModifying = false;
@@ -717,7 +717,7 @@ namespace ValriRa.supply.page
             {
                 supplyMoney += observedWrapperProductTemplate.SupplyMoney;
             }
-            if (supplyMoney > 9999999.99m)
+            if (supplyMoney > Constants.MaxPayMoney)
             {
                 new MessageWindow("总金额过大  请分步操作！", false, false, _ownerWindow, MessageType.Info).ShowDialog();
                 return;

@@ -160,7 +160,7 @@ namespace ValriRa.supply.window
                 if (row.IsWeightMode && row.SupplyWeight == 0) return "请填写商品上架重量！";
                 if (string.IsNullOrWhiteSpace(row.ProductPriceAsString)) return "请填写商品进货单价！";
             }
-            if (_supplyInfo.TotalSupplyMoney > 9999999.99m) return "总金额过大  请分步操作！";
+            if (_supplyInfo.TotalSupplyMoney > Constants.MaxPayMoney) return "总金额过大  请分步操作！";
             return null;
         }
 
