@@ -11,8 +11,8 @@ namespace ValriRa.sale.model
     /// </summary>
     public class ModifiableSaleProduct : NotifyPropertyChangedModel
     {
-        private const int MaxCount = 99999;
-        private const decimal MaxWeight = 99999.9M;
+        private const int MaxCount = Constants.MaxSaleCount;
+        private const decimal MaxWeight = Constants.MaxSaleWeight;
         private readonly decimal _maxPrice;
 
         private string _productCountAsString;

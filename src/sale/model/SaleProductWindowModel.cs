@@ -59,8 +59,8 @@ namespace ValriRa.sale.model
 
             this.ProductTitle = "商品:" + cartProduct.Product.ProductName;
 
-            this.MaxCount = 99999;
-            this.MaxWeight = 99999.9M;
+            this.MaxCount = Constants.MaxSaleCount;
+            this.MaxWeight = Constants.MaxSaleWeight;
 
             if (cartProduct.SaleFunc == 2)
             {

@@ -206,11 +206,9 @@ namespace ValriRa.supply.model
                     if (!string.IsNullOrWhiteSpace(value))
                     {
                         newValue = System.Convert.ToDecimal(value);
-                        if (newValue > 9999.99m)
+                        if (newValue > Constants.MaxPrice)
                         {
-                            // 999999 * 0.01m evaluates to 9999.99, which matches the replacement
-                            // text.
-                            newValue = 999999 * 0.01m;
+                            newValue = Constants.MaxPrice;
                             value = "9999.99";
                         }
                     }
@@ -237,9 +235,9 @@ namespace ValriRa.supply.model
                 {
                     value = InputCheck.MakeDecimalValue(value);
                     decimal newValue = string.IsNullOrWhiteSpace(value) ? 0 : System.Convert.ToDecimal(value); 
-                    if (newValue > 999999)
+                    if (newValue > Constants.MaxSupplyCount)
                     {
-                        newValue = 999999;
+                        newValue = Constants.MaxSupplyCount;
                         value = "999999";
                     } 
                     SupplyCount = newValue;
