@@ -284,16 +284,16 @@ namespace ValriRa.supply.model
                     }
                     else
                     {
-                        PayModeEnum pme00 = PayModeEnum.FromCode(this.PayList[0].PayMode);
-                        PayModeEnum pme11 = PayModeEnum.FromCode(this.PayList[1].PayMode);
+                        PayModeEnum payMode0 = PayModeEnum.FromCode(this.PayList[0].PayMode);
+                        PayModeEnum payMode1 = PayModeEnum.FromCode(this.PayList[1].PayMode);
                         // When one of two payments is YH, only the other method is named;
                         // otherwise both are shown with their absolute amounts, e.g.
                         // "A100.00+B50.00".
-                        if(pme00 != null && pme00.Code=="YH")
+                        if(payMode0 != null && payMode0.Code=="YH")
                         {
                             return PayModeEnum.NameOf(this.PayList[1].PayMode);
                         }
-                        else if(pme11 != null && pme11.Code=="YH")
+                        else if(payMode1 != null && payMode1.Code=="YH")
                         {
                             return PayModeEnum.NameOf(this.PayList[0].PayMode);
                         }

@@ -303,30 +303,30 @@ namespace ValriRa.supply.window
             // through _productSelect.
             if (!allSelected)
             {
-                foreach (WrapperProductTemplate rapperProductTemplate in this._observedProducts)
+                foreach (WrapperProductTemplate wrapperProductTemplate in this._observedProducts)
                 {
-                    if (rapperProductTemplate.Selected) continue;
-                    if (!IsSupplyModeValid(rapperProductTemplate.SupplyMode)) continue;
-                    rapperProductTemplate.Selected = true;
-                    this._productSelect?.Invoke(rapperProductTemplate);
+                    if (wrapperProductTemplate.Selected) continue;
+                    if (!IsSupplyModeValid(wrapperProductTemplate.SupplyMode)) continue;
+                    wrapperProductTemplate.Selected = true;
+                    this._productSelect?.Invoke(wrapperProductTemplate);
                 }
             }
             else
             {
                 string productNames = "";
-                foreach (WrapperProductTemplate rapperProductTemplate in this._observedProducts)
+                foreach (WrapperProductTemplate wrapperProductTemplate in this._observedProducts)
                 {
-                    if (!rapperProductTemplate.Selected) continue;
-                    if (rapperProductTemplate.SaleOrderCount > 0)
+                    if (!wrapperProductTemplate.Selected) continue;
+                    if (wrapperProductTemplate.SaleOrderCount > 0)
                     {
                         // Every name gets a leading "，", which Substring(1) removes later. For
                         // example, "，A，B" becomes "A，B".
-                        productNames += "，" + rapperProductTemplate.ProductTemplate.ProductName;
+                        productNames += "，" + wrapperProductTemplate.ProductTemplate.ProductName;
                     }
                     else
                     {
-                        rapperProductTemplate.Selected = false;
-                        this._productSelect?.Invoke(rapperProductTemplate);
+                        wrapperProductTemplate.Selected = false;
+                        this._productSelect?.Invoke(wrapperProductTemplate);
                     }
                 }
                 if (!string.IsNullOrWhiteSpace(productNames))
