@@ -60,10 +60,7 @@ namespace ValriRa.supplier.model
         {
             get
             {
-                PayModeEnum e = PayModeEnum.FromCode(PayModes);
-                if (e == null)
-                    return PayModes;
-                return e.Name;
+                return PayModeEnum.NameOf(PayModes);
             }
         }
     }

@@ -256,10 +256,7 @@ namespace ValriRa.supply.model
                 {
                     // Codes not found in the enum are shown as stored, so combined or unknown
                     // codes still display.
-                    PayModeEnum e = PayModeEnum.FromCode(this.PayModes);
-                    if (e == null)
-                        return this.PayModes;
-                    return e.Name;
+                    return PayModeEnum.NameOf(this.PayModes);
                 }
                 return "";
             } 

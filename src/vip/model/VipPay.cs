@@ -66,10 +66,7 @@ namespace ValriRa.vip.model
         {
             get
             {
-                PayModeEnum e = PayModeEnum.FromCode(PayModes);
-                if (e == null)
-                    return PayModes;
-                return e.Name;
+                return PayModeEnum.NameOf(PayModes);
             }
         }
     }

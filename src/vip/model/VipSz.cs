@@ -44,11 +44,7 @@ namespace ValriRa.vip.model
         {
             get
             {
-                string code = (PayList != null && PayList.Count > 0) ? PayList[0].PayMode : PayModes;
-                PayModeEnum e = PayModeEnum.FromCode(code);
-                if (e == null)
-                    return code;
-                return e.Name;
+                return PayModeEnum.NameOf(PayList != null && PayList.Count > 0 ? PayList[0].PayMode : PayModes);
             }
         }
     }
