@@ -166,17 +166,15 @@ namespace ValriRa.basket.model
                         return result;
                     }
                     // Only the first two entries are read; any further entries are ignored.
-                    PayModeEnum payMode0 = PayModeEnum.FromCode(PayList[0].PayMode);
-                    PayModeEnum payMode1 = PayModeEnum.FromCode(PayList[1].PayMode);
                     // When one of the two is YH, only the other mode's name is shown, with no
                     // amount.
-                    if (payMode0 != null && payMode0.Code == "YH")
+                    if (PayList[0].PayMode == "YH")
                     {
                         String result = PayModeEnum.NameOf(PayList[1].PayMode);
                         _zffs = result;
                         return result;
                     }
-                    if (payMode1 != null && payMode1.Code == "YH")
+                    if (PayList[1].PayMode == "YH")
                     {
                         String result = PayModeEnum.NameOf(PayList[0].PayMode);
                         _zffs = result;
@@ -252,15 +250,13 @@ namespace ValriRa.basket.model
                         return result;
                     }
 
-                    PayModeEnum payMode0 = PayModeEnum.FromCode(PayList[0].PayMode);
-                    PayModeEnum payMode1 = PayModeEnum.FromCode(PayList[1].PayMode);
-                    if (payMode0 != null && payMode0.Code == "YH")
+                    if (PayList[0].PayMode == "YH")
                     {
                         String result = PayModeEnum.NameOf(PayList[1].PayMode);
                         _zffsWithoutMoney = result;
                         return result;
                     }
-                    if (payMode1 != null && payMode1.Code == "YH")
+                    if (PayList[1].PayMode == "YH")
                     {
                         String result = PayModeEnum.NameOf(PayList[0].PayMode);
                         _zffsWithoutMoney = result;

@@ -60,13 +60,11 @@ namespace ValriRa.common.byenum
         {
             if (payList != null && payList.Count > 0)
             {
-                PayModeEnum payMode0 = FromCode(payList[0].PayMode);
                 if (payList.Count == 1)
                     return NameOf(payList[0].PayMode);
-                PayModeEnum payMode1 = FromCode(payList[1].PayMode);
-                if (payMode0 != null && payMode0.Code == "YH")
+                if (payList[0].PayMode == "YH")
                     return NameOf(payList[1].PayMode);
-                if (payMode1 != null && payMode1.Code == "YH")
+                if (payList[1].PayMode == "YH")
                     return NameOf(payList[0].PayMode);
                 return NameOf(payList[0].PayMode) + MathCalculateUtil.RoundAsStringWithDecimalExactly(Math.Abs(payList[0].Money.GetValueOrDefault()), 2)
                     + "+" + NameOf(payList[1].PayMode) + MathCalculateUtil.RoundAsStringWithDecimalExactly(Math.Abs(payList[1].Money.GetValueOrDefault()), 2);

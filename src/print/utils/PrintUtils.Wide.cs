@@ -540,15 +540,13 @@ namespace ValriRa.print.utils
                 }
                 else
                 {
-                    var pay1 = PayModeEnum.FromCode(payList[0].PayMode);
-                    var pay2 = PayModeEnum.FromCode(payList[1].PayMode);
                     // When one of the first two payments has the YH code, only the other mode's
                     // name is printed. Payments after the second are never shown.
-                    if (pay1 != null && pay1.Code == "YH")
+                    if (payList[0].PayMode == "YH")
                     {
                         result = PayModeEnum.NameOf(payList[1].PayMode);
                     }
-                    else if (pay2 != null && pay2.Code == "YH")
+                    else if (payList[1].PayMode == "YH")
                     {
                         result = PayModeEnum.NameOf(payList[0].PayMode);
                     }

@@ -281,16 +281,14 @@ namespace ValriRa.supply.model
                     }
                     else
                     {
-                        PayModeEnum payMode0 = PayModeEnum.FromCode(this.PayList[0].PayMode);
-                        PayModeEnum payMode1 = PayModeEnum.FromCode(this.PayList[1].PayMode);
                         // When one of two payments is YH, only the other method is named;
                         // otherwise both are shown with their absolute amounts, e.g.
                         // "A100.00+B50.00".
-                        if(payMode0 != null && payMode0.Code=="YH")
+                        if(this.PayList[0].PayMode == "YH")
                         {
                             return PayModeEnum.NameOf(this.PayList[1].PayMode);
                         }
-                        else if(payMode1 != null && payMode1.Code=="YH")
+                        else if(this.PayList[1].PayMode == "YH")
                         {
                             return PayModeEnum.NameOf(this.PayList[0].PayMode);
                         }
