@@ -125,30 +125,35 @@ namespace ValriRa.noticeorder.window
          DragMove();
       }
 
-      private void Reject_Click(object sender, RoutedEventArgs e)
+      private async void Reject_Click(object sender, RoutedEventArgs e)
       {
          // Status 0 rejects the order and 1 accepts it. Render then moves on to the next pending
          // order.
-         ChangeOrderStatus(0);
+         await ChangeOrderStatus(0);
          Render();
       }
 
-      private void Ok_Click(object sender, RoutedEventArgs e)
+      private async void Ok_Click(object sender, RoutedEventArgs e)
       {
-         ChangeOrderStatus(1);
+         await ChangeOrderStatus(1);
          Render();
       }
 
       /// <param name="status">0=拒绝 /1=接收 /2=配货完成</param>
-      private void ChangeOrderStatus(byte status)
+      private async Task ChangeOrderStatus(byte status)
       {
-            // The local row is deleted first, and the PATCH carrying only Id and State runs
-            // unawaited. A failed send leaves the row gone.
+            // The PATCH carries only Id and State. The local row is deleted only once the server
+            // takes the status; a failed send shows the error and keeps the order.
             var order = new NoticeOrder() { Id = this._noticeOrder.Id, State = status };
 
-            NoticeOrderService.DeleteById(this._noticeOrder.Id);
+            var result = await Task.Run(() => ByHttpClient.Patch<NoticeOrder>("/tenant/notice-orders", order));
+            if (result.Code != "1")
+            {
+                ByHttpClient.HandleErrorMessage(result, this);
+                return;
+            }
 
-            Task.Run(() =>ByHttpClient.SendWithoutResponse("/tenant/notice-orders", order, "PATCH"));
+            NoticeOrderService.DeleteById(order.Id);
 
       }
 
