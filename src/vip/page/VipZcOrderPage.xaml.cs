@@ -88,7 +88,7 @@ namespace ValriRa.vip.page
             }
 
             // A document with no lines is not printed. Its type name is taken from the first line.
-            if (_observedVipSz.VipSzItemList.Count <= 0)
+            if (_observedVipSz.VipSzItemList == null || _observedVipSz.VipSzItemList.Count <= 0)
             {
                 return;
             }
