@@ -125,11 +125,10 @@ namespace ValriRa.basket.page
             Boolean cancelSuccess = false;
 
             Boolean onSync = false;
+            if (_onZf) return;//同时只允许一个请求
+            _onZf = true;
             try
             {
-                if (_onZf) return;//同时只允许一个请求
-                _onZf = true;
-
                 PostBasket postBasket = new PostBasket();
                 postBasket.Id = _observedBasket.Id;
                 // A blank reason is sent as null; otherwise it is trimmed.

@@ -123,11 +123,11 @@ namespace ValriRa.hs.window
         private async void DoZf(string desc)
         {
             bool hasSuceess = false;
+            // A call arriving while the flag is set returns without sending another request.
+            if (this._isOnZf) return;
+            this._isOnZf = true;
             try
             {
-                // A call arriving while the flag is set returns without sending another request.
-                if (this._isOnZf) return;
-                this._isOnZf = true;
                 var postSupplyBalance = new PostSupplyBalance
                 {
                     Id = this._xjOrderModel.SupplyBalance.Id, Description = StringUtils.GetNullIfNullOrWhiteSpaceAndTrim(desc)

@@ -182,11 +182,11 @@ namespace ValriRa.pending.window
         {
             if (_selectedObservedSale == null) return;
 
+            if (_loading) return;
+
+            _loading = true;
             try
             {
-                if (_loading) return;
-
-                _loading = true;
                 LoadingWindow.Current.Show(this);
                 var id = _selectedObservedSale.Id;
                 var result = await Task.Run(() => ByHttpClient.Get<PendingSale>("/tenant/pending-sales/" + id + "/u",
@@ -326,10 +326,10 @@ namespace ValriRa.pending.window
         /// <param name="pt"></param>
         private async void GetOneAndAddToObserved(long pt)
         {
+            if (_loading) return;
+            _loading = true;
             try
             {
-                if (_loading) return;
-                _loading = true;
                 var url = $"/tenant/pending-sales?state=1&sortType=desc&pageIndex=1&pageSize=1&pt={pt}";
                 LoadingWindow.Current.Show(this);
                 var result = await Task.Run(() => ByHttpClient.Get<List<PendingSale>>(url, null, true));
@@ -568,12 +568,12 @@ namespace ValriRa.pending.window
         {
             var rmCurrent = false;
             var resetState = false;
+            // _onZf is separate from _loading, so a second confirmation cannot start another
+            // void while this one is in flight.
+            if (_onZf) return;
+            _onZf = true;
             try
             {
-                // _onZf is separate from _loading, so a second confirmation cannot start another
-                // void while this one is in flight.
-                if (_onZf) return;
-                _onZf = true;
                 var postSale = new PostSale
                 {
                     Id = _selectedObservedSale.Id,

@@ -92,12 +92,12 @@ namespace ValriRa.sale.window
         private async void DoZf(string desc)
         {
             var needClose = false;
+            // Guards against starting a second void request while one is still awaiting the
+            // server.
+            if (_isOnZf) return;
+            _isOnZf = true;
             try
             {
-                // Guards against starting a second void request while one is still awaiting the
-                // server.
-                if (_isOnZf) return;
-                _isOnZf = true;
                 var postVipPay = new PostVipPay
                 {
                     Id = _vipPay.Id,

@@ -63,14 +63,14 @@ namespace ValriRa.sale.window
 
         private async void RetrieveRechargeOrders()
         {
+            // Guards against overlapping loads, including the reload started from the void
+            // path on a sync error.
+            if (_loading == true)
+                return;
+
+            _loading = true;
             try
             {
-                // Guards against overlapping loads, including the reload started from the void
-                // path on a sync error.
-                if (_loading == true)
-                    return;
-
-                _loading = true;
                 _observedPayList.Clear();
 
                 LoadingWindow.Current.Show(this);
@@ -185,14 +185,13 @@ namespace ValriRa.sale.window
         private async void DoZf(string desc)
         {
             var success = false;
+            // Stops a second submission while one is in flight.
+            if (_isOnJsOrder)
+                return;
+
+            _isOnJsOrder = true;
             try
             {
-                // Stops a second submission while one is in flight.
-                if (_isOnJsOrder)
-                    return;
-
-                _isOnJsOrder = true;
-
                 var postVipPay = new PostVipPay {UserPayList = new List<PostVipPay>()};
                 // A blank reason is sent as no description, and printed receipts show none.
                 if (!string.IsNullOrWhiteSpace(desc))

@@ -84,13 +84,13 @@ namespace ValriRa.sale.window
         private async void DoZf(string desc)
         {
             var success = false;
+            if (_isOnZf)
+                return;
+            // This flag blocks a second void request while one is running; the finally block
+            // clears it.
+            _isOnZf = true;
             try
             {
-                if (_isOnZf)
-                    return;
-                // This flag blocks a second void request while one is running; the finally block
-                // clears it.
-                _isOnZf = true;
                 var postVipPay = new PostVipPay()
                 {
                     Id = _vipPay.Id,

@@ -129,11 +129,11 @@ namespace ValriRa.supply.page
         {
             var canOpRefresh = false;
             var canLocalRefresh = false;
+            if (_isOnZf)
+                return;
+            _isOnZf = true;
             try
             {
-                if (_isOnZf)
-                    return;
-                _isOnZf = true;
                 var postSupply = new PostSupply{ Id = _selectedObservedSupply.Id };
                 if (!string.IsNullOrWhiteSpace(desc))
                 {
@@ -501,11 +501,11 @@ namespace ValriRa.supply.page
         {
             var success = false;
             var needRefresh = false;
+            if (_isOnModifying)
+                return;
+            _isOnModifying = true;
             try
             {
-                if (_isOnModifying)
-                    return;
-                _isOnModifying = true;
                 var supplyProducts = new List<PostSupplyProduct>();
                 decimal supplyCount = 0;
                 decimal supplyWeight = 0;

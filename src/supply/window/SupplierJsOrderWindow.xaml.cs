@@ -112,11 +112,11 @@ namespace ValriRa.supply.window
         private async void DoZf(string desc)
         {
             var deleted = false;
+            if (_isOnZf)
+                return;
+            _isOnZf = true;
             try
             {
-                if (_isOnZf)
-                    return;
-                _isOnZf = true;
                 var postSupplierPay = new PostSupplierPay
                 {
                     Id = _supplierPay.Id,

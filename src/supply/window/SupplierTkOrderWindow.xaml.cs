@@ -118,16 +118,15 @@ namespace ValriRa.supply.window
         private async void DoZf(string desc)
         {
             bool needReload = false;
+            // Re-entrancy guard for the void request. The finally block always clears the
+            // flag.
+            if (_isOnZf)
+            {
+                return;
+            }
+            _isOnZf = true;
             try
             {
-                // Re-entrancy guard for the void request. The finally block always clears the
-                // flag.
-                if (_isOnZf)
-                {
-                    return;
-                }
-                _isOnZf = true;
-
                 //作废
                 var postSupplierPay = new ValriRa.supply.model.PostSupplierPay();
                 postSupplierPay.Id = this._supplierPay.Id;

@@ -71,12 +71,12 @@ namespace ValriRa.supply.window {
         }
 
         private async void RetrieveRechargeOrders() {
-            try {
-                // Returns while a load is still in flight.
-                if (_loading)
-                    return;
+            // Returns while a load is still in flight.
+            if (_loading)
+                return;
 
-                _loading = true;
+            _loading = true;
+            try {
                 // Cleared before the request so rows from the previous load don't stay visible
                 // while the new one runs.
                 _observedJsList.Clear();
@@ -193,13 +193,12 @@ namespace ValriRa.supply.window {
 
         private async void DoZf(string desc) {
             bool success = false;
+            // Stops a second void request while one is still awaiting.
+            if (_isOnJsOrder)
+                return;
+
+            _isOnJsOrder = true;
             try {
-                // Stops a second void request while one is still awaiting.
-                if (_isOnJsOrder)
-                    return;
-
-                _isOnJsOrder = true;
-
                 PostSupplierPay postSupplierPay = new PostSupplierPay();
                 postSupplierPay.UserPayList = new List<PostSupplierPay>();
                 // A blank remark leaves Description unset, and the receipt gets that same value.

@@ -65,12 +65,12 @@ namespace ValriRa.vip.window
         private async void RetrieveVipList()
         {
             bool needReload = false;
+            // While a request is in flight, further calls return without fetching, though a
+            // changed page index is kept.
+            if (_isLock) return;
+            _isLock = true;
             try
             {
-                // While a request is in flight, further calls return without fetching, though a
-                // changed page index is kept.
-                if (_isLock) return;
-                _isLock = true;
                 _observedVipList.Clear();
                 _cachedVipMap.Clear();
                 if (_byPage.PageIndex < 0) _byPage.PageIndex = 0;
